@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class BubbleHolder : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

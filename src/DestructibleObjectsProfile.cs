@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DestructibleObjectsProfile : ScriptableObject
+{
+    public GameObject IceExplosionPrefab;
+}

@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+using Common;
+using UniversalLib;
+
+/// <summary>
+/// Drop settings live on this asset. The attribute marks them as platform specific.
+/// </summary>
+[Serializable]
+public class DropProfile : ScriptableObject 
+{
+    [PlatformSpecificAttribute]
+    public DropSettings Settings;
+}

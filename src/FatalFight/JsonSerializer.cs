@@ -1,0 +1,108 @@
+using System;
+using UniversalLib;
+using UnityEngine;
+using System.Text;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft2.Json;
+using System.Xml.Serialization;
+using Newtonsoft2.Json.Serialization;
+using Newtonsoft2.Json.Converters;
+
+namespace FatalFight
+{
+    public class JsonSerializer : ISerializer
+    {
+        private static Newtonsoft2.Json.JsonSerializerSettings _settings = new Newtonsoft2.Json.JsonSerializerSettings
+        {
+            TypeNameHandling = Newtonsoft2.Json.TypeNameHandling.All,
+            Error = JsonErrorHandler,
+            Converters = new JsonConverter[] { new UniversalDateTimeConverter() },
+            ContractResolver = new FieldsOnlyResolver()
+        };
+
+        private static JsonSerializer _instance;
+        public static JsonSerializer Instance { get { return _instance ?? (_instance = new JsonSerializer()); } }
+
+        public T DeserializeText<T>(string text)
+        {
+            // hack hack hack this should go in later versions
+            text = text.Replace("FatalFightUniversalLib", "UniversalLib");
+            
+            T value = JsonConvert.DeserializeObject<T>(text, _settings);
+            return value;
+        }
+
+        public string SerializeText<T>(T obj)
+        {
+            string text = JsonConvert.SerializeObject(obj, Formatting.Indented, _settings);
+            return text;
+        }
+
+        public T DeserializeBytes<T>(byte[] data)
+        {
+            string stringData = Encoding.Unicode.GetString(data, 0, data.Length);
+            T value = DeserializeText<T>(stringData);
+            return value;
+        }
+
+        public byte[] SerializeToBytes<T>(T obj)
+        {
+            string text = JsonConvert.SerializeObject(obj, Formatting.None, _settings);
+            byte[] bytes = Encoding.Unicode.GetBytes(text);
+            return bytes;
+        }
+
+        private static void JsonErrorHandler(object sender, ErrorEventArgs errorEventArgs)
+        {
+            Debug.LogError("Json error in RpcMessageUtility: " + errorEventArgs.ErrorContext.Error);
+            errorEventArgs.ErrorContext.Handled = true;
+        }
+
+        private class UniversalDateTimeConverter : DateTimeConverterBase
+        {
+            private readonly DateTimeConverterBase _jsConverter = new JavaScriptDateTimeConverter();
+            private readonly DateTimeConverterBase _isoConverter = new IsoDateTimeConverter { Culture = System.Globalization.CultureInfo.InvariantCulture, DateTimeFormat = "o" };
+
+            public override void WriteJson(JsonWriter writer, object value, Newtonsoft2.Json.JsonSerializer serializer)
+            {
+                _isoConverter.WriteJson(writer, value, serializer);
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, Newtonsoft2.Json.JsonSerializer serializer)
+            {
+                var converter = reader.TokenType == Newtonsoft2.Json.JsonToken.StartConstructor && string.Compare(reader.Value.ToString(), "Date", StringComparison.Ordinal) == 0
+                    ? _jsConverter
+                    : _isoConverter;
+                return converter.ReadJson(reader, objectType, existingValue, serializer);
+            }
+        }
+        private class FieldsOnlyResolver : DefaultContractResolver
+        {
+            public FieldsOnlyResolver()
+            {
+                DefaultMembersSearchFlags |= BindingFlags.NonPublic;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                property.ShouldSerialize = o => ShouldSerialize(member);
+                return property;
+            }
+
+            private static bool ShouldSerialize(MemberInfo memberInfo)
+            {
+                var field = memberInfo as FieldInfo;
+                if (field == null)
+                {
+                    return false;
+                }
+
+                return (field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), true).Count() != 0)
+                    && field.GetCustomAttributes(typeof(XmlIgnoreAttribute), true).Count() == 0
+                    && field.GetCustomAttributes(typeof(NonSerializedAttribute), true).Count() == 0;
+            }
+        }
+    }
+}

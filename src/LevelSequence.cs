@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class LevelSequence : ScriptableObject
+{
+	public List<LevelScenario> Levels = new List<LevelScenario>();
+}
