@@ -1,0 +1,161 @@
+// The start: plays the engine's part. It registers a builder for each scene the game loads, loads the
+// first scene and runs frames, driven by typed commands (see Execute).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	public static class GameHost
+	{
+		// The first scene: a root object with GameLoader, which loads "Map".
+		public const string FirstScene = "Boot";
+
+		private static readonly string[] Scenes = { FirstScene };
+
+		public static string ScenesFolder
+		{
+			get { return Path.Combine(AppContext.BaseDirectory, "Scenes"); }
+		}
+
+		public static void RegisterScenes()
+		{
+			foreach (var scene in Scenes)
+			{
+				string file = Path.Combine(ScenesFolder, scene + ".json");
+				SceneManager.RegisterSceneBuilder(scene, () => EngineLoop.BuildScene(file));
+			}
+		}
+
+		// Registers the scenes and asks for the first one; it is built in the next frame.
+		public static void Start()
+		{
+			RegisterScenes();
+			SceneManager.LoadScene(FirstScene);
+		}
+
+		// Runs one typed command: wait <seconds>, tap left|right, key <KeyCode>, click <object name>, show,
+		// quit. Returns false once the program should stop.
+		public static bool Execute(string line, TextWriter output)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+			{
+				return !EngineLoop.QuitRequested;
+			}
+			string argument = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "wait":
+					EngineLoop.RunSeconds(float.Parse(argument, CultureInfo.InvariantCulture));
+					break;
+				case "tap":
+					Tap(argument, output);
+					break;
+				case "key":
+					KeyCode key;
+					if (Enum.TryParse(argument, true, out key))
+					{
+						Input.QueueKey(key);
+						EngineLoop.RunFrames(2);
+					}
+					else
+					{
+						output.WriteLine("Unknown key: " + argument);
+					}
+					break;
+				case "click":
+					Click(argument, output);
+					break;
+				case "show":
+					Show(output);
+					break;
+				case "quit":
+					Application.Quit();
+					break;
+				default:
+					output.WriteLine("Commands: wait <seconds>, tap left|right, key <KeyCode>, click <object name>, show, quit");
+					break;
+			}
+			return !EngineLoop.QuitRequested;
+		}
+
+		private static void Tap(string side, TextWriter output)
+		{
+			float x;
+			if (side == "left")
+			{
+				x = Screen.width * 0.25f;
+			}
+			else if (side == "right")
+			{
+				x = Screen.width * 0.75f;
+			}
+			else
+			{
+				output.WriteLine("tap left|right");
+				return;
+			}
+			Input.QueueMouseClick(0, new Vector3(x, Screen.height * 0.5f, 0f));
+			EngineLoop.RunFrames(2);
+		}
+
+		// Finds the active object of that name, preferring one that reacts to a click.
+		public static GameObject FindActive(string name)
+		{
+			var candidates = UnityEngine.Object.FindObjectsOfType<Transform>()
+				.Select(t => t.gameObject)
+				.Where(go => go.name == name && go.activeInHierarchy)
+				.ToList();
+			return candidates.FirstOrDefault(go => go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null)
+				?? candidates.FirstOrDefault();
+		}
+
+		private static void Click(string name, TextWriter output)
+		{
+			var target = FindActive(name);
+			if (target == null)
+			{
+				output.WriteLine("No active object named '" + name + "'");
+				return;
+			}
+			Action click = null;
+			click = () =>
+			{
+				EngineLoop.FrameStarted -= click;
+				UICamera.SimulateClick(target);
+			};
+			EngineLoop.FrameStarted += click;
+			EngineLoop.RunFrames(2);
+		}
+
+		// Prints the active screens (root objects) and the labels shown on them.
+		public static void Show(TextWriter output)
+		{
+			var roots = UnityEngine.Object.FindObjectsOfType<Transform>()
+				.Where(t => t.parent == null)
+				.Select(t => t.gameObject)
+				.ToList();
+			output.WriteLine("Scene: " + SceneManager.activeSceneName);
+			foreach (var root in roots)
+			{
+				output.WriteLine("[" + root.name + "]");
+				foreach (var panel in root.GetComponentsInChildren<UIPanel>())
+				{
+					output.WriteLine("  panel " + panel.gameObject.name);
+				}
+				foreach (var label in root.GetComponentsInChildren<UILabel>())
+				{
+					output.WriteLine("  " + label.gameObject.name + ": " + label.text);
+				}
+				foreach (var text in root.GetComponentsInChildren<UnityEngine.UI.Text>())
+				{
+					output.WriteLine("  " + text.gameObject.name + ": " + text.text);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace UniversalLib
+{
+    public enum LeaderboardType
+    {
+        AllTime,
+        Today,
+        AllTimeFriends
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for FMOD Studio's FMOD.Studio.STOP_MODE: how an event stops.
+namespace FMOD.Studio
+{
+	public enum STOP_MODE
+	{
+		ALLOWFADEOUT = 0
+	}
+}

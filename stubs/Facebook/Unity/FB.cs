@@ -1,0 +1,198 @@
+// Stand-in for the Facebook SDK's Facebook.Unity.FB: no network. Init completes at once, login signs
+// in one local user with a local token, Graph API calls answer at once with empty-but-valid JSON (the
+// user's profile, no friends, the scores this run posted), and shares and app requests succeed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+	public static class FB
+	{
+		private const string LocalUserId = "100000000000001";
+		private const string LocalUserName = "Player";
+		private const string LocalToken = "local-facebook-access-token";
+
+		// Score posted through "/me/scores", by user id.
+		private static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
+		private static int _lastObjectId;
+
+		public static string AppId
+		{
+			get { return "100000000000000"; }
+		}
+
+		public static bool IsInitialized { get; private set; }
+
+		public static bool IsLoggedIn
+		{
+			get
+			{
+				var token = AccessToken.CurrentAccessToken;
+				return token != null && token.ExpirationTime > DateTime.UtcNow;
+			}
+		}
+
+		// Host/test hook: back to not initialized, signed out, no scores.
+		public static void ResetStandIn()
+		{
+			IsInitialized = false;
+			AccessToken.CurrentAccessToken = null;
+			Scores.Clear();
+			_lastObjectId = 0;
+		}
+
+		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
+		{
+			IsInitialized = true;
+			if (onInitComplete != null)
+			{
+				onInitComplete();
+			}
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			var granted = permissions == null ? new List<string>() : permissions.ToList();
+			var token = new AccessToken(LocalToken, LocalUserId, DateTime.UtcNow.AddDays(60), granted);
+			AccessToken.CurrentAccessToken = token;
+			var raw = new JObject
+			{
+				{ "access_token", token.TokenString },
+				{ "user_id", token.UserId },
+				{ "expiration_timestamp", ((long)(token.ExpirationTime - new DateTime(1970, 1, 1)).TotalSeconds).ToString(CultureInfo.InvariantCulture) },
+				{ "permissions", string.Join(",", granted) },
+				{ "granted_permissions", new JArray(granted) },
+				{ "declined_permissions", new JArray() }
+			};
+			Answer(callback, new Result(raw.ToString(Formatting.None)));
+		}
+
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null,
+			IDictionary<string, string> formData = null)
+		{
+			Answer(callback, Graph(query, method, formData));
+		}
+
+		// The upload overload. It is generic so that a null form argument binds to the dictionary
+		// overload alone, as the game's calls need.
+		public static void API<TForm>(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, TForm formData)
+			where TForm : WWWForm
+		{
+			Answer(callback, Graph(query, method, null));
+		}
+
+		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null,
+			FacebookDelegate<IShareResult> callback = null)
+		{
+			Answer(callback, new Result(new JObject { { "postId", LocalUserId + "_" + NextObjectId() } }.ToString(Formatting.None)));
+		}
+
+		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
+			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
+			FacebookDelegate<IAppRequestResult> callback = null)
+		{
+			var raw = new JObject
+			{
+				{ "request", NextObjectId() },
+				{ "to", new JArray(to == null ? new string[0] : to.ToArray()) }
+			};
+			Answer(callback, new Result(raw.ToString(Formatting.None)));
+		}
+
+		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+		{
+		}
+
+		public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
+		{
+			Answer(callback, new Result(new JObject { { "url", string.Empty } }.ToString(Formatting.None)));
+		}
+
+		public static class Mobile
+		{
+			public static void FetchDeferredAppLinkData(FacebookDelegate<IAppLinkResult> callback = null)
+			{
+				Answer(callback, new Result(new JObject().ToString(Formatting.None)));
+			}
+		}
+
+		private static void Answer<T>(FacebookDelegate<T> callback, T result) where T : IResult
+		{
+			if (callback != null)
+			{
+				callback(result);
+			}
+		}
+
+		private static string NextObjectId()
+		{
+			return (++_lastObjectId).ToString(CultureInfo.InvariantCulture);
+		}
+
+		private static Result Graph(string query, HttpMethod method, IDictionary<string, string> formData)
+		{
+			if (!IsLoggedIn)
+			{
+				var error = "An active access token must be used to query information about the current user.";
+				var raw = new JObject { { "error", new JObject { { "message", error }, { "type", "OAuthException" }, { "code", 2500 } } } };
+				return new Result(raw.ToString(Formatting.None), error);
+			}
+
+			var path = query.TrimStart('/');
+			int queryStart = path.IndexOf('?');
+			if (queryStart >= 0)
+			{
+				path = path.Substring(0, queryStart);
+			}
+
+			JObject answer;
+			if (method == HttpMethod.POST)
+			{
+				string score;
+				if (path == "me/scores" && formData != null && formData.TryGetValue("score", out score))
+				{
+					Scores[LocalUserId] = long.Parse(score, CultureInfo.InvariantCulture);
+					answer = new JObject { { "success", true } };
+				}
+				else
+				{
+					answer = new JObject { { "id", NextObjectId() } };
+				}
+			}
+			else if (path == "me")
+			{
+				answer = new JObject
+				{
+					{ "id", LocalUserId },
+					{ "first_name", LocalUserName },
+					{ "picture", new JObject { { "data", new JObject { { "is_silhouette", true } } } } }
+				};
+			}
+			else if (path == AppId + "/scores")
+			{
+				var entries = Scores.Select(s => new JObject
+				{
+					{ "score", s.Value },
+					{ "user", new JObject { { "id", s.Key }, { "name", LocalUserName } } }
+				});
+				answer = new JObject { { "data", new JArray(entries) } };
+			}
+			else
+			{
+				// Friend lists and anything else: an empty list.
+				answer = new JObject { { "data", new JArray() } };
+			}
+			return new Result(answer.ToString(Formatting.None));
+		}
+	}
+}

@@ -1,0 +1,51 @@
+// Stand-in for NGUI's TweenColor: blends the colour of the object's widget from 'from' to 'to'.
+using UnityEngine;
+
+public class TweenColor : UITweener
+{
+	public Color from = Color.white;
+	public Color to = Color.white;
+
+	private UIWidget mWidget;
+
+	private Color value
+	{
+		get
+		{
+			var widget = Widget();
+			return widget != null ? widget.color : Color.black;
+		}
+		set
+		{
+			var widget = Widget();
+			if (widget != null)
+			{
+				widget.color = value;
+			}
+		}
+	}
+
+	private UIWidget Widget()
+	{
+		if (mWidget == null)
+		{
+			mWidget = GetComponent<UIWidget>();
+		}
+		return mWidget;
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = Color.Lerp(from, to, factor);
+	}
+
+	public override void SetStartToCurrentValue()
+	{
+		from = value;
+	}
+
+	public override void SetEndToCurrentValue()
+	{
+		to = value;
+	}
+}

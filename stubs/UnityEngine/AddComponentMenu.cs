@@ -1,0 +1,16 @@
+// Stand-in for Unity's UnityEngine.AddComponentMenu (an editor menu entry; no behaviour).
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName)
+		{
+			componentMenu = menuName;
+		}
+
+		public string componentMenu { get; private set; }
+	}
+}

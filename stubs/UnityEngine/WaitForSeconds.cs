@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.WaitForSeconds: resumes a coroutine after a span of scaled time.
+namespace UnityEngine
+{
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds;
+
+		public WaitForSeconds(float seconds)
+		{
+			this.seconds = seconds;
+		}
+	}
+}
