@@ -64,7 +64,7 @@ public class AnimationEventTimer : MonoBehaviour, IObjectPoolElement {
 
     public void StartTimer(Unit.MainAnimationState animState)
     {
-        if (_unit == null || animState == Unit.MainAnimationState.Undefined)
+        if (_unit == null || animState == Unit.MainAnimationState.Null)
         {
             return;
         }

@@ -979,7 +979,7 @@ public class CombatSceneGuiMap : MonoBehaviour
     {
         foreach (var guiMarker in _guiMarkers)
         {
-            if (guiMarker.CurrentMarkerType != GuiMarker.MarkerType.Hp)
+            if (guiMarker.CurrentMarkerType != GuiMarker.MarkerType.Health)
             {
                 continue;
             }

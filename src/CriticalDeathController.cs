@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using FatalFight.Utility;
 using ZentaRia.Utility;
+using Extensions;
 using UniversalLib;
 using UnityEngine;
 using Random = UnityEngine.Random;

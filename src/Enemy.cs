@@ -742,7 +742,7 @@ public class Enemy : Unit, IInteractiveObject
         foreach (IInteractiveObject i in Global.Instance.AllInteractiveObjects)
         {
             var projectile = i as Projectile;
-            if (projectile == null || projectile.Team == UnitTeam.Enemy || projectile.FlightSide != Orientation)
+            if (projectile == null || projectile.Team == Unit.Team.Enemy || projectile.FlightSide != Orientation)
                 continue;
             if (Mathf.Abs(currentPos - projectile.Pos.x) - radius - projectile.ColliderRadius - Profile.CommonProfile.OldShooterDistanceBetweenProjectiles <= 0f)
             {
@@ -1436,7 +1436,7 @@ public class Enemy : Unit, IInteractiveObject
 
     public override void Flip(Unit opponent, FlipState flipState)
     {
-        FlipBlendTimer = flipState == FlipState.Bot || flipState == FlipState.Top
+        FlipBlendTimer = flipState == FlipState.Bottom || flipState == FlipState.Top
             ? Profile.CommonProfile.FlipBlendDuration
             : 0;
 

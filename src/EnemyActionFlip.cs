@@ -5,7 +5,7 @@ public class EnemyActionFlip : EnemyActionBase
     /// <summary>
     /// Static, so the no-repeat rule spans all flip actions, not one enemy.
     /// </summary>
-    private static Unit.FlipState _lastFlipState = Unit.FlipState.Left;
+    private static Unit.FlipState _lastFlipState = Unit.FlipState.Top;
 
     public override bool DoAction(MainCharacter character, Unit enemy)
     {
@@ -39,7 +39,7 @@ public class EnemyActionFlip : EnemyActionBase
                 enemyUnit.RotateToSide(enemyUnit.MainOrientation);
             }
 
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, state == Unit.FlipState.Left ? GlobalSounds.BlockLeft : GlobalSounds.BlockRight);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, state == Unit.FlipState.Top ? GlobalSounds.BlockLeft : GlobalSounds.BlockRight);
         }
 
         chr.Attack(e);

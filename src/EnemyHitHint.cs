@@ -342,10 +342,10 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 			_wasCurrentBoss = true;
 		}
 
-		// The hint is shown only in camera Mode1, when hints aren't globally hidden, and if the
+		// The hint is shown only in the Combat camera mode, when hints aren't globally hidden, and if the
 		// parent never was the current boss.
 		IsVisible = !Global.Instance.HideHitHints &&
-		            CombatCamera.Instance.CurrentMode == CombatCamera.CombatCameraMode.Mode1 &&
+		            CombatCamera.Instance.CurrentMode == CombatCamera.CameraMode.Combat &&
 		            !_wasCurrentBoss;
 	}
 

@@ -551,7 +551,7 @@ public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener
         bool anyMovingEnemy = enemies.Any(x => !x.IsDead && x.CurrentState != Unit.UnitState.Disappear);
         // True when every thrower has thrown and no shooter is waiting, despite the name.
         bool anyNotThrownProjectileShooter = global.ProjectileThrowers.All(x => x.IsProjectileThrown) && _shooterQueue.Count == 0;
-        bool anyMovingProjectile = global.AllInteractiveObjects.OfType<Projectile>().Any(x => x.Team == UnitBase.Team.Enemy);
+        bool anyMovingProjectile = global.AllInteractiveObjects.OfType<Projectile>().Any(x => x.Team == Unit.Team.Enemy);
 
         if (!(anyMovingEnemy || !anyNotThrownProjectileShooter || anyMovingProjectile))
         {

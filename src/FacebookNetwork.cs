@@ -318,7 +318,7 @@ public class FacebookNetwork : ISocialNetwork
 			}
 
 			FillFriendsResult(data, false);
-			ServerController.Instance.FBFriendToAward();
+			ServerController.Instance.FBFriendToAward(null);
 
 			FillFriendsInvitable(callback);
 

@@ -1007,7 +1007,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
 		CombatCamera.Instance.SetCustomSettings(Character.Profile.WinFovCurve);
 		Character.CurrentState = Unit.UnitState.Warming;
-		var animType = Random.value > 0.5f ? Unit.WarmingType.Warming1 : Unit.WarmingType.Warming2;
+		var animType = Random.value > 0.5f ? Unit.WarmingType.win_1 : Unit.WarmingType.win_2;
 		Character.SetAnimation(Unit.MainAnimationState.Warming, (int)animType);
 
 		if(Character.CurrentWeapon != null 

@@ -20,7 +20,7 @@ public class GrabbingHand : MonoBehaviour
 
 			// The hint shows only when a character exists, it is not a boss fight, and the weapon
 			// is what the character would interact with when facing it.
-			return Global.Instance.Character != null && !Global.Instance.IsBossFight && character.GetInteractionObject(character.GetOrientationTo(_weapon)) == _weapon;
+			return Global.Instance.Character != null && !Global.Instance.IsBossFight && character.GetInteractionObject(character.GetOrientationTo(_weapon), false) == _weapon;
 		}
 	}
 

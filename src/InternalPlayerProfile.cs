@@ -98,7 +98,7 @@ public class InternalPlayerProfile : IPlayerProfile
         get
         {
             return ParentSocialNetwork == null
-                ? SocialNetworkManager.NetworkType.None
+                ? SocialNetworkManager.NetworkType.InternalNetwork
                 : ParentSocialNetwork.NetworkType;
         }
     }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
-using SocialNetworkManager;
+using static SocialNetworkManager;
 using ZentaRia.Utility;
 using UniversalLib;
 using UnityEngine;

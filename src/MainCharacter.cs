@@ -4,7 +4,6 @@ using System.Linq;
 using Achievment;
 using BuffProfiles;
 using Character;
-using CombatCamera;
 using CombatScene;
 using CombatScene.CameraShaker;
 using FatalFight.Achievement;
@@ -432,7 +431,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         if (charm == null && baseMunition == null || charm != null && charm.IsSubboss)
             return;
         var side = GetOrientationTo(sceneObject);
-        ComboController.Instance.Iterate(side == Side.Left ? ComboProfile.ComboAction.ActionType.Left : ComboProfile.ComboAction.ActionType.Right);
+        ComboController.Instance.Iterate(side == Side.Left ? ComboProfile.ComboAction.ActionType.LeftHit : ComboProfile.ComboAction.ActionType.RightHit);
     }
 
     /// <summary>
@@ -852,7 +851,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             // or Hurt state is applied.
             if (Health <= 0)
             {
-                CombatCamera.CombatCamera.Instance.OnShakeEvent(CameraShakerMap.ShakeEvent.CharacterDeath);
+                CombatCamera.Instance.OnShakeEvent(CameraShakerMap.ShakeEvent.CharacterDeath);
                 HurtEvent();
                 ResetFxExcalation();
                 CurrentScoring.OnHurt();
@@ -860,7 +859,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             }
             if (wasHurted)
             {
-                CombatCamera.CombatCamera.Instance.OnShakeEvent(CameraShakerMap.ShakeEvent.CharacterHurt);
+                CombatCamera.Instance.OnShakeEvent(CameraShakerMap.ShakeEvent.CharacterHurt);
             }
             TimeWarpContoller.Instance.StartTimeWarp(TimeWarp.WarpType.CharacterHurt);
         }
@@ -1407,7 +1406,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             return;
         // Only enemies within 80% of half the scene width are candidates, which is tighter than
         // the half-width cutoff used when pruning chains.
-        var chainDistance = CombatCamera.CombatCamera.Instance.SceneWidth / 2f * 0.8f;
+        var chainDistance = CombatCamera.Instance.SceneWidth / 2f * 0.8f;
         var enemies =
             Global.Instance.AllInteractiveObjects.OfType<Enemy>()
                 .Where(
@@ -1470,8 +1469,8 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         var pos = Pos.x;
         // Targets that died or are more than half the scene width away are dropped before the
         // ranges are recomputed, so chaining never reaches off screen.
-        LeftChainingTargets.RemoveAll(iobj => iobj == null || iobj.IsDead || Mathf.Abs(iobj.Pos.x - Pos.x) > CombatCamera.CombatCamera.Instance.SceneWidth / 2f);
-        RightChainingTargets.RemoveAll(iobj => iobj == null || iobj.IsDead || Mathf.Abs(iobj.Pos.x - Pos.x) > CombatCamera.CombatCamera.Instance.SceneWidth / 2f);
+        LeftChainingTargets.RemoveAll(iobj => iobj == null || iobj.IsDead || Mathf.Abs(iobj.Pos.x - Pos.x) > CombatCamera.Instance.SceneWidth / 2f);
+        RightChainingTargets.RemoveAll(iobj => iobj == null || iobj.IsDead || Mathf.Abs(iobj.Pos.x - Pos.x) > CombatCamera.Instance.SceneWidth / 2f);
         foreach (var chainingTarget in LeftChainingTargets)
         {
             if (chainingTarget == null || chainingTarget.IsDead)

@@ -94,7 +94,7 @@ public class Scoring: MonoBehaviour
     { 
         // While a sub-boss is tracked, its flag from the first hit replaces the side zone check.
         if (_lastBossEnemy == sceneObject) return _subBossFlawless; 
-        return _character.GetOrientationTo(sceneObject) == HeroOrientation.Left ? CombatSceneGuiMap.Instance.IsLeftFlawlessActive : CombatSceneGuiMap.Instance.IsRightFlawlessActive; 
+        return _character.GetOrientationTo(sceneObject) == UnitBase.Side.Left ? CombatSceneGuiMap.Instance.IsLeftFlawlessActive : CombatSceneGuiMap.Instance.IsRightFlawlessActive; 
     } 
  
     public void OnHitSuccess( 

@@ -219,10 +219,10 @@ public class SurvivalController : MonoBehaviour
                 }
 
                 // Waits at least StageSwitchDelay in character time, and also while a
-                // CriticalDeathBuff is active or the camera is not in the InGame mode, so a stage
+                // CriticalDeathBuff is active or the camera is not in the Combat mode, so a stage
                 // never starts mid-death or during a cutscene.
                 var continueTime = TimeWarpContoller.Instance.CharacterTime + StageSwitchDelay;
-                while (continueTime > TimeWarpContoller.Instance.CharacterTime || AbstractBuff.AllBuffs.Exists(b => b is CriticalDeathBuff) || CombatCamera.Instance.CurrentMode != CombatCamera.Mode.InGame)
+                while (continueTime > TimeWarpContoller.Instance.CharacterTime || AbstractBuff.AllBuffs.Exists(b => b is CriticalDeathBuff) || CombatCamera.Instance.CurrentMode != CombatCamera.CameraMode.Combat)
                 {
                     yield return null;
                 }

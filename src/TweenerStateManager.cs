@@ -45,6 +45,10 @@ public class TweenerStateManager : MonoBehaviour
         WinterChillOn,
         WinterChillOff,
         PauseScreen = 50,
+        TimeWarpLeftEnemy = 17,
+        TimeWarpRightEnemy = 18,
+        LeftHitCross = 19,
+        RightHitCross = 20,
     }
 
     public enum Splash

@@ -144,7 +144,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         }
         // Team is read before base.Awake, so the material type reflects whatever Team holds at
         // this point.
-        handler.ObjectType = Team == Unit.Team.Player ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.PlayerWeapon : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.EnemyWeapon;
+        handler.ObjectType = Team == Unit.Team.Character ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.PlayerWeapon : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.EnemyWeapon;
                               
         base.Awake();
     }
@@ -306,7 +306,7 @@ public class Weapon : WeaponBase<WeaponProfile>
     /// </summary>
     public bool AggregateTo(Unit unit, bool putInHands = false, bool updateTimer = true)
     {
-        Team = unit == Global.Instance.Character ? Unit.Team.Player : Unit.Team.Enemy;
+        Team = unit == Global.Instance.Character ? Unit.Team.Character : Unit.Team.Enemy;
         Owner = unit;
 		HitCount = StartHitCount = Mathf.RoundToInt((float)Profile.HitCount);
         if (updateTimer)
@@ -567,7 +567,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         }
 
         var animationExchanger = CustomCharacterExchangeProfile ?? Profile.CharacterAnimationExchanger;
-        if (Team == Unit.Team.Player && animationExchanger != null)
+        if (Team == Unit.Team.Character && animationExchanger != null)
         {
             if (!CharacterExchangeMap.ContainsKey(animationExchanger))
             {

@@ -59,7 +59,7 @@ public abstract class WeaponBase<T> : MonoBehaviour, IInteractiveObject, IObject
             // gets HeroSlash; any other team gets EnemySlash.
             var mH = gameObject.GetComponent<MaterialHandler>();
             if (mH != null)
-                mH.ObjectType = Team == Unit.Team.MainCharacter
+                mH.ObjectType = Team == Unit.Team.Character
                     ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.HeroSlash
                     : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.EnemySlash;
         }

@@ -20,7 +20,7 @@ namespace FatalFight.Arena
     /// </summary>
     public class EventCollectionProfile : ScriptableObject
     {
-        private static WeakReference<EventCollectionProfile> _profile;
+        private static global::WeakReference<EventCollectionProfile> _profile;
 
         public Event[] Events = new Event[0];
 
@@ -33,7 +33,7 @@ namespace FatalFight.Arena
                     // The loader is handed over as a lambda, so nothing is loaded until the
                     // reference is first read; the asset path must match its place under
                     // Resources.
-                    _profile = new WeakReference<EventCollectionProfile>(() => Resources.Load<EventCollectionProfile>("DesignData/Survival/ArenaEvents/EventCollectionProfile"));
+                    _profile = new global::WeakReference<EventCollectionProfile>(() => Resources.Load<EventCollectionProfile>("DesignData/Survival/ArenaEvents/EventCollectionProfile"));
                 }
 
                 return _profile;
