@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using FatalFight;
 using FatalFight.Arena;
+using static FatalFight.Arena.EventCollectionProfile;
 using FatalFight.GUI;
 using FatalFight.Shop;
 using JetBrains.Annotations;
