@@ -453,7 +453,7 @@ public class ServerController : MonoBehaviour
                 if (conn)
                 {
                     string data = res as string;
-                    AchievementController.Instance.SaveDataFile(data);
+                    AchievementController.Instance.SaveDataFile(data, null);
                 }
             }, true, true);
     }

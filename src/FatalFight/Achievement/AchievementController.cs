@@ -7,13 +7,12 @@ using System.Text;
 using System.Xml;
 using BuildSettings;
 using FatalFight.Achievement;
-using FatalFight.BuffProfiles;
+using BuffProfiles;
 using MoreLinq;
 using Steamworks;
 using UnityEngine;
 using UniversalLib;
 using Application = UnityEngine.Application;
-using EventType = SocialNetworkManager.EventType;
 using Random = System.Random;
 
 

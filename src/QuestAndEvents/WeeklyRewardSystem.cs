@@ -1,0 +1,72 @@
+using System;
+using ZentaRia.Utility;
+using UnityEngine;
+
+
+
+namespace QuestAndEvents
+{
+    /// <summary>
+    /// Weekly login rewards: a week starts at the first login after the last one ended and offers
+    /// one reward for each of its seven days. A day's reward can be taken on that day only.
+    /// </summary>
+    public class WeeklyRewardSystem : MonoBehaviour
+    {
+        private const string StartWeekTimeKey = "startWeekTime";
+
+        /// <summary>
+        /// Day of the week whose reward was taken last; -1 when none was taken this week.
+        /// </summary>
+        private const string RewardDayKey = "weeklyRewardDay";
+
+        private const int WeekLength = 7;
+
+
+
+        public static WeeklyRewardSystem Instance { get; private set; }
+
+        /// <summary>
+        /// True while today's reward has not been taken; set by Start.
+        /// </summary>
+        public static bool RewardAvailable { get; private set; }
+
+
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        /// <summary>
+        /// Public so that the week can be read again after its stored start was moved.
+        /// </summary>
+        public void Start()
+        {
+            DateTime now = TimeUtility.UtcNow;
+            DateTime weekStart = EncryptedPlayerPrefs.GetObject<DateTime>(StartWeekTimeKey);
+
+            // No week yet, a week over, or a start in the future (clock moved back) begins a new
+            // week today.
+            if (!EncryptedPlayerPrefs.HasKey(StartWeekTimeKey)
+                || weekStart > now
+                || (now - weekStart).TotalDays >= WeekLength)
+            {
+                weekStart = now;
+                EncryptedPlayerPrefs.SetObject(StartWeekTimeKey, weekStart);
+                EncryptedPlayerPrefs.SetObject(RewardDayKey, -1);
+            }
+
+            // Day of the week, from 0 to 6.
+            var currentDay = (int)(now - weekStart).TotalDays;
+            RewardAvailable = currentDay > EncryptedPlayerPrefs.GetObject(RewardDayKey, -1);
+        }
+
+        private void OnDestroy()
+        {
+            if (Instance == this)
+            {
+                Instance = null;
+            }
+        }
+    }
+}
