@@ -3,12 +3,14 @@ using System.Xml;
 namespace FatalFight.Achievement
 {
     /// <summary>
-    /// Persistent count of killed bosses, checked after each boss kill and merged with the server by
-    /// taking the larger value.
+    /// Persistent count of beaten bosses, checked after each level won against a boss and merged
+    /// with the server by taking the larger value.
     /// </summary>
     public class KillBossAchievementHandler : AchievementHandlerBase<BossKillAchievement>
     {
         private int _counter;
+
+        private bool _isBossKilled;
 
         public override string ServerProgress
         {
@@ -30,14 +32,34 @@ namespace FatalFight.Achievement
             IsArrived = _counter >= Profile.KilledBossesCount;
         }
 
+        public override void OnLevelStarted()
+        {
+            base.OnLevelStarted();
+            _isBossKilled = false;
+        }
+
         public override void OnEnemyKilled(Unit killer, Unit opponent, Projectile projectile)
         {
             base.OnEnemyKilled(killer, opponent, projectile);
-            if (opponent == null || opponent.Type != Unit.UnitType.Boss)
+            if (opponent != null && opponent.Type == Unit.UnitType.Boss)
+            {
+                _isBossKilled = true;
+            }
+        }
+
+        /// <summary>
+        /// A boss comes back in several forms, each a Boss unit, so a boss counts once, when the
+        /// level in which it fell is completed.
+        /// </summary>
+        public override void OnLevelComplete()
+        {
+            base.OnLevelComplete();
+            if (!_isBossKilled)
             {
                 return;
             }
 
+            _isBossKilled = false;
             _counter++;
             IsDirty = true;
             CheckArrive();
