@@ -344,7 +344,7 @@ public class CombatCamera : MonoBehaviour
         // stage-0 background wins over a random pick.
         if (profile == null || (profile.Stages[0].Background == null && profile.RandomBackgrounds.Length == 0))
         {
-            BackgroundSwitchController.BuildBackground(levelScenario.Layer, transform.parent.gameObject);
+            BackgroundSwitchController.BuildBackground(levelScenario.Layer, transform.parent.gameObject, true);
         }
         else
         {

@@ -6,6 +6,7 @@ using FatalFight.Achievement;
 using FatalFight.Shop;
 using JetBrains.Annotations;
 using ZentaRia.Utility;
+using MasterGame;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using FMOD.Studio;
 using Game.Sound;
+using MasterGame;
 using UnityEngine;
 
 /// <summary>

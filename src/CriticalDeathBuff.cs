@@ -4,6 +4,7 @@ using Extensions;
 using FatalFight.Achievement;
 using FMOD.Studio;
 using Game.Sound;
+using MasterGame;
 using UnityEngine;
 
 /// <summary>

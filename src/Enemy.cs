@@ -1698,7 +1698,7 @@ public class Enemy : Unit, IInteractiveObject
     {
         if (_weaponIcon != null)
         {
-            FxController.Instance.RemoveFx(_weaponIcon, instantRemoving: true);
+            FxController.Instance.RemoveFx(_weaponIcon, allowSoftRemove: false);
             _weaponIcon = null;
         }
     }

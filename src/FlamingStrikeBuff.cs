@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using MasterGame;
 
 /// <summary>
 /// Flaming strike: the first qualifying hurt or kill of an enemy outside a boss fight wipes

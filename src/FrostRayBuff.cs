@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using MasterGame;
 
 /// <summary>
 /// Frost ray: each touch turns the character; the first one freezes targets on the facing side,

@@ -164,7 +164,7 @@ public class FxController : MonoBehaviour
         {
             var g = Global.Instance;
             var warpFactor = 1f;
-            if (WarpTarget == TimeWarp.WarpTarget.Particle)
+            if (WarpTarget == TimeWarp.WarpTarget.Effects)
             {
                 warpFactor = TimeWarpContoller.Instance.ParticleTimeWarpFactor;
             }
@@ -234,7 +234,7 @@ public class FxController : MonoBehaviour
         var usageStats = ObjectPoolUsageStatistics.GetUsageStats();
         foreach (var u in usageStats)
         {
-            if (u.PoolType != ObjectPoolType.Particle)
+            if (u.PoolType != ObjectPoolUsageStatistics.PoolType.Particle)
             {
                 continue;
             }
@@ -291,7 +291,7 @@ public class FxController : MonoBehaviour
                 // Non-unlimited effects lose lifetime at the delta time of their warp target, so
                 // in slow motion they live longer in real time. A Character or None target falls
                 // through to the character delta.
-                var warpFactorInteresting = psc.WarpTarget == TimeWarp.WarpTarget.Particle ? TimeWarpContoller.Instance.ParticleDeltaTime : psc.WarpTarget == TimeWarp.WarpTarget.Enemy ? TimeWarpContoller.Instance.EnemyDeltaTime : TimeWarpContoller.Instance.CharacterDeltaTime;
+                var warpFactorInteresting = psc.WarpTarget == TimeWarp.WarpTarget.Effects ? TimeWarpContoller.Instance.ParticleDeltaTime : psc.WarpTarget == TimeWarp.WarpTarget.Enemy ? TimeWarpContoller.Instance.EnemyDeltaTime : TimeWarpContoller.Instance.CharacterDeltaTime;
                 psc.Timer -= warpFactorInteresting;
 
                 if (psc.Timer < 0)
@@ -374,7 +374,7 @@ public class FxController : MonoBehaviour
         FXBloodSpawner.ResetParticles();
     }
 
-    public ParticleSystemContainer StartEffect(GameObject prefab, ISceneObject parentObject, bool important = false)
+    public ParticleSystemContainer StartEffect(GameObject prefab, ISceneObject parentObject = null, bool important = false)
     {
         var psc = StartEffect(prefab, parentObject, null, null, important);
         return psc;
@@ -415,7 +415,7 @@ public class FxController : MonoBehaviour
         return psc;
     }
 
-    public ParticleSystemContainer StartEffect(FxMap.EffectAndTransformInfo effectInfo, ISceneObject parentObject)
+    public ParticleSystemContainer StartEffect(FxMap.EffectAndTransformInfo effectInfo, ISceneObject parentObject = null)
     {
         var psc = StartEffect(effectInfo.EffectPrefab, parentObject, effectInfo.Important);
         if (psc == null)

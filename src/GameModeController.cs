@@ -1,5 +1,6 @@
 using System.Collections;
 using JetBrains.Annotations;
+using MasterGame;
 using UnityEngine;
 
 /// <summary>

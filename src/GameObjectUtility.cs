@@ -64,12 +64,12 @@ public static class GameObjectUtility
         }
     }
 
-    public static T FindFirstComponent<T>(Transform parent) where T : Component
+    public static T FindFirstComponent<T>(this Transform parent) where T : Component
     {
         return parent.GetComponentsInChildren<T>(true).FirstOrDefault();
     }
 
-    public static void SetRendererLayerRecursive(GameObject go, int layer)
+    public static void SetRendererLayerRecursive(this GameObject go, int layer)
     {
         var renderers = go.GetComponentsInChildren<Renderer>(true);
         foreach (var r in renderers)

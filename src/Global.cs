@@ -8,6 +8,7 @@ using ZentaRia.Utility;
 using UniversalLib;
 using FatalFight.Audio;
 using FatalFight.Shop;
+using MasterGame;
 using UnityEngine;
 using Character;
 using BuffProfiles;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MasterGame;
 
 /// <summary>
 /// Heavenly sword: drops a random weapon on each side of the character at Profile.Distance, with

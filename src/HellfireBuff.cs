@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using FMOD.Studio;
+using MasterGame;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using Object = System.Object;

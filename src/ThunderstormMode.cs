@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FMOD.Studio;
+using MasterGame;
 using UnityEngine;
 
 public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>

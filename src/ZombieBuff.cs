@@ -1,4 +1,5 @@
 using UnityEngine;
+using MasterGame;
 
 /// <summary>
 /// Transformation buff that is started from Execute and stays started, locking input and enemies
