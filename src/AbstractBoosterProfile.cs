@@ -24,7 +24,7 @@ public abstract class AbstractBoosterProfile : ScriptableObject
     public bool ShowActivationPopup;
 
     /// <summary>
-    /// Unique key of the booster among the consumables.
+    /// Unique key of the booster among the consumables; each booster kind starts with its own.
     /// </summary>
     public ConsumableType ConsumableType;
     public ConsumableType PriceType = ConsumableType.Silver;
@@ -143,8 +143,9 @@ public abstract class AbstractBoosterProfile : ScriptableObject
                 return true;
             }
 
+            var levelName = string.IsNullOrEmpty(OpenedLevel.LevelName) ? OpenedLevel.name : OpenedLevel.LevelName;
             return InGameData.Instance != null
-                && InGameData.Instance.Progress.PlayerProgress.Progress.ContainsKey(OpenedLevel.LevelName);
+                && InGameData.Instance.Progress.PlayerProgress.Progress.ContainsKey(levelName);
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -44,7 +45,10 @@ public class LevelBackgroundProfile : ScriptableObject
         /// <summary>
         /// One entry a scene mode, indexed by the SceneMode value.
         /// </summary>
-        public SceneModeProperties[] ModeProperties = new SceneModeProperties[0];
+        public SceneModeProperties[] ModeProperties = Enum.GetValues(typeof(CommonMaterialPropertiesMap.SceneTypeMap.SceneMode))
+            .Cast<CommonMaterialPropertiesMap.SceneTypeMap.SceneMode>()
+            .Select(m => new SceneModeProperties())
+            .ToArray();
         public List<SnappedBackgroundInfo> SnappedBackgrounds = new List<SnappedBackgroundInfo>();
 
         /// <summary>

@@ -1,3 +1,5 @@
+using UniversalLib;
+
 /// <summary>
 /// Revives the character once it dies; ResurrectionTypes[Level - 1] says with how much health.
 /// </summary>
@@ -14,6 +16,11 @@ public class ResurrectionBoosterProfile : AbstractBoosterProfile
     }
 
     public ResurrectionType[] ResurrectionTypes = new ResurrectionType[0];
+
+    public ResurrectionBoosterProfile()
+    {
+        ConsumableType = ConsumableType.Resurrection;
+    }
 
     public override AbstractBooster CreateBooster()
     {

@@ -5,6 +5,12 @@
 /// </summary>
 public class SceneModeHolder
 {
+    /// <summary>
+    /// The backgrounds that hold a lumination or shade set here, so only those are reset.
+    /// </summary>
+    private static BackgroundSwitcher _luminatedBackground;
+    private static BackgroundSwitcher _shadedBackground;
+
     private readonly CommonMaterialPropertiesMap.TargetTypeMap _targetTypeMap;
 
     public SceneModeHolder(object holder, CommonMaterialPropertiesMap.TargetTypeMap targetTypeMap)
@@ -41,19 +47,23 @@ public class SceneModeHolder
         if (UseLumination)
         {
             background.SetCustomLumination(_targetTypeMap.Lumination, _targetTypeMap.LuminationDuration);
+            _luminatedBackground = background;
         }
-        else if (!useLumination)
+        else if (!useLumination && _luminatedBackground == background)
         {
             background.ResetCustomLumination();
+            _luminatedBackground = null;
         }
 
         if (UseShading)
         {
             background.SetCustomShading(_targetTypeMap.ShadeColor, _targetTypeMap.ShadingDuration);
+            _shadedBackground = background;
         }
-        else
+        else if (_shadedBackground == background)
         {
             background.ResetCustomShade();
+            _shadedBackground = null;
         }
     }
 }
