@@ -163,7 +163,7 @@ public class CorpseThrowBuff : BuffBase<CorpseThrowBuffProfile>, IInteractiveObj
         Destroy(enemy.GetComponent<MaterialHandler>());
         Destroy(enemy);
         
-        Projectile proj = Projectile.ThrowAsProjectile(Profile.ProjectileProfile, enemy.gameObject, Character);
+        Projectile proj = Projectile.ThrowAsProjectile(Profile.ProjectileProfile, enemy.gameObject, Character, null, null);
         proj.CollidingAction = OnEnemyHit;
         // Turns the corpse to face away from the character: -90 when it lies to the right, 90 when
         // to the left.

@@ -231,7 +231,7 @@ public class CriticalDeathBuff : BuffBase<CriticalDeathBuffProfile>, IInputListe
         // or by a simple death.
         if (Enemy != null && !Enemy.IsDead)
         {
-            Enemy.DieInstantly(Character, Character.CurrentWeapon == null ? Scoring.HitType.NoHit : Scoring.HitType.WeaponHit);
+            Enemy.DieInstantly(Character, Character.CurrentWeapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon);
         }
         // Only a non-simple death changed the camera, UI and scene mode, so only it restores them.
         if (!_isSimpleDeath)

@@ -293,7 +293,7 @@ public class Enemy : Unit, IInteractiveObject
     /// IsDead guard makes repeat calls no-ops, so every side effect below (events, achievements,
     /// boss teardown) happens once per life.
     /// </summary>
-    public override void Die([CanBeNull] Unit killer, HitType? hitType, Projectile projectile = null)
+    public override void Die([CanBeNull] Unit killer, Scoring.HitType? hitType, Projectile projectile = null)
     {
         if (IsDead) return;
         var global = Global.Instance;
@@ -795,7 +795,7 @@ public class Enemy : Unit, IInteractiveObject
 
         // Armed enemies deal 2 damage and unarmed ones deal 1.
         var damage = CurrentWeapon == null ? 1 : 2;
-        var hurted = Character.Hurt(this, damage, CurrentWeapon == null ? HitType.Normal : HitType.Weapon);
+        var hurted = Character.Hurt(this, damage, CurrentWeapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon);
 
         return hurted;
     }
@@ -811,7 +811,7 @@ public class Enemy : Unit, IInteractiveObject
         base.RemoveHealth(damage);
     }
 
-    public override bool Hurt([NotNull] Unit damageDealer, int damage, HitType? hitType, Projectile projectile = null)
+    public override bool Hurt([NotNull] Unit damageDealer, int damage, Scoring.HitType? hitType, Projectile projectile = null)
     {
         RotateToSide(InvertSide((projectile != null ? projectile.FlightSide : damageDealer.Orientation)));
         // A melee hit on a sub-boss outside a boss fight is blocked and may start the fight. A
@@ -1369,7 +1369,7 @@ public class Enemy : Unit, IInteractiveObject
         HitHint = enemyHitHint;
     }
 
-    public override void DieInstantly(ISceneObject killer, HitType? hitType)
+    public override void DieInstantly(ISceneObject killer, Scoring.HitType? hitType)
     {
         if (Type != UnitType.Boss)
         {
@@ -1382,14 +1382,14 @@ public class Enemy : Unit, IInteractiveObject
         var character = killer as MainCharacter;
         if (character == null) return;
         for (int i = CurrentActionIdx; i < Actions.Count; i++)
-            character.CurrentScoring.OnHitSuccess(CurrentWeapon != null ? HitType.Weapon : HitType.Normal);
+            character.CurrentScoring.OnHitSuccess(CurrentWeapon != null ? Scoring.HitType.MeleeWeapon : Scoring.HitType.Unarmed);
     }
 
     /// <summary>
     /// Scores every remaining action as a successful hit, then locks scoring so the kill itself
     /// does not score a second time.
     /// </summary>
-    public void DieInstantly(HitType? hitType, bool flawless)
+    public void DieInstantly(Scoring.HitType? hitType, bool flawless = false)
     {
         for (int i = CurrentActionIdx; i < Actions.Count; i++)
             Scoring.Instance.OnHitSuccess(hitType, flawless);
@@ -1425,7 +1425,7 @@ public class Enemy : Unit, IInteractiveObject
 
     public void InstantHitCharacter()
     {
-        Attack(Character, instantAttack: true);
+        Attack(Character, doSlide: false);
     }
 
     public override void SetMaterial(UnitMaterialUtility.MaterialType materialType)

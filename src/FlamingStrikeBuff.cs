@@ -152,7 +152,7 @@ public class FlamingStrikeBuff : BuffBase<FlamingStrikeBuffProfile>, IInteractiv
         }
 
         _stop = true;
-        Character.OnFxEvent(Character.Orientation == UnitBase.Side.Left ? FxEventMapProfile.FxEvent.FlameHit_Left : FxEventMapProfile.FxEvent.FlameHit_Right, false);
+        Character.OnFxEvent(Character.Orientation == UnitBase.Side.Left ? FxEventMapProfile.FxEvent.FlamingStrikeTrailLeft : FxEventMapProfile.FxEvent.FlamingStrikeTrailRight, false);
         Character.OnFxEvent(FxEventMapProfile.FxEvent.FlameHit, true);
 
         // destroy objects

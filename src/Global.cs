@@ -446,7 +446,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		}
 
 		if (resurrectionProfile.AfterResurrectionBuff != null) {
-			var buff = resurrectionProfile.AfterResurrectionBuff.CreateBuff(Character.gameObject);
+			var buff = resurrectionProfile.AfterResurrectionBuff.CreateBuff(Character.gameObject, null, true);
 			// After the post-resurrection buff is done, it checks whether the objectives were
 			// already met, for example when the last enemy died together with the hero.
 			StartCoroutine(CheckLevelCompleteAfterBuff(buff));

@@ -1134,7 +1134,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         var retValue = base.OnHitEvent();
         if (opponent != null)
         {
-            CurrentScoring.OnHitSuccess(weapon == null ? Scoring.HitType.KiStrike : Scoring.HitType.Weapon);
+            CurrentScoring.OnHitSuccess(weapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon);
         }
         return retValue;
     }

@@ -689,7 +689,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
                     for (int i = enemy.CurrentActionIdx; i < enemy.Actions.Count; i++)
                     {
                         Scoring.Instance.OnHitSuccess(Scoring.HitType.Projectile, null,
-                            ParentWeaponProfile == null ? Weapon.WeaponType.Unknown : ParentWeaponProfile.WeaponType);
+                            ParentWeaponProfile == null ? Weapon.WeaponType.Unarmed : ParentWeaponProfile.WeaponType);
                     }
 
                     if (ParentWeaponProfile is BowProfile)
@@ -731,7 +731,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
                 }
 
                 Scoring.Instance.OnHitSuccess(Scoring.HitType.Projectile, null,
-                    ParentWeaponProfile == null ? Weapon.WeaponType.Unknown : ParentWeaponProfile.WeaponType);
+                    ParentWeaponProfile == null ? Weapon.WeaponType.Unarmed : ParentWeaponProfile.WeaponType);
             }
 
             if (Profile.HitEffectPrefab != null)

@@ -6,6 +6,8 @@ using System.Linq;
 
 using FatalFight.Arena;
 
+using UniversalLib;
+
 using UnityEngine;
 
 

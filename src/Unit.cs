@@ -915,15 +915,15 @@ public abstract class Unit : UnitBase, ISceneObject
                     // The clash sound index depends on the pair of weapon classes, in either
                     // order. Any pairing not listed here, for example one with a throwing weapon,
                     // falls through to the attack sound below.
-                    if ((enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.Katana)
-                        && (mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.Katana))
+                    if ((enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing)
+                        && (mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.MeleePiercing))
                     {
                         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 0);
                         blockSoundPlayed = true;
                     }
                     else if (
-                        ((enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.Katana) && mainCharacterWeaponType == Weapon.WeaponType.MeleeBlunt)
-                        || ((mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.Katana) && enemyWeaponType == Weapon.WeaponType.MeleeBlunt))
+                        ((enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing) && mainCharacterWeaponType == Weapon.WeaponType.MeleeBlunt)
+                        || ((mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.MeleePiercing) && enemyWeaponType == Weapon.WeaponType.MeleeBlunt))
                     {
                         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 1);
                         blockSoundPlayed = true;
@@ -939,8 +939,8 @@ public abstract class Unit : UnitBase, ISceneObject
                         blockSoundPlayed = true;
                     }
                     else if (
-                        (enemyWeaponType == Weapon.WeaponType.Unarmed && (mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.Katana))
-                        || (mainCharacterWeaponType == Weapon.WeaponType.Unarmed && (enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.Katana)))
+                        (enemyWeaponType == Weapon.WeaponType.Unarmed && (mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.MeleePiercing))
+                        || (mainCharacterWeaponType == Weapon.WeaponType.Unarmed && (enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing)))
                     {
                         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 5);
                         blockSoundPlayed = true;
@@ -964,7 +964,7 @@ public abstract class Unit : UnitBase, ISceneObject
                     {
                         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 5);
                     }
-                    else if (CurrentWeapon.CurrentType == Weapon.WeaponType.MeleeCutting || CurrentWeapon.CurrentType == Weapon.WeaponType.Katana)
+                    else if (CurrentWeapon.CurrentType == Weapon.WeaponType.MeleeCutting || CurrentWeapon.CurrentType == Weapon.WeaponType.MeleePiercing)
                     {
                         if (_isLastHitPiercing)
                         {
@@ -993,7 +993,7 @@ public abstract class Unit : UnitBase, ISceneObject
                 {
                     SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 15);
                 }
-                else if (enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.Katana)
+                else if (enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing)
                 {
                     SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, _isLastHitPiercing ? 14 : 13);
                 }
@@ -1190,7 +1190,7 @@ public abstract class Unit : UnitBase, ISceneObject
             var opponentProjectile = Opponent as Projectile;
             if (opponentUnit != null)
             {
-                var hitType = CurrentWeapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.Melee;
+                var hitType = CurrentWeapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon;
 
                 // The main character and unarmed enemies deal 1; armed enemies deal 2.
                 var damage = this is MainCharacter || CurrentWeapon == null ? 1 : 2;

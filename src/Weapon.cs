@@ -379,7 +379,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         return res;
     }
 
-    public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Unit owner, bool putInHand)
+    public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Unit owner, bool putInHand = true)
     {
         var res = SpawnWeapon(weaponProfile, owner, owner.transform.position, Quaternion.identity, putInHand);
         return res;

@@ -1,3 +1,4 @@
+using UniversalLib;
 using UnityEngine;
 
 namespace BuffProfiles
@@ -21,12 +22,12 @@ namespace BuffProfiles
         void EnemyKilledProcessor (Enemy enemy, ISceneObject killer, bool isCriticalHit, Scoring.HitType? hitType)
         {
             var character = Global.Instance.Character;
-            // Only kills made while holding a melee weapon or a None-type weapon count. Kills with
+            // Only kills made while holding a melee weapon or an Unarmed-type weapon count. Kills with
             // no weapon never count.
-            var weaponType = character.CurrentWeapon == null ? Weapon.WeaponType.Empty : character.CurrentWeapon.CurrentType;
+            var weaponType = character.CurrentWeapon == null ? Weapon.WeaponType.Unarmed : character.CurrentWeapon.CurrentType;
             if (character.CurrentWeapon != null)
             {
-                if (weaponType == Weapon.WeaponType.MeleeBlunt || weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.None)
+                if (weaponType == Weapon.WeaponType.MeleeBlunt || weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.Unarmed)
                 {
                     _killedEnemies++;
                 }

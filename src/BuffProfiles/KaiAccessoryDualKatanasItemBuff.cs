@@ -37,7 +37,7 @@ namespace BuffProfiles
 			// No katana is spawned in weapon or defender modes.
 			if (WeaponMode.Instance == null && DefenderMode.Instance == null)
 			{
-				_weapon = Weapon.SpawnWeapon(Profile.Katana, Global.Instance.Character, instantiate: true);
+				_weapon = Weapon.SpawnWeapon(Profile.Katana, Global.Instance.Character, putInHand: true);
 			}
 		}
 
