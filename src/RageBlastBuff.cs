@@ -22,8 +22,18 @@ public class RageBlastBuff : BuffBase<RageBlastBuffProfile>
     {
         base.Execute();
 
-        EventController.CharacterHurtProcessors.Add(OnCharacterHurt);
+        RegisterEvents();
         Blast(Character.MaxHealth - Character.Health);
+    }
+
+    private void RegisterEvents()
+    {
+        // Re-registers itself after every events reset until the buff stops or is destroyed.
+        if (this == null || IsStopped)
+            return;
+
+        EventController.EventsResetProcessors.Add(RegisterEvents);
+        EventController.CharacterHurtProcessors.Add(OnCharacterHurt);
     }
 
     private void OnCharacterHurt(int damage)
@@ -48,6 +58,7 @@ public class RageBlastBuff : BuffBase<RageBlastBuffProfile>
 
     protected override void OnDestroy()
     {
+        EventController.EventsResetProcessors.Remove(RegisterEvents);
         EventController.CharacterHurtProcessors.Remove(OnCharacterHurt);
         base.OnDestroy();
     }

@@ -9,8 +9,8 @@ namespace BuffProfiles
 	{
 		private IEnumerator Start()
 		{
-			// The skills are rebuilt in the same frame as the item buffs, so a frame is waited before
-			// the warm-up check; charging waits for the intro to end.
+			// The skills are rebuilt right after the item buffs, so one frame passes first; then the
+			// intro has to end.
 			yield return null;
 			while (!Global.IsBattleStarted)
 			{

@@ -24,7 +24,8 @@ namespace BuffProfiles
 
 		private void Start()
 		{
-			if (!AllowHit)
+			// Buffs made before the character exists are replaced when it is created.
+			if (!AllowHit && Character != null)
 			{
 				StartShieldEffects();
 			}
