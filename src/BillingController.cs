@@ -87,7 +87,7 @@ public class BillingController : MonoBehaviour
         if (InGameData.Instance == null || InGameData.Instance.Progress == null) 
             return;
 
-        InGameData.Instance.Progress.RestoreProducts();
+        InGameData.Instance.Progress.RestoreProducts(null);
     }
 
     public void TryInitPlatformBillingController(Action<bool> callback = null)
@@ -157,7 +157,7 @@ public class BillingController : MonoBehaviour
         return false;
     }
 
-    public void Purchase(IngameCurrencyPurchase purchase, Action<PurchaseResult> callback)
+    public void Purchase(IngameCurrencyPurchase purchase, Action<PurchaseResult> callback = null)
     {
         bool hasProduct = IngamePrices.Current.Products.ContainsKey(purchase);
         if (!hasProduct && HasNonValidatedProduct(purchase))

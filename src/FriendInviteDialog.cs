@@ -123,7 +123,7 @@ class FriendInviteDialog : MonoBehaviour
             MainMenuController.Instance.HideDialog();
 
             var message = Localization.Get(res ? "invite_success" : "invite_failed").Replace("{0}", invitingFriends.Count.ToString());
-            message.ShowPopup();
+            DialogUtility.ShowPopup(message);
 
         }, invitingFriends);
     }

@@ -111,7 +111,7 @@ public static class GameObjectUtility
         return Enum.GetValues(typeof(T)).Length;
     }
 
-    public static void PlayTweeners(GameObject obj, int tweenGroup, bool forward, bool reset)
+    public static void PlayTweeners(GameObject obj, int tweenGroup, bool forward = true, bool reset = false)
     {
         foreach (var tw in obj.GetComponentsInChildren<UITweener>(true))
         {

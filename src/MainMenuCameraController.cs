@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using MasterGame;
 using UnityEngine;
 using MoreLinq;
 

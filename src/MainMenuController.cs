@@ -6,6 +6,7 @@ using FatalFight;
 using FatalFight.GUI;
 using FatalFight.Shop;
 using JetBrains.Annotations;
+using MasterGame;
 using MoreLinq;
 using ZentaRia.Utility;
 using UniversalLib;
@@ -363,7 +364,7 @@ public class MainMenuController : MonoBehaviour
 
         var popupController = dialog.GetComponent<PopupController>();
 
-        popupController.Init("quit_question");
+        popupController.Init("quit_question", PopupController.PopupType.None, true, 0);
 
         popupController.YesClick += () => Application.Quit();
     }
@@ -857,7 +858,7 @@ public class MainMenuController : MonoBehaviour
     }
 
     [CanBeNull]
-    public GameObject ShowMainShop(ItemType type, bool doNotHidePrevDialog)
+    public GameObject ShowMainShop(ItemType type, bool doNotHidePrevDialog = false)
     {
         // Returns null without a dialog when the platform has no in-app purchases.
         if (!BuildSettings.PlatformInfo.IAPSupported)
@@ -1070,7 +1071,7 @@ public class MainMenuController : MonoBehaviour
     }
 
     public void HideDialog(
-            bool backButtonUsed,
+            bool backButtonUsed = false,
             GameObject hidingPrefab = null,
             GameObject hidingDialog = null)
     {

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using MasterGame;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -148,7 +148,7 @@ public class ResurrectionDialog : MonoBehaviour
 			"Resurrection" + (Global.Instance.ResurrectionCount + 1));
 		BillingController.Instance.Purchase(product, res =>
 		{
-			if(res == BillingController.PurchaseResult.SUCCESS)
+			if(res == BillingController.PurchaseResult.Success)
 			{
 				SuccessResurrect(true);
 			}

@@ -220,9 +220,9 @@ public class SkillSelectorDialogController : MonoBehaviour
     {
         var progress = InGameData.Instance.Progress.PlayerProgress;
         if (SkillSlot4 != null && progress.ExternalSkillSlots > 0)
-            SkillSlot4.SetOpened(true);
+            SkillSlot4.SetOpened(true, false);
         if (SkillSlot5 != null && progress.ExternalSkillSlots > 1)
-            SkillSlot5.SetOpened(true);
+            SkillSlot5.SetOpened(true, false);
     }
 
     private IEnumerator InitSkillSlots()

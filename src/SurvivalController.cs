@@ -378,7 +378,7 @@ public class SurvivalController : MonoBehaviour
             {
                 switch (modifier.Type)
                 {
-                    case EventCollectionProfile.ModifierType.GoldMultiplier:
+                    case EventCollectionProfile.ModifierType.SilverMultiplier:
                         currency *= modifier.X;
                         modifier.WasUsed = true;
                         break;

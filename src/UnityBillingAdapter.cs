@@ -356,10 +356,10 @@ public class UnityBillingAdapter : BillingAdapterBase, IStoreListener
         if (_purchaseResultCallback == null)
             return;
 
-        // Only user cancellation maps to Cancel; every other reason is reported as Error.
+        // Only user cancellation maps to Cancelled; every other reason is reported as Failed.
         var resultType = reason == PurchaseFailureReason.UserCancelled
-            ? PurchaseResultBase.PurchaseResultType.Cancel
-            : PurchaseResultBase.PurchaseResultType.Error;
+            ? PurchaseResultBase.PurchaseResultType.Cancelled
+            : PurchaseResultBase.PurchaseResultType.Failed;
         var result = new PurchaseResult(resultType, productType, null, null, null, true);
 
         GameObjectUtility.SafeInvokeAndClear<PurchaseResultBase>(ref _purchaseResultCallback, result);

@@ -103,7 +103,7 @@ public class WarmingController : MonoBehaviour
         if (Profile == null || Profile.WarmingGUIPrefab == null || !Profile.DurationMap.Any()) return false;
 
         _timer = Profile.Duration;
-        CombatSceneGuiMap.Instance.StartWarmingGui(GameTuturialController.Instance == null ? WarmingGUI.ShownParts.None : WarmingGUI.ShownParts.Hint, true);
+        CombatSceneGuiMap.Instance.StartWarmingGui(GameTuturialController.Instance == null ? WarmingGUI.ShownParts.All : WarmingGUI.ShownParts.ModeNameOnly, true);
 
         var animationElem = Profile.DurationMap[Random.Range(0, 1000) % Profile.DurationMap.Count];
         _animationTimer = _animationLength = animationElem.Duration;

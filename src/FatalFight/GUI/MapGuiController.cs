@@ -170,7 +170,7 @@ namespace FatalFight.GUI
         public void ZeroHealth()
         {
             // Zeroes lives both in the live controller and in stored progress, then saves.
-            LiveController.Instance.SetLivesData(0, TimeUtility.UtcNow, 0);
+            LiveController.Instance.SetLivesData(0, TimeUtility.UtcNow, 0, false);
             InGameData.Instance.Progress.PlayerProgress.LivesCount = 0;
             InGameData.Instance.Progress.PlayerProgress.InfinityLives = false;
             InGameData.Instance.Progress.PlayerProgress.ExtraAmulets = 0;
@@ -264,7 +264,7 @@ namespace FatalFight.GUI
 
         public void StaminaClick(UIButton button)
         {
-            MainMenuController.Instance.ShowSpecialOfferDialog();
+            MainMenuController.Instance.ShowSpecialOfferDialog(SpecialOfferController.Instance.LastOpenedPack);
         }
 
         public void DeleteQuestTime()

@@ -161,7 +161,7 @@ namespace FatalFight.GUI
 			}
 			else
 			{
-				SocialNetworkManager.FacebookController.Logout();
+				SocialNetworkManager.FacebookController.Logout(cbParams => {});
 			}
 		}
 
@@ -258,7 +258,7 @@ namespace FatalFight.GUI
 			}
 
 			yield return new WaitForSeconds(0.5f);
-			MainMenuController.Instance.ShowDialog(AboutWindowPrefab, MainMenuController.MainMenuState.MainMenu);
+			MainMenuController.Instance.ShowDialog(AboutWindowPrefab, MainMenuController.MainMenuState.MainMenu, true);
 			yield return new WaitForSeconds(0.1f);
 
 			MainMenuController.Instance.LockEscape = false;

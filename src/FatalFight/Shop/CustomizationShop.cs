@@ -131,7 +131,7 @@ namespace FatalFight.Shop
 			// delegate so it can react when the player comes back.
 			base.ShowNoMoneyNotification(type, () =>
 			{
-				var shop = MainMenuController.Instance.ShowMainShop(type, true).GetComponent<Shop>();
+				var shop = MainMenuController.Instance.ShowMainShop(type == ConsumableType.Gold ? ItemType.Gold : ItemType.Silver, true).GetComponent<Shop>();
 				if (shop) { shop.shopDelegate = this; }
 			});
 		}
@@ -303,7 +303,7 @@ namespace FatalFight.Shop
 		[UsedImplicitly]
 		public void Exit()
 		{
-			MainMenuController.Instance.HideDialog(skipPopup: false);
+			MainMenuController.Instance.HideDialog(false);
 		}
 
 		private IEnumerator PlayDressAnimationCoroutine()

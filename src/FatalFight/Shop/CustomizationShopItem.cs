@@ -35,6 +35,7 @@ namespace FatalFight.Shop
         }
         // Set in Unity
         public bool DontHideStandartModel;
+        public Sprite CharacterIconSprite;
         /// <summary>
         /// Character this item belongs to. Items are shown only while this character is current.
         /// </summary>

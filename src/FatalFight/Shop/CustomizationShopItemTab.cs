@@ -187,7 +187,7 @@ namespace FatalFight.Shop
 			LabelName.text = Localization.Get(item.NameKey);
 			LabelDescription.text = Localization.Get(item.DescriptionKey);
 			CharacterSprite.spriteName = ItemSprite.spriteName = item.SpriteName;
-			GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, includeInactive: true);
+			GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, forward: true);
 			var sItem = (CustomizationShopItem)item;
 
 			NGUITools.SetActive(ActionContainer, true);
@@ -231,14 +231,14 @@ namespace FatalFight.Shop
 			{
 				Analytics.LogButton("Customization shop", "Equip " + Item.Name);
 				Shop.EquipItem(Item, equipForPreview: false, syncWithServer: true);
-				GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, includeInactive: true);
-				GameObjectUtility.PlayTweeners(gameObject, EquipTweenerGroup, includeInactive: true);
+				GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, forward: true);
+				GameObjectUtility.PlayTweeners(gameObject, EquipTweenerGroup, forward: true);
 			}
 			else if (Status == ItemStatus.Stash)
 			{
 				Analytics.LogButton("Customization shop", "Stash " + Item.Name);
 				Shop.StashItem(Item);
-				GameObjectUtility.PlayTweeners(gameObject, PreviewTweenerGroup, includeInactive: true);
+				GameObjectUtility.PlayTweeners(gameObject, PreviewTweenerGroup, forward: true);
 			}
 		}
 
@@ -269,7 +269,7 @@ namespace FatalFight.Shop
 
 			// The preview tween plays only when the item is not already the equipped one.
 			if (EquipItems.GetEquippedItem(Item.ItemType) != Item)
-				GameObjectUtility.PlayTweeners(gameObject, PreviewTweenerGroup, includeInactive: true);
+				GameObjectUtility.PlayTweeners(gameObject, PreviewTweenerGroup, forward: true);
 
 			PriceBack.sprite2D = SelectedPriceBackSprite;
 			
@@ -283,7 +283,7 @@ namespace FatalFight.Shop
 		{
 			if (!IsSelected) return this;
 
-			GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, includeInactive: true);
+			GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, forward: true);
 
 			// Restores the real equipment. When the slot is empty, the preview is stashed instead.
 			var equippedItem = EquipItems.GetEquippedItem(Item.ItemType);
@@ -306,7 +306,7 @@ namespace FatalFight.Shop
 		{
 			if (!IsSelected) return;
 
-			GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, includeInactive: true);
+			GameObjectUtility.ResetTweeners(gameObject, PreviewTweenerGroup, forward: true);
 
 			var equippedItem = EquipItems.GetEquippedItem(Item.ItemType);
 			if (equippedItem != null)

@@ -51,7 +51,7 @@ namespace FatalFight.Shop
 			BillingController.Instance.Purchase(item.IngamePurchaseType, res =>
 			{
 				_purchaseInProcess = false;
-				if( res == BillingController.PurchaseResult.Default )
+				if( res == BillingController.PurchaseResult.Success )
 				{
 					var mainShopItem = (MainShopItem)item;
 					InGameData.Instance.Progress.PlayerProgress.AddConsumable( item.ItemType, mainShopItem.ProductAmount );

@@ -135,7 +135,7 @@ namespace FatalFight.Shop
 					DialogUtility.ShowPopup( msg, () =>
 					{
 						Shop.BuyItem( Item, OnPurchaseDone );
-					}, yesNo: true );
+					}, twoButtons: true );
 				}
 				else
 				{
