@@ -125,7 +125,7 @@ namespace FatalFight.Shop
 		/// Show dialog to user and open corresponding shop to buy something. 
 		/// </summary>
 		/// <param name="type">What to buy - Silver or Gold</param>
-		public override void ShowNoMoneyNotification(ConsumableType type, Action onComplete)
+		public override void ShowNoMoneyNotification(ConsumableType type, Action onComplete = null)
 		{
 			// Once the base dialog finishes, opens the main shop and makes this screen its
 			// delegate so it can react when the player comes back.

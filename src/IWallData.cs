@@ -1,0 +1,6 @@
+/// <summary>
+/// What a social network posts to the player's wall.
+/// </summary>
+public interface IWallData
+{
+}
