@@ -36,6 +36,17 @@ public class EndLevelDialogController : MonoBehaviour
         NGUITools.SetActive(ButtonsContainer, false);
     }
 
+    /// <summary>
+    /// A dialog without a score counter has nothing to wait for.
+    /// </summary>
+    private void Start()
+    {
+        if (UIIncreasingNumber.Instance == null)
+        {
+            IsScoreComplete = true;
+        }
+    }
+
     private void OnDestroy()
     {
         if (Instance == this)

@@ -4,7 +4,8 @@ using UnityEngine;
 /// Runs the tutorial of a level: the notes of its GameTutorialProfile one after another, each note
 /// as a coroutine that asks for the next one when it is done. The controller exists only while a
 /// level with a tutorial is played, so Instance is null everywhere else. The locks the game reads
-/// are those of the current note.
+/// are those of the current note; while a note holds the enemies the scene is darkened to the
+/// profile's FadeLevel.
 /// </summary>
 public class GameTuturialController : MonoBehaviour
 {
@@ -33,6 +34,7 @@ public class GameTuturialController : MonoBehaviour
     private TutorialNoteBase _currentNote;
     private Coroutine _noteCoroutine;
     private int _noteIndex = -1;
+    private bool _isFaded;
 
     public static GameTuturialController Instance { get; private set; }
 
@@ -157,6 +159,29 @@ public class GameTuturialController : MonoBehaviour
         StopCurrentNote();
         _noteIndex = -1;
         TutorialGuiDisabler.SetAllHidden(false);
+    }
+
+    /// <summary>
+    /// Darkens the scene when the enemies are held and lightens it when they go on, over the
+    /// profile's fade durations.
+    /// </summary>
+    private void Update()
+    {
+        var isLocked = IsEnemiesLocked;
+        if (isLocked == _isFaded || CombatCamera.Instance == null)
+        {
+            return;
+        }
+
+        _isFaded = isLocked;
+        if (isLocked)
+        {
+            CombatCamera.Instance.FadeIn(0, _profile.FadeLevel, _profile.FadeInDuration, LevelBackgroundProfile.Layer.LayerType.WingsOfThePoenix);
+        }
+        else
+        {
+            CombatCamera.Instance.FadeOut(_profile.FadeOutDuration, LevelBackgroundProfile.Layer.LayerType.WingsOfThePoenix);
+        }
     }
 
     private void StopCurrentNote()

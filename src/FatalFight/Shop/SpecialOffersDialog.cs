@@ -201,7 +201,10 @@ namespace FatalFight.Shop
 			purchasedItems.AddUnique(pack.IngamePurchaseType);
 			purchasedItems.AddUnique(IngameCurrencyPurchase.WalletOfferPurchased);
 
-			LiveController.Instance.ReloadData(true);
+			if (LiveController.Instance != null)
+			{
+				LiveController.Instance.ReloadData(true);
+			}
 			InGameData.Instance.SaveProgress();
 			InGameData.Instance.ScheduleSync();
 		}
