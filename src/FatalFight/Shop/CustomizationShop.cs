@@ -125,13 +125,13 @@ namespace FatalFight.Shop
 		/// Show dialog to user and open corresponding shop to buy something. 
 		/// </summary>
 		/// <param name="type">What to buy - Silver or Gold</param>
-		public override void ShowNoMoneyNotification(ConsumableType type, Action onComplete)
+		public override void ShowNoMoneyNotification(ConsumableType type, Action onComplete = null)
 		{
 			// Once the base dialog finishes, opens the main shop and makes this screen its
 			// delegate so it can react when the player comes back.
 			base.ShowNoMoneyNotification(type, () =>
 			{
-				var shop = MainMenuController.Instance.ShowMainShop(type, true).GetComponent<Shop>();
+				var shop = MainMenuController.Instance.ShowMainShop(type == ConsumableType.Gold ? ItemType.Gold : ItemType.Silver, true).GetComponent<Shop>();
 				if (shop) { shop.shopDelegate = this; }
 			});
 		}
@@ -303,7 +303,7 @@ namespace FatalFight.Shop
 		[UsedImplicitly]
 		public void Exit()
 		{
-			MainMenuController.Instance.HideDialog(skipPopup: false);
+			MainMenuController.Instance.HideDialog(false);
 		}
 
 		private IEnumerator PlayDressAnimationCoroutine()
