@@ -151,8 +151,8 @@ public class ArenaStartDialog : MonoBehaviour
             skills.Add(skill);
         }
 
-        var blockPassive = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == EventCollectionProfile.ModifierType.PassiveSkillBlock);
-        var blockActive = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == EventCollectionProfile.ModifierType.ActiveSkillBlock);
+        var blockPassive = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == ModifierType.PassiveSkillBlock);
+        var blockActive = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == ModifierType.ActiveSkillBlock);
         
         for (int i = 0; i < _skillSlots.Length; i++)
         {
@@ -319,8 +319,8 @@ public class ArenaStartDialog : MonoBehaviour
     [UsedImplicitly]
     public void SkillsClick()
     {
-        bool blockP = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == EventCollectionProfile.ModifierType.PassiveSkillBlock);
-        bool blockA = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == EventCollectionProfile.ModifierType.ActiveSkillBlock);
+        bool blockP = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == ModifierType.PassiveSkillBlock);
+        bool blockA = SurvivalController.Arena.ActiveModifiers.Any(m => m.Type == ModifierType.ActiveSkillBlock);
         // Matches the locked look of the slots: with both kinds blocked the selector does not
         // open.
         if (blockA && blockP)
