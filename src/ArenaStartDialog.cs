@@ -95,7 +95,7 @@ public class ArenaStartDialog : MonoBehaviour
         StartCoroutine(CharacterRefreshCoroutine());
         ControlsHelpDisplay.ShowActions(new[]
         {
-            new ControlsAction(FatalFight.Action.Back, "input_back")
+            new ControlsAction(RewiredActions.Back, "input_back")
         });
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using FatalFight.Achievement;
-using Game.Sound;
 using QuestAndEvents;
 using UnityEngine;
 using Object = UnityEngine.Object;

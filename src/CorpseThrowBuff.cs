@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using FMOD.Studio;
-using Game.Sound;
 using UnityEngine;
 
 /// <summary>
@@ -97,7 +96,7 @@ public class CorpseThrowBuff : BuffBase<CorpseThrowBuffProfile>, IInteractiveObj
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.CorpseThrow, this,
             Character.GetComponent<MaterialHandler>());
 
-        _activationEffect = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffsType.Corps);
+        _activationEffect = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.CorpseThrowActivation);
 
         // Unregistered only in OnDestroy, so kill and hurt callbacks can still arrive between Stop
         // and destruction; _corpseThrown and IsStopped limit what they do.
@@ -182,7 +181,7 @@ public class CorpseThrowBuff : BuffBase<CorpseThrowBuffProfile>, IInteractiveObj
             _activationEffect.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         }
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffsType.Sefsanchi);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.CorpseThrowAction);
 
         if (_characterEffects != null)
         {

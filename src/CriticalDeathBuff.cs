@@ -3,7 +3,6 @@ using System.Linq;
 using Extensions;
 using FatalFight.Achievement;
 using FMOD.Studio;
-using Game.Sound;
 using UnityEngine;
 
 /// <summary>

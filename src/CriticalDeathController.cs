@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using FatalFight.Utility;
+using Extensions;
 using ZentaRia.Utility;
 using UniversalLib;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using FatalFight.Utility;
 using ZentaRia.Utility;
 using UniversalLib;
 using UniversalLib.Messages;

@@ -128,7 +128,7 @@ public class DestructibleObject : MonoBehaviour
             gameObject.layer = GroundLayer;
             if (IsOnScreen)
             {
-                SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Props, (int)SoundControllerProfile.PropsSounds.Fall);
+                SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Props, (int)SoundControllerProfile.PropsSounds.NewFall);
                 CombatCamera.Instance.OnShakeEvent(CameraShakerMap.ShakeEvent.PropsFall);
             }
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Common;
 using UniversalLib;
 
 /// <summary>

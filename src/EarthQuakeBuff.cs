@@ -89,8 +89,8 @@ public class EarthQuakeBuff : BuffBase<EarthQuakeBuffProfile>, IInputListener
         MaterialController.Instance.StopEvent(this);
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.EarthQuake, this, materialHandlers);
         _characterEffects = Character.OnFxEvent(FxEventMapProfile.FxEvent.EarthQuakeCharacter, true);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.EarthQuakeActivate);
-        _loopEffect = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.EarthQuakeLoop);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.EarthQuakeActivation);
+        _loopEffect = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.EarthQuakeIntermediateLoop);
         Global.Instance.AddInputListener(this);
     }
 
@@ -140,7 +140,7 @@ public class EarthQuakeBuff : BuffBase<EarthQuakeBuffProfile>, IInputListener
         {
             _loopEffect.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         }
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.EarthQuakeGround);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.EarthQuakeAction);
         _isStarted = true;
     }
 

@@ -4,7 +4,6 @@ using FatalFight;
 using UnityEngine;
 using System.Collections.Generic;
 using UniversalLib;
-using Various;
 
 public static class EncryptedPlayerPrefs {
     private static string _savePrefix;

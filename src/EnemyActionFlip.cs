@@ -39,7 +39,7 @@ public class EnemyActionFlip : EnemyActionBase
                 enemyUnit.RotateToSide(enemyUnit.MainOrientation);
             }
 
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, state == Unit.FlipState.Left ? GlobalSounds.BlockLeft : GlobalSounds.BlockRight);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, state == Unit.FlipState.Left ? (int)SoundControllerProfile.BlockSounds.BottomFlip : (int)SoundControllerProfile.BlockSounds.TopFlip);
         }
 
         chr.Attack(e);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FatalFight.Achievement;
 using JetBrains.Annotations;
-using MoreLinq;
 using UnityEngine;
 
 /// <summary>

@@ -90,7 +90,7 @@ public class FlamingStrikeBuff : BuffBase<FlamingStrikeBuffProfile>, IInteractiv
         StartFx();
         InteractiveObjectListener.AddInteractiveObjectListener(this);
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.FlamingStrike, this);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.FlameStrike);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.FlamingStrikeActivation);
     }
 
     public override void Stop()
@@ -183,7 +183,7 @@ public class FlamingStrikeBuff : BuffBase<FlamingStrikeBuffProfile>, IInteractiv
 
         StartTimeWarp();
         StartFovChange();
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.FlameWave);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.FlamingStrikeHit);
         Stop();
     }
 

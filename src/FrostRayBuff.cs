@@ -159,10 +159,10 @@ public class FrostRayBuff : BuffBase<FrostRayBuffProfile>, IInputListener
         Character.LockAnimationChange = true;
 
         StartFrostRayEffect();
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.FrostRay_Start);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.FrostRayBeam);
         if (_targets.Count != 0)
         {
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.FrostRay_Freeze);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.FrostRayFreeze);
         }
         TryHideWeapon();
         _isStarted = true;

@@ -6,13 +6,11 @@ using JetBrains.Annotations;
 using QuestAndEvents;
 using ZentaRia.Utility;
 using UniversalLib;
-using FatalFight.Audio;
 using FatalFight.Shop;
 using UnityEngine;
 using Character;
 using BuffProfiles;
 using FatalFight.Achievement;
-using _Shop.Scripts;
 
 /// <summary>
 /// Scene-wide hub for one combat level. Only one instance survives, because Awake destroys the root
@@ -184,7 +182,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
 		CombatSceneGuiMap.Instance.OnPreloaderClosed += () => {
 			SoundController.Instance.SetMusic(CurrentLevel.Music);
-			SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) GUISounds.LevelLoaded);
+			SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.LevelStart);
 		};
 		FXBloodSpawner.Init();
 		
@@ -281,7 +279,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		var touchController = gameObject.AddComponent<TouchController>();
 		_inputControllers.Add(touchController);
 
-		if (BuildSettings.AppVersionProfile.Profile.ServerType != ServerCouple.ServerType.Real) {
+		if (BuildSettings.AppVersionProfile.Profile.ServerType != ServerController.ServerType.Production) {
 			var autoController = gameObject.AddComponent<AutoController>();
 			_inputControllers.Add(autoController);
 		}
@@ -559,7 +557,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
 		Analytics.LogEvent("Game state", "Lost level", CurrentLevel.name);
 
-		SoundController.Instance.PlaySound (SoundControllerProfile.SoundType.Gui, (int) GUISounds.LevelLost);
+		SoundController.Instance.PlaySound (SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.LostLevel);
 
 		if (InGameData.Instance != null) {
 			InGameData.Instance.SaveProgress();
@@ -657,7 +655,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		
 		if (IsScriptsPrewarmed) {
 			SoundController.Instance.SetMusic(CurrentLevel.Music, true);
-			SoundController.Instance.PlaySound (SoundControllerProfile.SoundType.Gui, (int) GUISounds.LevelLoaded);
+			SoundController.Instance.PlaySound (SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.LevelStart);
 		}
 		
 		MaterialController.Instance.StopEvent(this);

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using NGUIExtensions;
 using ZentaRia.Utility;
 using UnityEngine;
 

@@ -43,7 +43,7 @@ public class HeavenlySwordBuff : BuffBase<HeavenlySwordBuffProfile>
 
         Timer = Profile.HeavenlySwordTimer;
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.HeavenlySword, this);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSound.Heaven);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.HeavenlySword);
         base.Execute();
     }
 

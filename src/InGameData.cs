@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using Facebook.MiniJSON;
-using ZentaRia.Localization;
 using ZentaRia.Utility;
 using UniversalLib;
 using FatalFight;

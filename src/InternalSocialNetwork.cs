@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using ObjectModel;
 using UniversalLib.Messages;
-using UniversalLib.RpcMessages;
 using UnityEngine;
 
 using Debug = FFDebug;

@@ -57,7 +57,7 @@ public class LevelInfoController : MonoBehaviour
       }
       InitLevelInfo();
       InitHiScoreGrid();
-      FatalFight.GUI.ControlsHelpDisplay.ShowActions(new FatalFight.GUI.ControlsAction(FatalFight.GUI.ControlsAction.Action.Scroll, "input_scroll"), new FatalFight.GUI.ControlsAction(FatalFight.GUI.ControlsAction.Action.Back, "input_back"));
+      FatalFight.GUI.ControlsHelpDisplay.ShowActions(new FatalFight.GUI.ControlsAction(RewiredActions.GamepadScrollVertical, "input_scroll"), new FatalFight.GUI.ControlsAction(RewiredActions.Back, "input_back"));
    }
 
    private void OnEnable() {ZentaRia.Utility.Analytics.LogScreen("Level start dialog");}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using FatalFight.GUI;
 using UnityEngine;
-using MoreLinq;
 
 /// <summary>
 /// One map marker. Markers form a chain through NextLevel, and PrevSelector is filled in by the
@@ -239,7 +238,7 @@ public class LevelSelector : MonoBehaviour
                 star.transform.localScale = Vector3.zero;
 
         // This loop sound can come back null and is stopped after the last dot.
-        var dotsSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, SoundEffectsLibrary.MapDotLoop);
+        var dotsSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.OpenNewLevelDots);
 
         yield return null;
         yield return new WaitForSeconds(Profile.DotsColorChangeInterval);
@@ -254,7 +253,7 @@ public class LevelSelector : MonoBehaviour
         if (dotsSound != null)
             dotsSound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, SoundEffectsLibrary.MapDotEnd);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.OpenNewLevel);
 
         if (NextLevel != null)
             NextLevel.SetSprite(true);

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 using ZentaRia.Utility;
-using MoreLinq;
 using UniversalLib;
 
 /// <summary>

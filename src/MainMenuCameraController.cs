@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using MoreLinq;
 
 /// <summary>
 /// Scrolls the map camera horizontally from drag, mouse wheel and gamepad. It keeps the camera on

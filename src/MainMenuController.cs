@@ -6,7 +6,6 @@ using FatalFight;
 using FatalFight.GUI;
 using FatalFight.Shop;
 using JetBrains.Annotations;
-using MoreLinq;
 using ZentaRia.Utility;
 using UniversalLib;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using MoreLinq;
 using QuestAndEvents;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,7 @@ public class QuestAndLoginUI : MonoBehaviour
         EncryptedPlayerPrefs.SetObject("QuestFirstLogin", QuestAndEvents.QuestSystem.FirstLogin);
         QuestAndEvents.QuestSystem.Instance.TryLoadQuest();
 
-        ControlsHelpDisplay.ShowActions(new[] { new ControlsAction(12, "input_back") });
+        ControlsHelpDisplay.ShowActions(new[] { new ControlsAction(RewiredActions.Back, "input_back") });
     }
 
 

@@ -63,9 +63,9 @@ public class SkillSelectorDialogController : MonoBehaviour
         Analytics.LogScreen("Skill selector dialog");
         StartCoroutine(RefreshPanel());
         FatalFight.GUI.ControlsHelpDisplay.ShowActions(
-            new FatalFight.GUI.ControlsAction(TS.Core.Rewired.Action.Scroll, "input_scroll"),
-            new FatalFight.GUI.ControlsAction(TS.Core.Rewired.Action.EquipSkill, "input_equip_skill"),
-            new FatalFight.GUI.ControlsAction(TS.Core.Rewired.Action.Back, "input_back")
+            new FatalFight.GUI.ControlsAction(RewiredActions.GamepadScrollVertical, "input_scroll"),
+            new FatalFight.GUI.ControlsAction(RewiredActions.Mouse0, "input_equip_skill"),
+            new FatalFight.GUI.ControlsAction(RewiredActions.Back, "input_back")
         );
     }
 

@@ -252,7 +252,7 @@ public class SoundController : MonoBehaviour
     }
 
     [CanBeNull]
-    public EventInstance PlaySound(SoundControllerProfile.SoundType groupType, int soundType)
+    public EventInstance PlaySound(SoundControllerProfile.SoundType groupType, int soundType, params SoundControllerProfile.SoundParam[] parameters)
     {
         try
         {

@@ -152,6 +152,16 @@ public class SoundControllerProfile : ScriptableObject
         }
     }
 
+    /// <summary>
+    /// A value for a named parameter of an FMOD event, set when the sound is played.
+    /// </summary>
+    [Serializable]
+    public class SoundParam
+    {
+        public string Name;
+        public float Value;
+    }
+
     #endregion
 
     #region Enums

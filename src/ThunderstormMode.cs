@@ -203,7 +203,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
 
         SoundController.Instance.OnEffectsVolumeChanged += OnEffectsVolumeChanged;
         _backgroundSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-            (int)ProfileSoundMap.TypeBackground.ThunderstormBackground);
+            (int)SoundControllerProfile.BackgroundSounds.ThunderstormMode);
     }
 
     private void OnEffectsVolumeChanged(float value)
@@ -216,7 +216,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
                 return;
 
             _backgroundSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-                (int)ProfileSoundMap.TypeBackground.ThunderstormBackground);
+                (int)SoundControllerProfile.BackgroundSounds.ThunderstormMode);
         }
 
         if (_backgroundSound != null)
@@ -255,7 +255,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
                 effect.Emit(1);
         }
         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-            (int)ProfileSoundMap.TypeBackground.Thunder);
+            (int)SoundControllerProfile.BackgroundSounds.ThunderLightning);
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FatalFight.Sound;
 using JetBrains.Annotations;
 using UnityEngine;
 using System.Collections;

@@ -111,8 +111,8 @@ public class UIBoosterSelectionDialog : MonoBehaviour
 
         var actions = new[]
         {
-            new ControlsAction(CommonControlActionType.PlayerControls, "input_equip_booster"),
-            new ControlsAction(CommonControlActionType.Back, "input_back")
+            new ControlsAction(RewiredActions.Mouse0, "input_equip_booster"),
+            new ControlsAction(RewiredActions.Back, "input_back")
         };
         ControlsHelpDisplay.ShowActions(actions);
     }

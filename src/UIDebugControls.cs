@@ -1,5 +1,3 @@
-using FatalFight.Common.Constants;
-using FatalFight.Common.Socials.Servers;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -43,8 +41,8 @@ public class UIDebugControls : MonoBehaviour
 
     private void Update()
     {
-        // The panel can only be opened when the build profile has a server type other than None.
-        if (AppProfile.ServerType != PositionServerType.None)
+        // The panel can only be opened when the build profile has a server type other than Production.
+        if (AppProfile.ServerType != ServerController.ServerType.Production)
         {
             CheckCheatWindow();
         }

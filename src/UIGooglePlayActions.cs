@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using FatalFight.Common.Socials.Social.Unity;
 
 public class UIGooglePlayActions : MonoBehaviour
 {

@@ -52,7 +52,7 @@ public class WeaponMode : GameModeBase<WeaponModeProfile>
 
         SoundController.Instance.OnEffectsVolumeChanged += OnEffectsVolumeChanged;
         _backgroundSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-            (int)ProfileSoundMap.TypeBackground.WeaponModeBackground);
+            (int)SoundControllerProfile.BackgroundSounds.WeaponMode);
     }
 
     /// <summary>
@@ -67,7 +67,7 @@ public class WeaponMode : GameModeBase<WeaponModeProfile>
                 return;
 
             _backgroundSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-                (int)ProfileSoundMap.TypeBackground.WeaponModeBackground);
+                (int)SoundControllerProfile.BackgroundSounds.WeaponMode);
         }
 
         if (_backgroundSound != null)

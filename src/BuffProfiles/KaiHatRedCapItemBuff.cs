@@ -1,6 +1,5 @@
 using System.Linq;
 using JetBrains.Annotations;
-using MoreLinq;
 using UnityEngine;
 
 namespace BuffProfiles

@@ -3,7 +3,6 @@ using System.Collections;
 using Rewired.Utils.Classes.Utility;
 using UnityEngine;
 using System.Linq;
-using MoreLinq;
 using ZentaRia.Utility;
 using Object = UnityEngine.Object;
 

@@ -66,7 +66,7 @@ namespace FatalFight
 		/// </summary>
 		private void Label (string text)
 		{
-			GUI.Label (new Rect (10, _currentY, 200, 20), text);
+			UnityEngine.GUI.Label (new Rect (10, _currentY, 200, 20), text);
 			_currentY += _stepY;
 		}
 	}

@@ -1,4 +1,3 @@
-using Common.Attributes;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -7,8 +7,7 @@ using System.Text;
 using System.Xml;
 using BuildSettings;
 using FatalFight.Achievement;
-using FatalFight.BuffProfiles;
-using MoreLinq;
+using BuffProfiles;
 using Steamworks;
 using UnityEngine;
 using UniversalLib;
@@ -442,7 +441,7 @@ namespace FatalFight.Achievement
 
         public void IterateHandlers()
         {
-            AchievementHandlersValues.ForEach(x =>
+            AchievementHandlersValues.ToList().ForEach(x =>
                                               {
                                                   x.CheckArrive();
                                               });
@@ -619,7 +618,7 @@ namespace FatalFight.Achievement
         {
             if (CallActive)
             {
-                AchievementHandlersValues.ForEach(action);
+                AchievementHandlersValues.ToList().ForEach(action);
             }
         }
 

@@ -43,8 +43,8 @@ namespace FatalFight.GUI
             // Re-registered on every enable, so the help shows map controls whenever this screen
             // comes back.
             ControlsHelpDisplay.ShowActions(
-                new ControlsAction(RewiredConsts.Action.Map_Rotate, "input_scroll"),
-                new ControlsAction(RewiredConsts.Action.Back, "input_back")
+                new ControlsAction(RewiredActions.GamepadScrollHorizontal, "input_scroll"),
+                new ControlsAction(RewiredActions.Back, "input_back")
             );
         }
 

@@ -73,7 +73,7 @@ namespace FatalFight.GUI
 			EnabledArenaButton.SetActive(SurvivalController.IsArenaOpened);
 			DisabledArenaButton.SetActive(!SurvivalController.IsArenaOpened);
 			
-			ControlsHelpDisplay.ShowActions(new [] { new ControlsAction(ControlsType.GamepadButton0, "input_exit") });
+			ControlsHelpDisplay.ShowActions(new [] { new ControlsAction(RewiredActions.Back, "input_exit") });
 		}
 
 		/// <summary>

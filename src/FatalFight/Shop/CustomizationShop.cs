@@ -67,10 +67,10 @@ namespace FatalFight.Shop
 			}
 
 			GUI.ControlsHelpDisplay.ShowActions(
-				new GUI.ControlsAction(InputControllerTypes.ActionName.Move, "input_scroll"),
-				new GUI.ControlsAction(InputControllerTypes.ActionName.NextWeapon, "input_next_item"),
-				new GUI.ControlsAction(InputControllerTypes.ActionName.PrevWeapon, "input_prev_item"),
-				new GUI.ControlsAction(InputControllerTypes.ActionName.Back, "input_back")
+				new GUI.ControlsAction(RewiredActions.MoveHorizontal, "input_scroll"),
+				new GUI.ControlsAction(RewiredActions.RightTab, "input_next_item"),
+				new GUI.ControlsAction(RewiredActions.LeftTab, "input_prev_item"),
+				new GUI.ControlsAction(RewiredActions.Back, "input_back")
 			);
 		}
 

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using FatalFight.Shop;
 using UniversalLib;
-using ZentaRia.Facebook;
 using ZentaRia.Utility;
 
 namespace FatalFight.Shop

@@ -1,5 +1,4 @@
 using FatalFight.Shop;
-using NGUIExtensions;
 using UnityEngine;
 using JetBrains.Annotations;
 using ZentaRia.Utility;

@@ -117,7 +117,7 @@ namespace ZentaRia.Utility
             StopAnalytics();
         }
 
-        public static void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
+        public static void LogEvent(string eventCategory, string eventAction, string eventLabel = null, long value = 0)
         {
             if (Instance == null)
             {
