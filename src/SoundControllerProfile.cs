@@ -153,7 +153,7 @@ public class SoundControllerProfile : ScriptableObject
     }
 
     /// <summary>
-    /// A value for a named parameter of an FMOD event, set when the sound is played.
+    /// A value for a named parameter of an FMOD event.
     /// </summary>
     [Serializable]
     public class SoundParam
