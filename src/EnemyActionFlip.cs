@@ -39,7 +39,7 @@ public class EnemyActionFlip : EnemyActionBase
                 enemyUnit.RotateToSide(enemyUnit.MainOrientation);
             }
 
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, state == Unit.FlipState.Top ? GlobalSounds.BlockLeft : GlobalSounds.BlockRight);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, state == Unit.FlipState.Top ? (int)SoundControllerProfile.BlockSounds.TopFlip : (int)SoundControllerProfile.BlockSounds.BottomFlip);
         }
 
         chr.Attack(e);

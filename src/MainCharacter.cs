@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Achievment;
 using BuffProfiles;
 using Character;
-using CombatScene;
-using CombatScene.CameraShaker;
 using FatalFight.Achievement;
-using Gui;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Plugins.Core;

@@ -152,6 +152,16 @@ public class SoundControllerProfile : ScriptableObject
         }
     }
 
+    /// <summary>
+    /// A value for a named parameter of an FMOD event.
+    /// </summary>
+    [Serializable]
+    public class SoundParam
+    {
+        public string Name;
+        public float Value;
+    }
+
     #endregion
 
     #region Enums

@@ -204,7 +204,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
 
         SoundController.Instance.OnEffectsVolumeChanged += OnEffectsVolumeChanged;
         _backgroundSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-            (int)ProfileSoundMap.TypeBackground.ThunderstormBackground);
+            (int)SoundControllerProfile.BackgroundSounds.ThunderstormMode);
     }
 
     private void OnEffectsVolumeChanged(float value)
@@ -217,7 +217,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
                 return;
 
             _backgroundSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-                (int)ProfileSoundMap.TypeBackground.ThunderstormBackground);
+                (int)SoundControllerProfile.BackgroundSounds.ThunderstormMode);
         }
 
         if (_backgroundSound != null)
@@ -256,7 +256,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
                 effect.Emit(1);
         }
         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Background,
-            (int)ProfileSoundMap.TypeBackground.Thunder);
+            (int)SoundControllerProfile.BackgroundSounds.ThunderLightning);
     }
 
     /// <summary>
