@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Extensions;
 using ZentaRia.Utility;
-using Extensions;
 using UniversalLib;
 using UnityEngine;
 using Random = UnityEngine.Random;
