@@ -162,7 +162,7 @@ namespace MasterGame
 
 	    void Update()
 	    {
-	        
+	        this.UpdateMaterialParams(Time.deltaTime);
 	    }
 
         public void StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType eventType, object holder,
