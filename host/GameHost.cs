@@ -14,7 +14,7 @@ namespace Host
 		// The first scene: a root object with GameLoader, which loads "Map".
 		public const string FirstScene = "Boot";
 
-		private static readonly string[] Scenes = { FirstScene };
+		private static readonly string[] Scenes = { FirstScene, "Map", "CombatScene" };
 
 		public static string ScenesFolder
 		{
@@ -26,7 +26,10 @@ namespace Host
 			foreach (var scene in Scenes)
 			{
 				string file = Path.Combine(ScenesFolder, scene + ".json");
-				SceneManager.RegisterSceneBuilder(scene, () => EngineLoop.BuildScene(file));
+				if (File.Exists(file))
+				{
+					SceneManager.RegisterSceneBuilder(scene, () => EngineLoop.BuildScene(file));
+				}
 			}
 		}
 

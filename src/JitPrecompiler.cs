@@ -32,8 +32,9 @@ public static class JitPrecompiler
 
     static void JitMethod(Assembly assembly, MethodBase method)
     {
-        // Skip abstract and generic methods (cannot force JIT them).
-        if (method.IsAbstract || method.ContainsGenericParameters)
+        // Skip abstract, generic and runtime-implemented (delegate) methods (cannot force JIT them).
+        if (method.IsAbstract || method.ContainsGenericParameters
+            || (method.MethodImplementationFlags & MethodImplAttributes.Runtime) != 0)
         {
             return;
         }

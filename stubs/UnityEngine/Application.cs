@@ -75,12 +75,24 @@ namespace UnityEngine
 			SceneManagement.SceneManager.LoadScene(name);
 		}
 
+		private static bool _raisingLog;
+
+		// A log written by a handler does not reach the handlers again, as in Unity.
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
 			var handler = logMessageReceived;
-			if (handler != null)
+			if (handler == null || _raisingLog)
+			{
+				return;
+			}
+			_raisingLog = true;
+			try
 			{
 				handler(condition, stackTrace, type);
+			}
+			finally
+			{
+				_raisingLog = false;
 			}
 		}
 
@@ -88,6 +100,7 @@ namespace UnityEngine
 		{
 			logMessageReceived = null;
 			lastOpenedURL = null;
+			_raisingLog = false;
 		}
 	}
 }
