@@ -135,6 +135,18 @@ namespace Host
 			EngineLoop.RunFrames(2);
 		}
 
+		// The object's path under the root, e.g. "StartScreen(Clone)/PlayButton/Label", so that a label
+		// names the button it sits on.
+		private static string PathBelow(Transform root, Transform t)
+		{
+			string path = t.name;
+			for (var p = t.parent; p != null && p != root; p = p.parent)
+			{
+				path = p.name + "/" + path;
+			}
+			return path;
+		}
+
 		// Prints the active screens (root objects) and the labels shown on them.
 		public static void Show(TextWriter output)
 		{
@@ -152,7 +164,7 @@ namespace Host
 				}
 				foreach (var label in root.GetComponentsInChildren<UILabel>())
 				{
-					output.WriteLine("  " + label.gameObject.name + ": " + label.text);
+					output.WriteLine("  " + PathBelow(root.transform, label.transform) + ": " + label.text);
 				}
 				foreach (var text in root.GetComponentsInChildren<UnityEngine.UI.Text>())
 				{

@@ -1111,6 +1111,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		CombatSceneGuiMap.Instance.ShowLevelCompeteDialog();
 
 		IsLevelComplete = true;
+		progress.IsLastLevelHasBeenComplete = true;
 
 		AchievementController.Instance.OnLevelComplete();
 

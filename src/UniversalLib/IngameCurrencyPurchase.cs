@@ -49,6 +49,13 @@ namespace UniversalLib
         Skill_Weakness,
         Skill_Weapon_Mastery,
         Skill_Wings_Of_The_Phoenix,
-        Skill_Winter_Chill
+        Skill_Winter_Chill,
+
+        // Lives shop: infinite lives and a pack of lives, both for gold.
+        Infinite_Lives,
+        Lives_Pack_1,
+
+        // The key that opens the first gate.
+        Gatekeeper_1
     }
 }

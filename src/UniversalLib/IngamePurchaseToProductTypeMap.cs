@@ -31,7 +31,9 @@ namespace UniversalLib
             { IngameCurrencyPurchase.Skill_Weakness, ProductType.SKILL_WEAKNESS },
             { IngameCurrencyPurchase.Skill_Weapon_Mastery, ProductType.SKILL_WEAPON_MASTERY },
             { IngameCurrencyPurchase.Skill_Wings_Of_The_Phoenix, ProductType.SKILL_WINGS_OF_THE_PHOENIX },
-            { IngameCurrencyPurchase.Skill_Winter_Chill, ProductType.SKILL_WINTER_CHILL }
+            { IngameCurrencyPurchase.Skill_Winter_Chill, ProductType.SKILL_WINTER_CHILL },
+
+            { IngameCurrencyPurchase.Gatekeeper_1, ProductType.GATEKEEPER_1 }
         };
     }
 }

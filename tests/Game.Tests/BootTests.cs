@@ -1,5 +1,6 @@
 using Host;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -30,6 +31,30 @@ namespace Game.Tests
 			Frames(5);
 			Assert.Null(EngineLoop.PendingSceneName);
 			Assert.True(loader == null);
+		}
+
+		[Fact]
+		public void J01_InGameDataStartsItsServicesOnceAndSurvivesTheSceneChange()
+		{
+			GameHost.Start();
+			Frames(10);
+			Assert.Equal("Map", SceneManager.activeSceneName);
+			var data = InGameData.Instance;
+			Assert.True(data.ProgressLoaded);
+			Assert.Equal(5, LiveController.Instance.Lives);
+			Assert.NotNull(StaminaController.Instance);
+			Assert.NotNull(BillingController.Instance);
+			Assert.NotNull(ServerController.Instance);
+			Assert.NotNull(SoundController.Instance);
+			Assert.NotNull(SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer);
+
+			SceneManager.LoadScene("Map");
+			Frames(2);
+
+			Assert.Same(data, InGameData.Instance);
+			Assert.Single(Object.FindObjectsOfType<InGameData>());
+			Assert.Single(Object.FindObjectsOfType<ServerController>());
+			Assert.NotNull(MainMenuController.Instance);
 		}
 
 		[Theory]

@@ -71,7 +71,11 @@ namespace Game.Tests
 
 		private static object[] Content(object value)
 		{
-			if (value == null || value is string || value is Array || !(value is IEnumerable enumerable))
+			if (value is Array array)
+			{
+				return array.Cast<object>().ToArray();
+			}
+			if (value == null || value is string || !(value is IEnumerable enumerable))
 			{
 				return null;
 			}
@@ -85,6 +89,11 @@ namespace Game.Tests
 
 		private static void Refill(object collection, object[] content)
 		{
+			if (collection is Array array)
+			{
+				Array.Copy(content, array, content.Length);
+				return;
+			}
 			ClearMethod(collection).Invoke(collection, null);
 			if (content.Length == 0)
 			{

@@ -1,0 +1,81 @@
+using FatalFight;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RateTests : MenuTest
+	{
+		private static readonly (string, int)[] SixLevelsWon =
+		{
+			("ep1_level_1", 100), ("ep1_level_2", 100), ("ep1_level_3", 100),
+			("ep1_level_4", 100), ("ep1_level_5", 100), ("ep1_level_6", 100)
+		};
+
+		// Back on the map after a won level, as the combat scene leaves it.
+		private void ReturnFromWonLevel()
+		{
+			InGameData.Instance.IsLastLevelHasBeenComplete = true;
+			SceneManager.LoadScene("Map");
+			Run("wait 1");
+		}
+
+		private static int Gold
+		{
+			get { return InGameData.Instance.Progress.PlayerProgress.GoldAmount; }
+		}
+
+		[Fact]
+		public void J06_RatePromptComesAfterItsLevelAndRatingGivesItsGoldOnce()
+		{
+			SaveReturningPlayer(SixLevelsWon);
+			OpenMap();
+			Assert.Null(Object.FindObjectOfType<DoYouLikeGameDialog>());
+
+			ReturnFromWonLevel();
+			Assert.NotNull(Object.FindObjectOfType<DoYouLikeGameDialog>());
+			int gold = Gold;
+
+			Run("click YesButton", "wait 0.2", "click RateNowButton", "wait 0.2");
+			Assert.Equal(gold + 25, Gold);
+			Assert.True(InGameData.IsRated);
+			Assert.StartsWith("market://", Application.lastOpenedURL);
+			Assert.Equal("25", GameHost.FindActive("ItemReceivedPopup(Clone)").GetComponent<ItemRecievedDialog>().CountLabel.text);
+
+			Run("click ItemReceivedPopup(Clone)", "wait 1", "click FeedbackButton", "wait 0.2", "click YesButton", "wait 0.2", "click RateNowButton", "wait 0.2");
+			Assert.Equal(gold + 25, Gold);
+			Assert.Null(GameHost.FindActive("ItemReceivedPopup(Clone)"));
+		}
+
+		[Fact]
+		public void J06_PromptShowsOnceForItsLevelEvenWhenDeclined()
+		{
+			SaveReturningPlayer(SixLevelsWon);
+			OpenMap();
+			ReturnFromWonLevel();
+			Run("click NoButton", "wait 0.2");
+			Assert.Null(Object.FindObjectOfType<DoYouLikeGameDialog>());
+			Assert.False(InGameData.IsRated);
+
+			SceneManager.LoadScene("Map");
+			Run("wait 1");
+
+			Assert.Null(Object.FindObjectOfType<DoYouLikeGameDialog>());
+			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
+		}
+
+		[Fact]
+		public void J06_NoPromptAfterALevelThatIsNotOneOfItsLevels()
+		{
+			SaveReturningPlayer(("ep1_level_1", 100), ("ep1_level_2", 100), ("ep1_level_3", 100), ("ep1_level_4", 100));
+			OpenMap();
+
+			ReturnFromWonLevel();
+
+			Assert.Null(Object.FindObjectOfType<DoYouLikeGameDialog>());
+			Assert.False(InGameData.Instance.IsLastLevelHasBeenComplete);
+		}
+	}
+}
