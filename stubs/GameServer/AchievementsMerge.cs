@@ -2,7 +2,8 @@
 // Achievements root, one Achievement element a handler, named by its Name attribute) that one device
 // sends with the one the server holds. Every achievement of either is kept; where both have one, a
 // flag is set when either has it set ("True") and a counter keeps the higher value; other values
-// are the device's.
+// are the device's. With neither, the answer is an empty Achievements document (the device saves
+// the answer as its file).
 using System;
 using System.Linq;
 using System.Text;
@@ -19,7 +20,7 @@ namespace GameServer
 			XDocument sentDoc = Parse(sent);
 			if (sentDoc == null)
 			{
-				return stored;
+				return storedDoc == null ? Write(new XDocument(new XElement("Achievements"))) : stored;
 			}
 			if (storedDoc == null)
 			{
@@ -50,11 +51,16 @@ namespace GameServer
 				}
 			}
 
+			return Write(sentDoc);
+		}
+
+		private static string Write(XDocument doc)
+		{
 			var text = new StringBuilder();
 			var settings = new XmlWriterSettings { Indent = true, IndentChars = "    ", NewLineChars = "\r\n", NewLineHandling = NewLineHandling.Replace };
 			using (XmlWriter writer = XmlWriter.Create(text, settings))
 			{
-				sentDoc.Save(writer);
+				doc.Save(writer);
 			}
 			return text.ToString();
 		}

@@ -18,7 +18,7 @@ namespace GameServer
 		public static RpcMessage Decode(byte[] body)
 		{
 			byte[] compressed = AesEncryptor.DecryptBytesCS(body, ClientKey);
-			byte[] json = Utils.DecompressGzip(compressed);
+			byte[] json = UniversalLib.Utils.DecompressGzip(compressed);
 			RpcMessage message = Serializer.DeserializeBytes<RpcMessage>(json);
 			if (message == null)
 			{
@@ -31,7 +31,7 @@ namespace GameServer
 		{
 			byte[] json = Serializer.SerializeToBytes(message);
 			json = TypeBoxedValues(json, message);
-			return AesEncryptor.EncryptBytesCS(Utils.CompressGzip(json), ServerKey);
+			return AesEncryptor.EncryptBytesCS(UniversalLib.Utils.CompressGzip(json), ServerKey);
 		}
 
 		// JSON carries every whole number in an object slot back as a long, so a callback that unboxes
