@@ -19,11 +19,23 @@ namespace Game.Tests
 	{
 		private const string StoredCallsKey = "RpcClient.RpcCalls";
 
+		private readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "GameTest-" + Guid.NewGuid());
 		private Server _server = Server.Start();
+
+		// The files the game writes (the achievements file the server's answer is saved to) go to a
+		// folder of the test's own.
+		public ServerSyncTests()
+		{
+			EngineLoop.PersistentDataPath = _dataFolder;
+		}
 
 		public void Dispose()
 		{
 			_server.Stop();
+			if (Directory.Exists(_dataFolder))
+			{
+				Directory.Delete(_dataFolder, true);
+			}
 		}
 
 		private static string PlayerId
@@ -147,7 +159,7 @@ namespace Game.Tests
 		[Fact]
 		public void StoredCallsStayInPlayerPrefsWhileTheServerIsDownAndGoOutOnceWhenItIsBack()
 		{
-			string stateFile = Path.Combine(Path.GetTempPath(), "GameServer-" + Guid.NewGuid() + ".json");
+			string stateFile = Path.Combine(Application.persistentDataPath, "GameServer.json");
 			_server.Stop();
 			_server = Server.Start(Server.DefaultPort, stateFile);
 			Boot();
@@ -164,7 +176,6 @@ namespace Game.Tests
 			_server = Server.Start(Server.DefaultPort, stateFile);
 			InGameData.Instance.SyncProgress();
 			Run("wait 0.5");
-			File.Delete(stateFile);
 
 			Assert.Empty(StoredCalls());
 			Assert.All(stored, call => Assert.Single(_server.ReceivedCalls(), c => c.ID == call.ID));
