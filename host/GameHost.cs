@@ -166,6 +166,14 @@ namespace Host
 				{
 					output.WriteLine("  " + PathBelow(root.transform, label.transform) + ": " + label.text);
 				}
+				// Named sprites (stars, open and closed markers, icons), those of one parent on one line.
+				var sprites = root.GetComponentsInChildren<UISprite>()
+					.Where(sprite => !string.IsNullOrEmpty(sprite.spriteName))
+					.GroupBy(sprite => sprite.transform.parent == null ? "" : PathBelow(root.transform, sprite.transform.parent));
+				foreach (var group in sprites)
+				{
+					output.WriteLine("  " + group.Key + ": " + string.Join(" ", group.Select(sprite => sprite.spriteName)));
+				}
 				foreach (var text in root.GetComponentsInChildren<UnityEngine.UI.Text>())
 				{
 					output.WriteLine("  " + text.gameObject.name + ": " + text.text);

@@ -27,6 +27,10 @@ namespace Game.Tests
 			Assert.Equal(MainMenuController.MainMenuState.LevelObjectives, Menu.MenuState);
 			Assert.Equal("ep1_level_2", InGameData.Instance.CurrentLevelName);
 			Assert.Equal("ep1_level_2", Object.FindObjectOfType<LevelInfoController>().LevelInfo.name);
+
+			Run("click CloseButton", "click ep1_level_1", "wait 1");
+			Assert.Equal("ep1_level_1", Object.FindObjectOfType<LevelInfoController>().LevelInfo.name);
+			Assert.InRange(MainMenuCameraController.Instance.Pos.x, -0.5f, 0.5f);
 		}
 
 		[Fact]
@@ -86,7 +90,6 @@ namespace Game.Tests
 			Assert.Equal("CombatScene", EngineLoop.PendingSceneName);
 			Assert.Equal("ep1_level_2", InGameData.Instance.CurrentLevelName);
 			Assert.Null(MainMenuController.Instance);
-			DumpLog();
 		}
 	}
 }
