@@ -34,11 +34,6 @@ namespace Game.Tests
 			progress.SaveProgress();
 		}
 
-		protected static void DumpLog()
-		{
-			System.IO.File.WriteAllLines("/tmp/map/log.txt", UnityEngine.EngineLoop.Logs);
-		}
-
 		// Starts the program and leaves the start screen for the map, as the player does.
 		protected void OpenMap()
 		{

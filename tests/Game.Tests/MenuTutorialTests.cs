@@ -43,7 +43,6 @@ namespace Game.Tests
 			PlayAndWin("ep1_level_2", 300);
 			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
 			Assert.Null(Object.FindObjectOfType<SkillSelectorDialogController>());
-			DumpLog();
 		}
 
 		[Fact]

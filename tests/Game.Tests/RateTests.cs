@@ -8,6 +8,8 @@ namespace Game.Tests
 {
 	public class RateTests : MenuTest
 	{
+		// The first episode asks after its sixth level. The map here holds four levels, so the saved
+		// progress also has the two later ones, as the progress of a longer episode would.
 		private static readonly (string, int)[] SixLevelsWon =
 		{
 			("ep1_level_1", 100), ("ep1_level_2", 100), ("ep1_level_3", 100),

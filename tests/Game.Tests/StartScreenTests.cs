@@ -72,7 +72,6 @@ namespace Game.Tests
 
 			Run("click PlayButton", "wait 0.5");
 			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
-			DumpLog();
 		}
 	}
 }
