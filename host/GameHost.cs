@@ -36,6 +36,9 @@ namespace Host
 		// Registers the scenes and asks for the first one; it is built in the next frame.
 		public static void Start()
 		{
+			// The project's script execution order: the combat scene's Global starts before the
+			// controllers it adds to itself, which read the level and the hero it sets up.
+			EngineLoop.SetExecutionOrder(typeof(Global), -100);
 			RegisterScenes();
 			SceneManager.LoadScene(FirstScene);
 		}

@@ -238,8 +238,9 @@ public class Shooter: UnitBase, IInteractiveObject, ISceneObject
         }
 
         var characterPositionX = Global.Instance.Character.Pos.x;
-        // Mathf.Sign returns 1 for zero, so an enemy at exactly the hero's x faces Right.
-        Orientation = Mathf.Sign(Pos.x - characterPositionX) > 0f ? UnitBase.Side.Right : UnitBase.Side.Left;
+        // Faces the hero, the way its projectile flies. Mathf.Sign returns 1 for zero, so an enemy at
+        // exactly the hero's x faces Left.
+        Orientation = Mathf.Sign(Pos.x - characterPositionX) > 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
 
         var cameraWidthFactor = (CombatCamera.Instance.GetScreenWidth(Pos.z) / 2f);
         // The flight starts at the screen edge on the enemy's side of the hero. With the hero at x

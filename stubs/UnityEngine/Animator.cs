@@ -1,6 +1,9 @@
 // Stand-in for Unity's UnityEngine.Animator: animates nothing and has no states; it records the
 // parameters set on it (readable with GetInteger/GetFloat/GetBool; a trigger reads true until reset),
-// the state last asked for with Play, and its settings. Rebind resets the parameters.
+// the state last asked for with Play, and its settings. Rebind resets the parameters. From the time it
+// is enabled it plays its controller's entry clip: each frame after Update the clip moves on by the
+// frame's time at the animator's speed, and the clip's events that are passed are sent to the scripts
+// on its object, as Unity's animation events are.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,6 +20,10 @@ namespace UnityEngine
 		private readonly Dictionary<int, int> _integers = new Dictionary<int, int>();
 		private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
 		private readonly HashSet<int> _triggers = new HashSet<int>();
+
+		// The enabled animators whose clip has events.
+		private static readonly List<Animator> Playing = new List<Animator>();
+		private float _clipTime;
 
 		// The state Play last asked for (hash of its name), with its layer and normalized time.
 		internal int playedStateHash;
@@ -128,6 +135,44 @@ namespace UnityEngine
 			playedStateHash = StringToHash(stateName);
 			playedLayer = layer;
 			playedNormalizedTime = normalizedTime;
+		}
+
+		private void OnEnable()
+		{
+			_clipTime = 0f;
+			if (m_Controller != null && m_Controller.HasEvents && !Playing.Contains(this))
+			{
+				Playing.Add(this);
+			}
+		}
+
+		private void OnDisable()
+		{
+			Playing.Remove(this);
+		}
+
+		// Called by the engine loop once a frame, after Update.
+		internal static void Advance(float deltaTime)
+		{
+			foreach (var animator in Playing.ToArray())
+			{
+				if (animator.destroyed || !animator.isActiveAndEnabled || animator.m_Controller == null)
+				{
+					continue;
+				}
+				float from = animator._clipTime;
+				animator._clipTime += deltaTime * animator.speed;
+				foreach (var clipEvent in animator.m_Controller.EventsBetween(from, animator._clipTime))
+				{
+					foreach (var script in animator.gameObject.GetComponents<MonoBehaviour>())
+					{
+						if (animator.isActiveAndEnabled && Lifecycle.HasMessage(script, clipEvent.functionName))
+						{
+							Lifecycle.Send(script, clipEvent.functionName);
+						}
+					}
+				}
+			}
 		}
 
 		public void Rebind()

@@ -263,6 +263,8 @@ namespace UnityEngine
 				}
 				Debug.LogWarning("No serialized field '" + property.Name + "' on " + type.FullName + " in " + context.Source);
 			}
+			// As in Unity, a serialized array or list that the data leaves out is empty, not null.
+			SerializedFields.InitCollections(target);
 		}
 
 		private static object Convert(JToken token, Type type, Context context)

@@ -28,6 +28,7 @@ namespace UnityEngine
 		private static readonly List<PendingDestroy> Destroys = new List<PendingDestroy>();
 		private static readonly List<PendingScene> SceneLoads = new List<PendingScene>();
 		private static readonly List<string> LogLines = new List<string>();
+		private static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
 		// Called at the start of every frame, after input has advanced: the host injects its events here.
 		public static event Action FrameStarted;
@@ -51,6 +52,19 @@ namespace UnityEngine
 		public static string PersistentDataPath
 		{
 			set { Application.persistentDataPath = value; }
+		}
+
+		// Host hook: the project's script execution order (Unity's project setting): scripts of a type
+		// with a lower number get Start, Update and LateUpdate before the others, which keep 0.
+		public static void SetExecutionOrder(Type scriptType, int order)
+		{
+			ExecutionOrder[scriptType] = order;
+		}
+
+		private static int OrderOf(MonoBehaviour mono)
+		{
+			int order;
+			return ExecutionOrder.TryGetValue(mono.GetType(), out order) ? order : 0;
 		}
 
 		internal static void Register(GameObject go)
@@ -130,7 +144,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			return result;
+			return ExecutionOrder.Count == 0 ? result : result.OrderBy(OrderOf).ToList();
 		}
 
 		private static void ResolveMessages(MonoBehaviour mono)
@@ -165,8 +179,16 @@ namespace UnityEngine
 			var queue = Lifecycle.StartQueue;
 			while (queue.Count > 0)
 			{
-				var mono = queue[0];
-				queue.RemoveAt(0);
+				int next = 0;
+				for (int i = 1; i < queue.Count; i++)
+				{
+					if (OrderOf(queue[i]) < OrderOf(queue[next]))
+					{
+						next = i;
+					}
+				}
+				var mono = queue[next];
+				queue.RemoveAt(next);
 				mono.startPending = false;
 				if (mono.destroyed || mono.started || !mono.isActiveAndEnabled)
 				{
@@ -251,6 +273,7 @@ namespace UnityEngine
 				}
 			}
 			Coroutines.Resume();
+			Animator.Advance(Time.deltaTime);
 			foreach (var mono in behaviours)
 			{
 				if (mono.lateUpdate != null && mono.started && mono.isActiveAndEnabled)
@@ -295,6 +318,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			FrameStarted = null;
 			Lifecycle.StartQueue.Clear();
+			ExecutionOrder.Clear();
 			Coroutines.Clear();
 			Time.Reset();
 			Resources.ClearCache();

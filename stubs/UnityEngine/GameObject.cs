@@ -142,6 +142,7 @@ namespace UnityEngine
 				return replacement;
 			}
 			var component = (Component)Activator.CreateInstance(componentType, true);
+			SerializedFields.InitCollections(component);
 			component.Attach(this);
 			components.Add(component);
 			return component;

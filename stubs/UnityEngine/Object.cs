@@ -180,7 +180,13 @@ namespace UnityEngine
 					}
 				}
 			}
-			return found.ToArray();
+			// As in Unity, the array is of the type asked for, so it can be cast to that type's array.
+			var result = Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++)
+			{
+				result.SetValue(found[i], i);
+			}
+			return (Object[])result;
 		}
 	}
 }

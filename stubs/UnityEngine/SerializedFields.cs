@@ -77,6 +77,21 @@ namespace UnityEngine
 			return fields;
 		}
 
+		// As Unity's serializer does when it creates or loads an object, a serialized array or list left
+		// null is made empty.
+		internal static void InitCollections(object target)
+		{
+			foreach (var field in Fields(target.GetType()))
+			{
+				var fieldType = field.FieldType;
+				bool isList = fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>);
+				if ((fieldType.IsArray || isList) && field.GetValue(target) == null)
+				{
+					field.SetValue(target, fieldType.IsArray ? Array.CreateInstance(fieldType.GetElementType(), 0) : Activator.CreateInstance(fieldType));
+				}
+			}
+		}
+
 		internal static FieldInfo FindField(Type type, string name)
 		{
 			foreach (var field in Fields(type))
