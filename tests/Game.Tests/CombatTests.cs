@@ -28,7 +28,7 @@ namespace Game.Tests
 
 			Run("wait 3", "click NextButton", "wait 1");
 			Assert.Equal("Map", SceneManager.activeSceneName);
-			Assert.True(InGameData.Instance.OpenNextLevelDialog);
+			Assert.Null(Global.Instance);
 		}
 
 		[Fact]
@@ -45,10 +45,12 @@ namespace Game.Tests
 			Assert.False(Hero.IsMissed);
 
 			Frames(40);
+			int score = Score;
 			Assert.Null(InReach(UnitBase.Side.Left));
 			Run("tap left");
 			Assert.True(Hero.IsMissed);
-			Assert.Equal(UnitBase.Side.Left, Hero.Orientation);
+			Assert.Equal(score, Score);
+			Assert.False(byDistance[1].IsDead);
 		}
 
 		[Fact]
@@ -194,9 +196,12 @@ namespace Game.Tests
 			Assert.True(gui.LeftHitZone.sizeDelta.x > 0f && gui.RightHitZone.sizeDelta.x > 0f);
 			Assert.False(gui.LeftRangeHighlight.gameObject.activeSelf);
 
+			var hint = Enemies.Single().HitHint;
+			Assert.Equal("1", hint.GetComponentInChildren<UnityEngine.UI.Text>().text);
 			FramesUntil(() => InReach(UnitBase.Side.Left) != null, 600);
 			Frames(1);
 			Assert.True(gui.LeftRangeHighlight.gameObject.activeSelf);
+			Assert.False(gui.RightRangeHighlight.gameObject.activeSelf);
 			Run("tap left", "wait 0.1");
 			Assert.Equal(Score.ToString(), gui.ScoreController.ScoreLabels[0].text);
 			Assert.Equal("7", gui.EnemyCounter.text);
