@@ -155,7 +155,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J21_PauseStopsTheFightAndResumesIt_LeavingCostsALifeAsTheLeaveDialogSays()
+		public void J21_PauseStopsTheFightAndResumesIt_RestartingOrLeavingCostsALifeAsTheLeaveDialogSays()
 		{
 			StartLevel("ep1_level_1");
 			Frames(30);
@@ -174,13 +174,23 @@ namespace Game.Tests
 			Run("wait 0.5");
 			Assert.NotEqual(x, enemy.Pos.x);
 
-			Run("click PauseButton", "wait 0.5", "click MenuButton");
+			Run("click PauseButton", "wait 0.5", "click RestartButton");
 			var dialog = GameHost.FindActive("LeaveDialogContainer(Clone)").GetComponent<LeaveDialogController>();
-			Assert.Equal("leave_combat_message", dialog.Message.text);
+			Assert.Equal("restart_combat_message", dialog.Message.text);
 			Assert.Equal("5/5", dialog.LiveCounter.text);
 			Run("click YesButton", "wait 2");
-			Assert.Equal("Map", SceneManager.activeSceneName);
 			Assert.Equal(4, LiveController.Instance.Lives);
+			Run("click PlayButton", "wait 0.5");
+			Assert.False(Global.GamePause);
+			Assert.True(EnemySpawner.Instance.CurrentTime < 1f);
+
+			Run("click PauseButton", "wait 0.5", "click MenuButton");
+			dialog = GameHost.FindActive("LeaveDialogContainer(Clone)").GetComponent<LeaveDialogController>();
+			Assert.Equal("leave_combat_message", dialog.Message.text);
+			Assert.Equal("4/5", dialog.LiveCounter.text);
+			Run("click YesButton", "wait 2");
+			Assert.Equal("Map", SceneManager.activeSceneName);
+			Assert.Equal(3, LiveController.Instance.Lives);
 		}
 
 		[Fact]
