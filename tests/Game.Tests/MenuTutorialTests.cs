@@ -51,6 +51,7 @@ namespace Game.Tests
 			GameHost.Start();
 			Run("wait 2", "click PlayButton", "wait 0.5");
 			Assert.Equal("CombatScene", SceneManager.activeSceneName);
+			Run("wait 1", "tap left");
 			GameTuturialController.IsTutorialComplete = true;
 			InGameData.Instance.SetCurrentLevelProgress(0);
 
