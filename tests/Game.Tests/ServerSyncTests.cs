@@ -15,27 +15,16 @@ namespace Game.Tests
 {
 	// The game and the server's stand-in (in-process, on the game's Local address) as the program joins
 	// them: events sent in batches, stored calls, progress synchronization, the server clock.
-	public class ServerSyncTests : GameTest, IDisposable
+	public class ServerSyncTests : GameTest
 	{
 		private const string StoredCallsKey = "RpcClient.RpcCalls";
 
-		private readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "GameTest-" + Guid.NewGuid());
 		private Server _server = Server.Start();
 
-		// The files the game writes (the achievements file the server's answer is saved to) go to a
-		// folder of the test's own.
-		public ServerSyncTests()
-		{
-			EngineLoop.PersistentDataPath = _dataFolder;
-		}
-
-		public void Dispose()
+		public override void Dispose()
 		{
 			_server.Stop();
-			if (Directory.Exists(_dataFolder))
-			{
-				Directory.Delete(_dataFolder, true);
-			}
+			base.Dispose();
 		}
 
 		private static string PlayerId
