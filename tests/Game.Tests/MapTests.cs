@@ -51,7 +51,7 @@ namespace Game.Tests
 		[Fact]
 		public void J04_GateOpensOnTheMapWhenThePlayerHasItsStarsAndIsSaved()
 		{
-			SaveReturningPlayer(("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 100));
+			SaveReturningPlayer(("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 300), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100));
 			OpenMap();
 			Run("wait 1");
 
@@ -65,7 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void J04_GateWithoutItsStarsStaysClosedAndOpensItsShop()
 		{
-			SaveReturningPlayer(("ep1_level_1", 300), ("ep1_level_2", 200), ("ep1_level_3", 100), ("ep1_level_4", 100));
+			SaveReturningPlayer(("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100));
 			OpenMap();
 
 			Run("click ep1_gate", "wait 0.5");
@@ -73,7 +73,7 @@ namespace Game.Tests
 			Assert.Equal(MainMenuController.MainMenuState.GateShop, Menu.MenuState);
 			Assert.False(Selector("ep1_gate").GetComponent<Gate>().IsOpened);
 			Assert.NotNull(Host.GameHost.FindActive("shop_gate_key"));
-			Assert.Equal("7/9", Selector("ep1_gate").GetComponent<Gate>().StarsLabel.text);
+			Assert.Equal("13/14", Selector("ep1_gate").GetComponent<Gate>().StarsLabel.text);
 		}
 
 		[Fact]

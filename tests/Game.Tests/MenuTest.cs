@@ -1,11 +1,16 @@
+using System.Collections.Generic;
 using System.Linq;
 using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using UniversalLib;
+using Xunit;
 
 namespace Game.Tests
 {
-	// Base of the menu tests: the saved state of a returning player, and the way to the map.
-	public abstract class MenuTest : GameTest
+	// Base of the menu tests: the saved state of a returning player, the way to the map, and a level
+	// won from it.
+	public abstract class MenuTest : CombatTest
 	{
 		protected static MainMenuController Menu
 		{
@@ -39,6 +44,28 @@ namespace Game.Tests
 		{
 			GameHost.Start();
 			Run("wait 2", "click PlayButton", "wait 1");
+		}
+
+		// From the map: the level's start dialog, the booster selector, the preloader (a tap once it asks
+		// for one), the fight played to its end, then the complete dialog's next button back to the map.
+		protected void WinLevel(string level)
+		{
+			Run("click " + level, "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
+			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
+			Run("tap left");
+			FramesUntil(() => Global.IsBattleStarted, 600);
+			PlayUntil(() => Global.IsLevelComplete);
+			Assert.True(Global.IsLevelComplete);
+			Run("wait 3", "click NextButton", "wait 1");
+			Assert.Equal("Map", SceneManager.activeSceneName);
+		}
+
+		// The skills that the open skill selector highlights as new.
+		protected static IEnumerable<string> HighlightedSkills()
+		{
+			return Object.FindObjectsOfType<UIDraggedSkillIcon>()
+				.Where(icon => icon.transform.Cast<Transform>().Any(child => child.name == "NewSkillHighlight(Clone)"))
+				.Select(icon => icon.Skill.name);
 		}
 	}
 }

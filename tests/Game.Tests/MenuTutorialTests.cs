@@ -1,4 +1,3 @@
-using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,40 +7,33 @@ namespace Game.Tests
 {
 	public class MenuTutorialTests : MenuTest
 	{
-		// Starts the level from its start dialog and, as the combat scene does on a win, stores its
-		// score and the skills it opens, then goes back to the map.
-		private void PlayAndWin(string level, int score, params string[] openedSkills)
-		{
-			Run("click " + level, "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton", "wait 0.5");
-			Assert.Equal("CombatScene", SceneManager.activeSceneName);
-			InGameData.Instance.SetCurrentLevelProgress(score);
-			foreach (var skill in openedSkills)
-			{
-				InGameData.Instance.UnlockSkill(skill);
-			}
-			SceneManager.LoadScene("Map");
-			Run("wait 1");
-		}
-
+		// Winning the fifth level opens the first skill: the map explains skills, then the skill selector
+		// teaches the new skill. Winning a level again later shows neither.
 		[Fact]
 		public void J53_SkillTutorialShowsOnceWhenItsLevelIsReached()
 		{
-			SaveReturningPlayer(("ep1_level_1", 250));
+			SaveReturningPlayer(("ep1_level_1", 250), ("ep1_level_2", 250), ("ep1_level_3", 250), ("ep1_level_4", 250));
 			OpenMap();
 
-			PlayAndWin("ep1_level_2", 250, "heavenly_swords");
+			WinLevel("ep1_level_5");
+			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
+			Assert.NotNull(GameHost.FindActive("SkillTutorialMap(Clone)"));
+			Assert.Null(Object.FindObjectOfType<SkillSelectorDialogController>());
 
+			Run("click OkButton", "wait 0.5");
+			Assert.Null(GameHost.FindActive("SkillTutorialMap(Clone)"));
 			Assert.Equal(MainMenuController.MainMenuState.Skills, Menu.MenuState);
-			var highlighted = Object.FindObjectsOfType<UIDraggedSkillIcon>()
-				.Where(icon => icon.transform.Cast<Transform>().Any(child => child.name == "NewSkillHighlight(Clone)"))
-				.Select(icon => icon.Skill.name);
-			Assert.Equal(new[] { "heavenly_swords" }, highlighted);
+			Assert.NotNull(Object.FindObjectOfType<SkillTutorialDialog>());
+			Assert.NotNull(GameHost.FindActive("DragHint"));
+			Assert.Equal(new[] { "heavenly_swords" }, HighlightedSkills());
+			Assert.Contains("heavenly_swords", InGameData.Instance.Progress.PlayerProgress.OpenedSkills);
 
 			Run("click CloseButton", "wait 0.5");
 			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
 
-			PlayAndWin("ep1_level_2", 300);
+			WinLevel("ep1_level_5");
 			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
+			Assert.Null(GameHost.FindActive("SkillTutorialMap(Clone)"));
 			Assert.Null(Object.FindObjectOfType<SkillSelectorDialogController>());
 		}
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using FatalFight;
 using Host;
 using UnityEngine;
@@ -8,13 +9,13 @@ namespace Game.Tests
 {
 	public class RateTests : MenuTest
 	{
-		// The first episode asks after its sixth level. The map here holds four levels, so the saved
-		// progress also has the two later ones, as the progress of a longer episode would.
-		private static readonly (string, int)[] SixLevelsWon =
+		// The first episode asks after its sixth level.
+		private static readonly (string, int)[] FiveLevelsWon =
 		{
-			("ep1_level_1", 100), ("ep1_level_2", 100), ("ep1_level_3", 100),
-			("ep1_level_4", 100), ("ep1_level_5", 100), ("ep1_level_6", 100)
+			("ep1_level_1", 100), ("ep1_level_2", 100), ("ep1_level_3", 100), ("ep1_level_4", 100), ("ep1_level_5", 100)
 		};
+
+		private static readonly (string, int)[] SixLevelsWon = FiveLevelsWon.Append(("ep1_level_6", 100)).ToArray();
 
 		// Back on the map after a won level, as the combat scene leaves it.
 		private void ReturnFromWonLevel()
@@ -29,14 +30,21 @@ namespace Game.Tests
 			get { return InGameData.Instance.Progress.PlayerProgress.GoldAmount; }
 		}
 
+		// The sixth level also opens a skill: the skill selector shows it first and the prompt waits
+		// until the selector closes.
 		[Fact]
 		public void J06_RatePromptComesAfterItsLevelAndRatingGivesItsGoldOnce()
 		{
-			SaveReturningPlayer(SixLevelsWon);
+			SaveReturningPlayer(FiveLevelsWon);
 			OpenMap();
+
+			WinLevel("ep1_level_6");
+			Assert.Equal(MainMenuController.MainMenuState.Skills, Menu.MenuState);
+			Assert.Equal(new[] { "tornado" }, HighlightedSkills());
+			Assert.Null(Object.FindObjectOfType<SkillTutorialDialog>());
 			Assert.Null(Object.FindObjectOfType<DoYouLikeGameDialog>());
 
-			ReturnFromWonLevel();
+			Run("click CloseButton", "wait 0.5");
 			Assert.NotNull(Object.FindObjectOfType<DoYouLikeGameDialog>());
 			int gold = Gold;
 
@@ -71,7 +79,7 @@ namespace Game.Tests
 		[Fact]
 		public void J06_NoPromptAfterALevelThatIsNotOneOfItsLevels()
 		{
-			SaveReturningPlayer(("ep1_level_1", 100), ("ep1_level_2", 100), ("ep1_level_3", 100), ("ep1_level_4", 100));
+			SaveReturningPlayer(FiveLevelsWon);
 			OpenMap();
 
 			ReturnFromWonLevel();
