@@ -8,7 +8,7 @@ using System.Linq;
 /// </summary>
 public class HitBlockerNote : TutorialNoteBase, IInteractiveObjectListener
 {
-    private MainCharacter _character;
+    protected MainCharacter _character;
     private Enemy _blocker;
     private bool _lockGame;
     private bool _lockLeftHit;
@@ -45,7 +45,7 @@ public class HitBlockerNote : TutorialNoteBase, IInteractiveObjectListener
                     yield break;
                 }
                 yield return null;
-                _blocker = _character.AllInteractiveObjectsInHitFullRange.OfType<Enemy>().FirstOrDefault(IsBlocker);
+                _blocker = FindTarget();
             }
 
             _lockGame = true;
@@ -125,6 +125,14 @@ public class HitBlockerNote : TutorialNoteBase, IInteractiveObjectListener
 
     public void OnInteractiveObjectStarted(IInteractiveObject interactiveObject)
     {
+    }
+
+    /// <summary>
+    /// The enemy the step is about, once one is within the hero's reach: one about to block.
+    /// </summary>
+    protected virtual Enemy FindTarget()
+    {
+        return _character.AllInteractiveObjectsInHitFullRange.OfType<Enemy>().FirstOrDefault(IsBlocker);
     }
 
     /// <summary>
