@@ -1,29 +1,15 @@
-using System.Xml;
-
 namespace FatalFight.Achievement
 {
     /// <summary>
     /// Persistent count of enemies the hero struck down with a weapon in hand. Projectile kills and
     /// instant kills by skills do not count.
     /// </summary>
-    public class EnemyKilledByWeaponAchievementHandler : AchievementHandlerBase<EnemyKilledByWeaponAchievement>
+    public class EnemyKilledByWeaponAchievementHandler : CountingAchievementHandlerBase<EnemyKilledByWeaponAchievement>
     {
-        private int _counter;
-
         /// <summary>
         /// An instant kill is announced just before the kill event of the same victim.
         /// </summary>
         private Unit _instantKillVictim;
-
-        public override string ServerProgress
-        {
-            get { return _counter.ToString(); }
-        }
-
-        public override bool HasContent
-        {
-            get { return true; }
-        }
 
         public override string ProgressName
         {
@@ -32,7 +18,7 @@ namespace FatalFight.Achievement
 
         public override void CheckArrive()
         {
-            IsArrived = _counter >= Profile.KilledEnemiesCount;
+            IsArrived = Counter >= Profile.KilledEnemiesCount;
         }
 
         public override void OnLevelStarted()
@@ -58,36 +44,9 @@ namespace FatalFight.Achievement
                 return;
             }
 
-            _counter++;
+            Counter++;
             IsDirty = true;
             CheckArrive();
-        }
-
-        public override void MergeServerProgress(string progress)
-        {
-            MergeCounter(progress, ref _counter);
-        }
-
-        public override XmlNode CreateNode(XmlDocument document)
-        {
-            var result = base.CreateNode(document);
-
-            var counter = this.SaveProgressData(this.ProgressName, document);
-            counter.Value = _counter.ToString();
-
-            result.Attributes.Append(counter);
-            return result;
-        }
-
-        public override void ReadNode(XmlNode node)
-        {
-            // Reset first; a failed parse leaves 0, and an absent attribute throws inside
-            // LoadProgressData.
-            _counter = 0;
-            base.ReadNode(node);
-
-            string strCounter = this.LoadProgressData(this.ProgressName, node);
-            int.TryParse(strCounter, out _counter);
         }
     }
 }

@@ -1,26 +1,12 @@
-using System.Xml;
-
 namespace FatalFight.Achievement
 {
     /// <summary>
     /// Persistent count of beaten bosses, checked after each level won against a boss and merged
     /// with the server by taking the larger value.
     /// </summary>
-    public class KillBossAchievementHandler : AchievementHandlerBase<BossKillAchievement>
+    public class KillBossAchievementHandler : CountingAchievementHandlerBase<BossKillAchievement>
     {
-        private int _counter;
-
         private bool _isBossKilled;
-
-        public override string ServerProgress
-        {
-            get { return _counter.ToString(); }
-        }
-
-        public override bool HasContent
-        {
-            get { return true; }
-        }
 
         public override string ProgressName
         {
@@ -29,7 +15,7 @@ namespace FatalFight.Achievement
 
         public override void CheckArrive()
         {
-            IsArrived = _counter >= Profile.KilledBossesCount;
+            IsArrived = Counter >= Profile.KilledBossesCount;
         }
 
         public override void OnLevelStarted()
@@ -60,36 +46,9 @@ namespace FatalFight.Achievement
             }
 
             _isBossKilled = false;
-            _counter++;
+            Counter++;
             IsDirty = true;
             CheckArrive();
-        }
-
-        public override void MergeServerProgress(string progress)
-        {
-            MergeCounter(progress, ref _counter);
-        }
-
-        public override XmlNode CreateNode(XmlDocument document)
-        {
-            var result = base.CreateNode(document);
-
-            var counter = this.SaveProgressData(this.ProgressName, document);
-            counter.Value = _counter.ToString();
-
-            result.Attributes.Append(counter);
-            return result;
-        }
-
-        public override void ReadNode(XmlNode node)
-        {
-            // Reset first; a failed parse leaves 0, and an absent attribute throws inside
-            // LoadProgressData.
-            _counter = 0;
-            base.ReadNode(node);
-
-            string strCounter = this.LoadProgressData(this.ProgressName, node);
-            int.TryParse(strCounter, out _counter);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Xml;
 
 namespace FatalFight.Achievement
 {
@@ -7,21 +6,9 @@ namespace FatalFight.Achievement
     /// Persistent count of enemies killed while a combo's buff runs, merged with the server by
     /// taking the larger value.
     /// </summary>
-    public class KilledByComboAchievementHandler : AchievementHandlerBase<KilledByComboAchievement>
+    public class KilledByComboAchievementHandler : CountingAchievementHandlerBase<KilledByComboAchievement>
     {
-        private int _counter;
-
         private readonly List<AbstractBuff> _comboBuffs = new List<AbstractBuff>();
-
-        public override string ServerProgress
-        {
-            get { return _counter.ToString(); }
-        }
-
-        public override bool HasContent
-        {
-            get { return true; }
-        }
 
         public override string ProgressName
         {
@@ -30,7 +17,7 @@ namespace FatalFight.Achievement
 
         public override void CheckArrive()
         {
-            IsArrived = _counter >= Profile.KillCount;
+            IsArrived = Counter >= Profile.KillCount;
         }
 
         public override void OnLevelStarted()
@@ -65,36 +52,9 @@ namespace FatalFight.Achievement
                 return;
             }
 
-            _counter++;
+            Counter++;
             IsDirty = true;
             CheckArrive();
-        }
-
-        public override void MergeServerProgress(string progress)
-        {
-            MergeCounter(progress, ref _counter);
-        }
-
-        public override XmlNode CreateNode(XmlDocument document)
-        {
-            var result = base.CreateNode(document);
-
-            var counter = this.SaveProgressData(this.ProgressName, document);
-            counter.Value = _counter.ToString();
-
-            result.Attributes.Append(counter);
-            return result;
-        }
-
-        public override void ReadNode(XmlNode node)
-        {
-            // Reset first; a failed parse leaves 0, and an absent attribute throws inside
-            // LoadProgressData.
-            _counter = 0;
-            base.ReadNode(node);
-
-            string strCounter = this.LoadProgressData(this.ProgressName, node);
-            int.TryParse(strCounter, out _counter);
         }
     }
 }

@@ -1,25 +1,11 @@
-using System.Xml;
-
 namespace FatalFight.Achievement
 {
     /// <summary>
     /// Persistent count of enemies killed by a projectile (a thrown weapon, an arrow or a reflected
     /// missile), merged with the server by taking the larger value.
     /// </summary>
-    public class KilledByProjectileAchievementHandler : AchievementHandlerBase<KilledByProjectileAchievement>
+    public class KilledByProjectileAchievementHandler : CountingAchievementHandlerBase<KilledByProjectileAchievement>
     {
-        private int _counter;
-
-        public override string ServerProgress
-        {
-            get { return _counter.ToString(); }
-        }
-
-        public override bool HasContent
-        {
-            get { return true; }
-        }
-
         public override string ProgressName
         {
             get { return "KillCount"; }
@@ -27,7 +13,7 @@ namespace FatalFight.Achievement
 
         public override void CheckArrive()
         {
-            IsArrived = _counter >= Profile.KillCount;
+            IsArrived = Counter >= Profile.KillCount;
         }
 
         public override void OnEnemyKilled(Unit killer, Unit opponent, Projectile projectile)
@@ -38,36 +24,9 @@ namespace FatalFight.Achievement
                 return;
             }
 
-            _counter++;
+            Counter++;
             IsDirty = true;
             CheckArrive();
-        }
-
-        public override void MergeServerProgress(string progress)
-        {
-            MergeCounter(progress, ref _counter);
-        }
-
-        public override XmlNode CreateNode(XmlDocument document)
-        {
-            var result = base.CreateNode(document);
-
-            var counter = this.SaveProgressData(this.ProgressName, document);
-            counter.Value = _counter.ToString();
-
-            result.Attributes.Append(counter);
-            return result;
-        }
-
-        public override void ReadNode(XmlNode node)
-        {
-            // Reset first; a failed parse leaves 0, and an absent attribute throws inside
-            // LoadProgressData.
-            _counter = 0;
-            base.ReadNode(node);
-
-            string strCounter = this.LoadProgressData(this.ProgressName, node);
-            int.TryParse(strCounter, out _counter);
         }
     }
 }
