@@ -50,8 +50,14 @@ public class UIGrid : UIWidgetContainer
 	// The children to lay out (the active ones unless hideInactive is off), in the grid's order.
 	public List<Transform> GetChildList()
 	{
+		return ChildList(transform, hideInactive, sorting, onCustomSort);
+	}
+
+	// A layout's children in their order (UITable sorts the same way).
+	internal static List<Transform> ChildList(Transform parent, bool hideInactive, Sorting sorting, Comparison<Transform> onCustomSort)
+	{
 		var list = new List<Transform>();
-		foreach (Transform child in transform)
+		foreach (Transform child in parent)
 		{
 			if (!hideInactive || child.gameObject.activeSelf)
 			{

@@ -40,31 +40,7 @@ public class UITable : UIWidgetContainer
 
 	private List<Transform> GetChildList()
 	{
-		var list = new List<Transform>();
-		foreach (Transform child in transform)
-		{
-			if (!hideInactive || child.gameObject.activeSelf)
-			{
-				list.Add(child);
-			}
-		}
-		Comparison<Transform> compare = null;
-		switch (sorting)
-		{
-			case Sorting.Alphabetic:
-				compare = (a, b) => string.CompareOrdinal(a.name, b.name);
-				break;
-			case Sorting.Horizontal:
-				compare = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x);
-				break;
-			case Sorting.Vertical:
-				compare = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y);
-				break;
-			case Sorting.Custom:
-				compare = onCustomSort;
-				break;
-		}
-		return compare == null ? list : list.OrderBy(t => t, Comparer<Transform>.Create(compare)).ToList();
+		return UIGrid.ChildList(transform, hideInactive, (UIGrid.Sorting)sorting, onCustomSort);
 	}
 
 	// A child's size: that of its widget, if it has one.
