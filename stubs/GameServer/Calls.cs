@@ -283,11 +283,15 @@ namespace GameServer
 		}
 
 		// As ServerController.PurchaseForInGameCurrency did on the device: the price is paid (star
-		// prices are a threshold and real money is not a balance), then the product is given, or the
-		// item is owned when it gives no product.
+		// prices are a threshold), then the product is given, or the item is owned when it gives no
+		// product. A real-money price is refused: that goes through the store and RegisterRealPurchase.
 		private object Purchase(Request request, object[] args)
 		{
 			var purchase = (ProgressMessage.NonSyncedPurchase)args[0];
+			if (IsRealMoney(purchase.Price))
+			{
+				return false;
+			}
 			if (!FirstTime(purchase.Guid))
 			{
 				return true;
@@ -315,6 +319,10 @@ namespace GameServer
 		{
 			var price = args[1] as Price;
 			var products = (Product[])args[2];
+			if (IsRealMoney(price))
+			{
+				return false;
+			}
 			if (!FirstTime(args[3] as string))
 			{
 				return true;
@@ -326,9 +334,14 @@ namespace GameServer
 			});
 		}
 
+		private static bool IsRealMoney(Price price)
+		{
+			return price != null && price.Type == ConsumableType.RealMoney;
+		}
+
 		private static void Pay(PlayerProgress progress, Price price)
 		{
-			if (price != null && price.Type != ConsumableType.LegendaryCoin && price.Type != ConsumableType.RealMoney)
+			if (price != null && price.Type != ConsumableType.LegendaryCoin)
 			{
 				progress.AddConsumable(price.Type, -price.Value);
 			}
@@ -355,11 +368,16 @@ namespace GameServer
 
 		// RegisterRealPurchase and RegisterRealPackPurchase: { productType, purchase, product or
 		// products, orderId, json, signature }, sent after the device checked the receipt. The
-		// purchase is recorded once an order; the device gave itself what it bought (MainShopDialog),
-		// and the server gives the same to the stored progress: the products sent, or the item itself
-		// when there is none.
+		// receipt is checked again with the game's own check (CryptUtils); one that fails gives
+		// nothing. A valid one is recorded once an order; the device gave itself what it bought
+		// (MainShopDialog), and the server gives the same to the stored progress: the products sent,
+		// or the item itself when there is none.
 		private object RegisterRealPurchase(Request request, object[] args)
 		{
+			if (!CryptUtils.IsValidPurchase(args[4] as string, args[5] as string))
+			{
+				return false;
+			}
 			var productType = (ProductType)Convert.ToInt32(args[0]);
 			var purchase = (IngameCurrencyPurchase)Convert.ToInt32(args[1]);
 			Product[] products = args[2] is Product[] ? (Product[])args[2] : args[2] is Product ? new[] { (Product)args[2] } : null;

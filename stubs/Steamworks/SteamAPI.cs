@@ -1,17 +1,17 @@
-// Stand-in for Steamworks.NET's Steamworks.SteamAPI: there is no Steam client here. Init succeeds as
-// a local session, no relaunch is ever needed, and there are no callbacks to run.
+// Stand-in for Steamworks.NET's Steamworks.SteamAPI: there is no Steam client here. Init fails, the
+// launch check asks for a relaunch through Steam (which never comes), and there are no callbacks to run.
 namespace Steamworks
 {
 	public static class SteamAPI
 	{
 		public static bool Init()
 		{
-			return true;
+			return false;
 		}
 
 		public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
 		{
-			return false;
+			return true;
 		}
 
 		public static void RunCallbacks()

@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.WWW: a web request that a coroutine can yield. There is no network
 // here except this machine: a request to a loopback host (localhost, 127.0.0.1, ::1; the game server's
-// stand-in) is sent over HTTP; any other request fails with the error "no network". Either way it is
-// done one frame after it was made (the loop waits for a loopback answer then, so runs repeat).
+// stand-in) is sent over HTTP and follows no redirect; any other request fails with the error "no
+// network". Either way it is done one frame after it was made (the loop waits for a loopback answer
+// then, so runs repeat).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -61,7 +62,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				return _client ?? (_client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = Timeout });
+				return _client ?? (_client = new HttpClient(new SocketsHttpHandler { UseProxy = false, AllowAutoRedirect = false }) { Timeout = Timeout });
 			}
 		}
 
