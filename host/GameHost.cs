@@ -109,12 +109,13 @@ namespace Host
 			EngineLoop.RunFrames(2);
 		}
 
-		// Finds the active object of that name, preferring one that reacts to a click.
+		// Finds the active object of that name, preferring one that reacts to a click. A name with '/'
+		// ends a path of names ("body_17/Action": an Action right below a body_17).
 		public static GameObject FindActive(string name)
 		{
 			var candidates = UnityEngine.Object.FindObjectsOfType<Transform>()
 				.Select(t => t.gameObject)
-				.Where(go => go.name == name && go.activeInHierarchy)
+				.Where(go => (go.name == name || ("/" + PathBelow(null, go.transform)).EndsWith("/" + name)) && go.activeInHierarchy)
 				.ToList();
 			return candidates.FirstOrDefault(go => go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null)
 				?? candidates.FirstOrDefault();

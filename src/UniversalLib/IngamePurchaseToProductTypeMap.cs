@@ -11,6 +11,9 @@ namespace UniversalLib
         {
             { IngameCurrencyPurchase.AD_FREE, ProductType.PACKAGE_REMOVE_ADS },
 
+            { IngameCurrencyPurchase.G_29900, ProductType.GOLD_1 },
+            { IngameCurrencyPurchase.S_10000, ProductType.SILVER_1 },
+
             { IngameCurrencyPurchase.SpecialOffer_paklon, ProductType.PACKAGE_START },
             { IngameCurrencyPurchase.SpecialOffer_farmer, ProductType.PACKAGE_STUDENT },
             { IngameCurrencyPurchase.SpecialOffer_vampire, ProductType.PACKAGE_NINJA },

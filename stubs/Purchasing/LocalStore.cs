@@ -1,7 +1,7 @@
 // Part of the Unity IAP stand-in: the started store (controller and extensions). Every product is on
 // sale at one plain price; a purchase is declined unless StandardPurchasingModule.TestMarkPaid marked
 // it, and then completes through ProcessPurchase with a Google Play style receipt (unsigned: no key
-// exists here); restoring finds nothing.
+// exists here, unless the marking test signs it with its own); restoring finds nothing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,7 +27,8 @@ namespace UnityEngine.Purchasing
 
 		public void InitiatePurchase(Product product)
 		{
-			if (!StandardPurchasingModule.TakePaid(product.definition))
+			Func<string, string> sign = StandardPurchasingModule.TakePaid(product.definition);
+			if (sign == null)
 			{
 				_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 				return;
@@ -42,7 +43,8 @@ namespace UnityEngine.Purchasing
 				{ "purchaseState", 0 },
 				{ "purchaseToken", "local-token-" + transactionId }
 			};
-			var payload = new JObject { { "json", purchase.ToString(Formatting.None) }, { "signature", string.Empty } };
+			var json = purchase.ToString(Formatting.None);
+			var payload = new JObject { { "json", json }, { "signature", sign(json) } };
 			product.transactionID = transactionId;
 			product.receipt = new JObject
 			{

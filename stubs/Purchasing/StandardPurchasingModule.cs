@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing.StandardPurchasingModule: the store itself. It
 // answers unpaid: every purchase is declined, unless a test marked the product paid first.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -7,7 +8,7 @@ namespace UnityEngine.Purchasing
 	public class StandardPurchasingModule
 	{
 		private static StandardPurchasingModule _instance;
-		private static readonly List<string> PaidProducts = new List<string>();
+		private static readonly List<KeyValuePair<string, Func<string, string>>> PaidProducts = new List<KeyValuePair<string, Func<string, string>>>();
 
 		private StandardPurchasingModule()
 		{
@@ -25,10 +26,11 @@ namespace UnityEngine.Purchasing
 		}
 
 		// Test-only hook: the next purchase of this product (its id or store id) is paid and completes
-		// with a receipt. Each call pays for one purchase.
-		public static void TestMarkPaid(string productId)
+		// with a receipt, signed by the test's own signer if it gives one (else unsigned). Each call
+		// pays for one purchase.
+		public static void TestMarkPaid(string productId, Func<string, string> sign = null)
 		{
-			PaidProducts.Add(productId);
+			PaidProducts.Add(new KeyValuePair<string, Func<string, string>>(productId, sign ?? (json => string.Empty)));
 		}
 
 		// Host/test hook: forgets every mark.
@@ -37,9 +39,17 @@ namespace UnityEngine.Purchasing
 			PaidProducts.Clear();
 		}
 
-		internal static bool TakePaid(ProductDefinition definition)
+		// The signer of the purchase's mark, taken; null when the product was not marked paid.
+		internal static Func<string, string> TakePaid(ProductDefinition definition)
 		{
-			return PaidProducts.Remove(definition.id) || PaidProducts.Remove(definition.storeSpecificId);
+			int index = PaidProducts.FindIndex(p => p.Key == definition.id || p.Key == definition.storeSpecificId);
+			if (index < 0)
+			{
+				return null;
+			}
+			Func<string, string> sign = PaidProducts[index].Value;
+			PaidProducts.RemoveAt(index);
+			return sign;
 		}
 	}
 }

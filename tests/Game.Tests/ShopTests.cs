@@ -1,0 +1,280 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using FatalFight.Shop;
+using GameServer;
+using Host;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UniversalLib;
+using Object = UnityEngine.Object;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The shops as the player opens them on the map, with the server's stand-in in-process and the store's
+	// stand-in, which declines what no test marked paid.
+	public class ShopTests : MenuTest
+	{
+		private readonly Server _server = Server.Start();
+
+		public override void Dispose()
+		{
+			_server.Stop();
+			base.Dispose();
+		}
+
+		private static PlayerProgress Progress
+		{
+			get { return InGameData.Instance.Progress.PlayerProgress; }
+		}
+
+		private PlayerProgress ServerProgress
+		{
+			get { return _server.GetProgress(SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer.SocialNetworkId); }
+		}
+
+		private int Calls(string function)
+		{
+			return _server.ReceivedCalls().Count(c => c.FunctionName == function);
+		}
+
+		private static string PopupText
+		{
+			get { return Object.FindObjectOfType<PopupController>().TextLabel.text; }
+		}
+
+		// A returning player (level 1 won, unless other levels are given) with this wallet and these items.
+		private static void SavePlayer(int gold, int silver, IngameCurrencyPurchase[] owned = null, params (string, int)[] levels)
+		{
+			SaveReturningPlayer(levels.Length > 0 ? levels : new[] { ("ep1_level_1", 250) });
+			var progress = new GameProgress();
+			progress.LoadProgress();
+			progress.PlayerProgress.GoldAmount = gold;
+			progress.PlayerProgress.SilverAmount = silver;
+			progress.PlayerProgress.CustomizeationShopItems.PurchasedItems.AddRange(owned ?? new IngameCurrencyPurchase[0]);
+			progress.SaveProgress();
+		}
+
+		// The parts the customization shop's model wears.
+		private static string[] ModelParts()
+		{
+			return Object.FindObjectOfType<CustomizationShop>().GetComponentsInChildren<SkinnedMeshRenderer>().Select(r => r.name).ToArray();
+		}
+
+		// The store's key pair for this test only: the game checks receipts against its public half, and
+		// the returned signer signs a receipt as the store would.
+		private static Func<string, string> TestStoreKey()
+		{
+			var rsa = RSA.Create(2048);
+			BuildSettings.AppVersionProfile.Profile.StorePublicKey = Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo());
+			return json => Convert.ToBase64String(rsa.SignData(Encoding.UTF8.GetBytes(json), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
+		}
+
+		private static CustomizationShopItems Items
+		{
+			get { return Progress.CustomizeationShopItems; }
+		}
+
+		[Fact]
+		public void J35_AnItemBoughtForSilverIsOwnedWornAndToldToTheServer_WithoutTheGoldTheMainShopOpens()
+		{
+			SavePlayer(100, 500);
+			OpenMap();
+
+			Run("click CustomizeShopButton", "wait 0.5", "click BodyTab", "click body_17/Action", "wait 0.5", "click YesButton", "wait 0.5");
+			Assert.Equal(200, Progress.SilverAmount);
+			Assert.Contains(IngameCurrencyPurchase.Body_17, Progress.CustomizeationShopItems.PurchasedItems);
+			Assert.Equal(IngameCurrencyPurchase.Body_17, Progress.CustomizeationShopItems.GetItem(ItemType.Body));
+			Assert.NotNull(GameHost.FindActive("ItemReceivedPopup(Clone)"));
+			Assert.Equal(200, ServerProgress.SilverAmount);
+			Assert.Contains(IngameCurrencyPurchase.Body_17, ServerProgress.CustomizeationShopItems.PurchasedItems);
+
+			Run("click ItemReceivedPopup(Clone)", "wait 1", "click CharactersTab", "click girl/Action");
+			Assert.NotNull(GameHost.FindActive("NoMoneyPopup(Clone)"));
+			Run("wait 1.5");
+			Assert.Equal(MainMenuController.MainMenuState.HealthShop, Menu.MenuState);
+			Assert.Equal(ItemType.Gold, Object.FindObjectOfType<MainShopDialog>().StartType);
+			Assert.Equal(100, Progress.GoldAmount);
+			Assert.DoesNotContain(IngameCurrencyPurchase.Purchase_Character_Girl, Progress.CustomizeationShopItems.PurchasedItems);
+		}
+
+		[Fact]
+		public void J36_OwnedItemIsPreviewedEquippedAndUnequippedOnTheModel_EachCharacterKeepsItsSet_SavedAndSent()
+		{
+			SavePlayer(0, 0, new[] { IngameCurrencyPurchase.Body_17, IngameCurrencyPurchase.Purchase_Character_Girl });
+			OpenMap();
+
+			Run("click CustomizeShopButton", "wait 0.5", "click BodyTab", "click body_17", "wait 0.1");
+			Assert.Equal(new[] { "Body_17" }, ModelParts());
+			Assert.Null(Items.GetItem(ItemType.Body));
+
+			Run("click body_17/Action", "wait 0.1");
+			Assert.Equal(IngameCurrencyPurchase.Body_17, Items.GetItem(ItemType.Body));
+			Assert.Equal(new[] { "Body_17" }, ModelParts());
+			Run("click body_17/Action", "wait 0.1");
+			Assert.Null(Items.GetItem(ItemType.Body));
+			Assert.Empty(ModelParts());
+
+			Run("click body_17/Action", "click CharactersTab", "click girl/Action", "wait 0.1");
+			Assert.Equal(IngameCurrencyPurchase.Purchase_Character_Girl, Items.CurrentChatacter);
+			Assert.Null(Items.GetItem(ItemType.Body));
+			Assert.Empty(ModelParts());
+
+			Run("click monk/Action", "wait 0.5");
+			Assert.Equal(IngameCurrencyPurchase.Monk, Items.CurrentChatacter);
+			Assert.Equal(new[] { "Body_17" }, ModelParts());
+			Assert.Equal(IngameCurrencyPurchase.Body_17, ServerProgress.CustomizeationShopItems.GetItem(ItemType.Body));
+
+			Run("click ExitButton", "quit");
+			var saved = new GameProgress();
+			saved.LoadProgress();
+			Assert.Equal(IngameCurrencyPurchase.Body_17, saved.PlayerProgress.CustomizeationShopItems.GetItem(ItemType.Body));
+			Assert.Empty(saved.PlayerProgress.CustomizeationShopItems.EquipedCharacterItems[IngameCurrencyPurchase.Purchase_Character_Girl]);
+		}
+
+		[Fact]
+		public void J37_GateKeyAndGoldPackGoToTheStoreWhichDeclines_LivesForGoldAreTakenGrantedAndSent()
+		{
+			SavePlayer(100, 0, null, ("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100));
+			OpenMap();
+
+			Run("click ep1_gate", "wait 0.5", "click shop_gate_key", "wait 0.5");
+			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
+			Assert.False(Selector("ep1_gate").GetComponent<Gate>().IsOpened);
+
+			Run("click YesButton", "click CloseButton", "wait 0.5", "click Medal", "wait 0.5", "click LivesTab", "click shop_lives_pack", "click YesButton", "wait 0.5");
+			Assert.Equal(90, Progress.GoldAmount);
+			Assert.Equal(10, Progress.LivesCount);
+			Assert.Equal(1, Calls("Purchase"));
+			Assert.Equal(90, ServerProgress.GoldAmount);
+			Assert.Equal(10, ServerProgress.LivesCount);
+
+			Run("click ItemReceivedPopup(Clone)", "wait 1", "click GoldTab", "click shop_gold_pack", "wait 0.5");
+			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
+			Assert.Equal(90, Progress.GoldAmount);
+			Assert.Equal(0, Calls("RegisterRealPurchase"));
+		}
+
+		[Fact]
+		public void J38_OfferShowsOnALaterStartWithItsCountdown_BuyingGoesToTheStoreWhichDeclines()
+		{
+			SavePlayer(0, 0);
+			PlayerPrefs.SetString(SpecialOfferController.NotFirstStart, "1");
+			GameHost.Start();
+			Run("wait 2");
+
+			var offer = Object.FindObjectOfType<SpecialOffersDialog>();
+			Assert.NotNull(offer);
+			Assert.Matches(@"^\d\d:\d\d$", GameHost.FindActive("Countdown/Time").GetComponent<UILabel>().text);
+			Assert.NotEqual("00:00", GameHost.FindActive("Countdown/Time").GetComponent<UILabel>().text);
+
+			Run("click BuyButton", "wait 0.5");
+			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
+			Assert.NotNull(SpecialOffersDialog.Instance);
+			Assert.Equal(0, Progress.GoldAmount);
+			Assert.DoesNotContain(IngameCurrencyPurchase.WalletOfferPurchased, Progress.CustomizeationShopItems.PurchasedItems);
+			Assert.Equal(0, Calls("RegisterRealPackPurchase") + Calls("RegisterRealPurchase"));
+		}
+
+		[Fact]
+		public void J39_RestoreAsksTheStoreWhichRestoresNothingAndNothingIsGranted()
+		{
+			SavePlayer(0, 0);
+			OpenMap();
+			Assert.True(BillingController.Instance.IsInitialized);
+
+			bool? restored = null;
+			InGameData.Instance.Progress.RestoreProducts(result => restored = result);
+			Run("wait 1");
+
+			Assert.True(restored);
+			Assert.Empty(BillingController.Instance.RestoredProducts);
+			Assert.Empty(Progress.RestoredProducts);
+			Assert.False(Progress.InfinityLives);
+			Assert.False(AdController.IsAdsDisabled);
+		}
+
+		[Fact]
+		public void J49_RemoveAdsGoesThroughThePopupAndTheGoldShopToTheStore_DeclinedTheAdsStay()
+		{
+			SavePlayer(0, 0);
+			OpenMap();
+
+			Run("click RemoveAdsButton", "wait 0.5", "click ShopButton", "wait 0.5");
+			Assert.Equal(ItemType.Gold, Object.FindObjectOfType<MainShopDialog>().StartType);
+			Run("click NoAdsButton", "wait 0.5");
+
+			Assert.False(AdController.IsAdsDisabled);
+			Assert.NotNull(GameHost.FindActive("NoAdsButton"));
+			Assert.Equal(0, Calls("RegisterRealPurchase"));
+			Run("click CloseButton", "wait 0.5");
+			Assert.NotNull(GameHost.FindActive("RemoveAdsButton"));
+		}
+
+		[Fact]
+		public void PaidPurchaseIsGrantedOnce_RemovesAds_IsLogged()
+		{
+			SavePlayer(0, 0);
+			OpenMap();
+			StandardPurchasingModule.TestMarkPaid("fatal_fight.gold_pack1", TestStoreKey());
+
+			Run("click Medal", "wait 0.5", "click GoldTab", "click shop_gold_pack", "wait 0.5");
+			Assert.Equal(29900, Progress.GoldAmount);
+			Assert.NotNull(GameHost.FindActive("ItemReceivedPopup(Clone)"));
+			Assert.True(AdController.IsAdsDisabled);
+			Assert.Contains("LOCAL.", AesEncryptor.Decrypt(PlayerPrefs.GetString("FatalFightBillingData"), "BillingData"));
+
+			Run("click ItemReceivedPopup(Clone)", "wait 1", "click shop_gold_pack", "wait 0.5");
+			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
+			Assert.Equal(29900, Progress.GoldAmount);
+			Assert.Equal(1, Calls("RegisterRealPurchase"));
+			Assert.Equal(29900, ServerProgress.GoldAmount);
+		}
+
+		[Fact]
+		public void NotEnoughMoneyTakesNothing_AnOwnedItemIsNotPaidTwice_APackOfLivesSellsAgain()
+		{
+			SavePlayer(25, 0, new[] { IngameCurrencyPurchase.Body_17 });
+			OpenMap();
+			var results = new System.Collections.Generic.List<BillingController.PurchaseResult>();
+
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.Purchase_Character_Girl, results.Add);
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.Body_17, results.Add);
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.Lives_Pack_1, results.Add);
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.Lives_Pack_1, results.Add);
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.Lives_Pack_1, results.Add);
+			Run("wait 0.5");
+
+			Assert.Equal(new[] { BillingController.PurchaseResult.NotEnoughCurrency, BillingController.PurchaseResult.Success,
+				BillingController.PurchaseResult.Success, BillingController.PurchaseResult.Success, BillingController.PurchaseResult.NotEnoughCurrency }, results);
+			Assert.Equal(5, Progress.GoldAmount);
+			Assert.Equal(0, Progress.SilverAmount);
+			Assert.Equal(new[] { IngameCurrencyPurchase.Helmet_1, IngameCurrencyPurchase.Body_17 }, Progress.CustomizeationShopItems.PurchasedItems.Where(p => p != IngameCurrencyPurchase.Monk));
+			Assert.Equal(2, Calls("Purchase"));
+			Assert.Equal(5, ServerProgress.GoldAmount);
+			Assert.Equal(0, ServerProgress.SilverAmount);
+		}
+
+		[Fact]
+		public void DeclinedOrUnsignedPurchaseGrantsNothing()
+		{
+			SavePlayer(0, 0);
+			OpenMap();
+			var results = new System.Collections.Generic.List<BillingController.PurchaseResult>();
+
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.SpecialOffer_paklon, results.Add);
+			StandardPurchasingModule.TestMarkPaid("fatal_fight.remove_ads");
+			BillingController.Instance.Purchase(IngameCurrencyPurchase.AD_FREE, results.Add);
+			Run("wait 0.5");
+
+			Assert.Equal(new[] { BillingController.PurchaseResult.StoreReject, BillingController.PurchaseResult.StoreReject }, results);
+			Assert.Equal(0, Progress.GoldAmount);
+			Assert.False(AdController.IsAdsDisabled);
+			Assert.DoesNotContain(IngameCurrencyPurchase.SpecialOffer_paklon, Progress.CustomizeationShopItems.PurchasedItems);
+			Assert.False(PlayerPrefs.HasKey("FatalFightBillingData"));
+			Assert.Equal(0, Calls("RegisterRealPurchase") + Calls("RegisterRealPackPurchase"));
+		}
+	}
+}
