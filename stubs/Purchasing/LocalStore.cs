@@ -1,7 +1,7 @@
 // Part of the Unity IAP stand-in: the started store (controller and extensions). Every product is on
 // sale at one plain price; a purchase is declined unless StandardPurchasingModule.TestMarkPaid marked
 // it, and then completes through ProcessPurchase with a Google Play style receipt (unsigned: no key
-// exists here, unless the marking test signs it with its own); restoring finds nothing.
+// exists here); restoring finds nothing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,8 +27,7 @@ namespace UnityEngine.Purchasing
 
 		public void InitiatePurchase(Product product)
 		{
-			Func<string, string> sign = StandardPurchasingModule.TakePaid(product.definition);
-			if (sign == null)
+			if (!StandardPurchasingModule.TakePaid(product.definition))
 			{
 				_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 				return;
@@ -43,8 +42,7 @@ namespace UnityEngine.Purchasing
 				{ "purchaseState", 0 },
 				{ "purchaseToken", "local-token-" + transactionId }
 			};
-			var json = purchase.ToString(Formatting.None);
-			var payload = new JObject { { "json", json }, { "signature", sign(json) } };
+			var payload = new JObject { { "json", purchase.ToString(Formatting.None) }, { "signature", string.Empty } };
 			product.transactionID = transactionId;
 			product.receipt = new JObject
 			{

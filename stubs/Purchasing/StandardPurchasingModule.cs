@@ -1,6 +1,5 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing.StandardPurchasingModule: the store itself. It
 // answers unpaid: every purchase is declined, unless a test marked the product paid first.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -8,7 +7,7 @@ namespace UnityEngine.Purchasing
 	public class StandardPurchasingModule
 	{
 		private static StandardPurchasingModule _instance;
-		private static readonly List<KeyValuePair<string, Func<string, string>>> PaidProducts = new List<KeyValuePair<string, Func<string, string>>>();
+		private static readonly List<string> PaidProducts = new List<string>();
 
 		private StandardPurchasingModule()
 		{
@@ -26,11 +25,10 @@ namespace UnityEngine.Purchasing
 		}
 
 		// Test-only hook: the next purchase of this product (its id or store id) is paid and completes
-		// with a receipt, signed by the test's own signer if it gives one (else unsigned). Each call
-		// pays for one purchase.
-		public static void TestMarkPaid(string productId, Func<string, string> sign = null)
+		// with a receipt. Each call pays for one purchase.
+		public static void TestMarkPaid(string productId)
 		{
-			PaidProducts.Add(new KeyValuePair<string, Func<string, string>>(productId, sign ?? (json => string.Empty)));
+			PaidProducts.Add(productId);
 		}
 
 		// Host/test hook: forgets every mark.
@@ -39,17 +37,9 @@ namespace UnityEngine.Purchasing
 			PaidProducts.Clear();
 		}
 
-		// The signer of the purchase's mark, taken; null when the product was not marked paid.
-		internal static Func<string, string> TakePaid(ProductDefinition definition)
+		internal static bool TakePaid(ProductDefinition definition)
 		{
-			int index = PaidProducts.FindIndex(p => p.Key == definition.id || p.Key == definition.storeSpecificId);
-			if (index < 0)
-			{
-				return null;
-			}
-			Func<string, string> sign = PaidProducts[index].Value;
-			PaidProducts.RemoveAt(index);
-			return sign;
+			return PaidProducts.Remove(definition.id) || PaidProducts.Remove(definition.storeSpecificId);
 		}
 	}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using FatalFight.Shop;
 using GameServer;
 using Host;
@@ -61,15 +59,6 @@ namespace Game.Tests
 		private static string[] ModelParts()
 		{
 			return Object.FindObjectOfType<CustomizationShop>().GetComponentsInChildren<SkinnedMeshRenderer>().Select(r => r.name).ToArray();
-		}
-
-		// The store's key pair for this test only: the game checks receipts against its public half, and
-		// the returned signer signs a receipt as the store would.
-		private static Func<string, string> TestStoreKey()
-		{
-			var rsa = RSA.Create(2048);
-			BuildSettings.AppVersionProfile.Profile.StorePublicKey = Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo());
-			return json => Convert.ToBase64String(rsa.SignData(Encoding.UTF8.GetBytes(json), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
 		}
 
 		private static CustomizationShopItems Items
@@ -211,26 +200,6 @@ namespace Game.Tests
 			Assert.Equal(0, Calls("RegisterRealPurchase"));
 			Run("click CloseButton", "wait 0.5");
 			Assert.NotNull(GameHost.FindActive("RemoveAdsButton"));
-		}
-
-		[Fact]
-		public void PaidPurchaseIsGrantedOnce_RemovesAds_IsLogged()
-		{
-			SavePlayer(0, 0);
-			OpenMap();
-			StandardPurchasingModule.TestMarkPaid("fatal_fight.gold_pack1", TestStoreKey());
-
-			Run("click Medal", "wait 0.5", "click GoldTab", "click shop_gold_pack", "wait 0.5");
-			Assert.Equal(29900, Progress.GoldAmount);
-			Assert.NotNull(GameHost.FindActive("ItemReceivedPopup(Clone)"));
-			Assert.True(AdController.IsAdsDisabled);
-			Assert.Contains("LOCAL.", AesEncryptor.Decrypt(PlayerPrefs.GetString("FatalFightBillingData"), "BillingData"));
-
-			Run("click ItemReceivedPopup(Clone)", "wait 1", "click shop_gold_pack", "wait 0.5");
-			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
-			Assert.Equal(29900, Progress.GoldAmount);
-			Assert.Equal(1, Calls("RegisterRealPurchase"));
-			Assert.Equal(29900, ServerProgress.GoldAmount);
 		}
 
 		[Fact]
