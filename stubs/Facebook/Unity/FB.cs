@@ -1,6 +1,7 @@
-// Stand-in for the Facebook SDK's Facebook.Unity.FB: no network. Init completes at once, login signs
-// in one local user with a local token, Graph API calls answer at once with empty-but-valid JSON (the
-// user's profile, no friends, the scores this run posted), and shares and app requests succeed.
+// Stand-in for the Facebook SDK's Facebook.Unity.FB: no network. As the SDK does, every call answers on
+// a later frame. Login signs in one local user with a local token (unless a test has the user turn it
+// down); Graph API calls answer with what this run gave the stand-in (the user's profile, the friends
+// a test added, the scores posted); shares, photo uploads and app requests succeed and are kept.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,9 +18,43 @@ namespace Facebook.Unity
 		private const string LocalUserName = "Player";
 		private const string LocalToken = "local-facebook-access-token";
 
+		private class Friend
+		{
+			public string Id;
+			public string FirstName;
+			public string PictureUrl;
+			public bool Installed;
+		}
+
 		// Score posted through "/me/scores", by user id.
 		private static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
+		private static readonly List<Friend> Friends = new List<Friend>();
+		private static readonly List<string> PostList = new List<string>();
+		private static readonly List<string> RequestList = new List<string>();
 		private static int _lastObjectId;
+
+		// Host/test hook: the user turns the login dialog down.
+		public static bool DeclineLogin { get; set; }
+
+		// Host/test read-outs: the links shared and the Graph paths posted to, in order; the ids that
+		// app requests went to.
+		public static IReadOnlyList<string> Posts
+		{
+			get { return PostList; }
+		}
+
+		public static IReadOnlyList<string> RequestedIds
+		{
+			get { return RequestList; }
+		}
+
+		// Host/test hook: a friend of the local user (again to change one), who plays the game when
+		// installed.
+		public static void AddFriend(string id, string firstName, string pictureUrl, bool installed)
+		{
+			Friends.RemoveAll(f => f.Id == id);
+			Friends.Add(new Friend { Id = id, FirstName = firstName, PictureUrl = pictureUrl ?? "", Installed = installed });
+		}
 
 		public static string AppId
 		{
@@ -48,15 +83,23 @@ namespace Facebook.Unity
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
-			IsInitialized = true;
-			if (onInitComplete != null)
+			Later(() =>
 			{
-				onInitComplete();
-			}
+				IsInitialized = true;
+				if (onInitComplete != null)
+				{
+					onInitComplete();
+				}
+			});
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
+			if (DeclineLogin)
+			{
+				Answer(callback, new Result(new JObject { { "cancelled", true } }.ToString(Formatting.None)));
+				return;
+			}
 			var granted = permissions == null ? new List<string>() : permissions.ToList();
 			var token = new AccessToken(LocalToken, LocalUserId, DateTime.UtcNow.AddDays(60), granted);
 			AccessToken.CurrentAccessToken = token;
@@ -88,12 +131,13 @@ namespace Facebook.Unity
 		public static void API<TForm>(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, TForm formData)
 			where TForm : WWWForm
 		{
-			Answer(callback, Graph(query, method, null));
+			Answer(callback, Graph(query, method, new Dictionary<string, string>()));
 		}
 
 		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null,
 			FacebookDelegate<IShareResult> callback = null)
 		{
+			PostList.Add(contentURL == null ? "" : contentURL.ToString());
 			Answer(callback, new Result(new JObject { { "postId", LocalUserId + "_" + NextObjectId() } }.ToString(Formatting.None)));
 		}
 
@@ -101,6 +145,7 @@ namespace Facebook.Unity
 			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
 			FacebookDelegate<IAppRequestResult> callback = null)
 		{
+			RequestList.AddRange(to ?? new string[0]);
 			var raw = new JObject
 			{
 				{ "request", NextObjectId() },
@@ -130,8 +175,27 @@ namespace Facebook.Unity
 		{
 			if (callback != null)
 			{
-				callback(result);
+				Later(() => callback(result));
 			}
+		}
+
+		// Runs the answer at the start of the next frame; an exception in it is logged, as Unity does.
+		private static void Later(Action answer)
+		{
+			Action once = null;
+			once = () =>
+			{
+				EngineLoop.FrameStarted -= once;
+				try
+				{
+					answer();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			};
+			EngineLoop.FrameStarted += once;
 		}
 
 		private static string NextObjectId()
@@ -166,6 +230,7 @@ namespace Facebook.Unity
 				}
 				else
 				{
+					PostList.Add(path);
 					answer = new JObject { { "id", NextObjectId() } };
 				}
 			}
@@ -187,9 +252,19 @@ namespace Facebook.Unity
 				});
 				answer = new JObject { { "data", new JArray(entries) } };
 			}
+			else if (path == "me/friends" || path == "me/invitable_friends")
+			{
+				var entries = Friends.Where(f => f.Installed == (path == "me/friends")).Select(f => new JObject
+				{
+					{ "id", f.Id },
+					{ "first_name", f.FirstName },
+					{ "installed", f.Installed },
+					{ "picture", new JObject { { "data", new JObject { { "url", f.PictureUrl } } } } }
+				});
+				answer = new JObject { { "data", new JArray(entries) } };
+			}
 			else
 			{
-				// Friend lists and anything else: an empty list.
 				answer = new JObject { { "data", new JArray() } };
 			}
 			return new Result(answer.ToString(Formatting.None));
