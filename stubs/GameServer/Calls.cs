@@ -201,6 +201,10 @@ namespace GameServer
 		private void Store(Request request, PlayerProgress progress)
 		{
 			Player player = request.Player;
+			if (player.Progress != null && progress.GoldAmount >= player.Progress.GoldAmount + player.UntakenFriends.Count * GoldPerInvitedFriend)
+			{
+				player.UntakenFriends.Clear();
+			}
 			if (player.Progress == null || Text(player.Progress) != Text(progress))
 			{
 				player.Progress = progress;
@@ -607,8 +611,9 @@ namespace GameServer
 		}
 
 		// { Facebook friends }: gold for each friend the player invited (PlayerProgress.
-		// InvitedFacebookFriendsIds) who plays now, once a friend; the device adds the gold when the
-		// player takes it, and so does the stored progress.
+		// InvitedFacebookFriendsIds) who plays now, once a friend. The game asks at every Facebook
+		// login too, but only InvitedFriendsDialog hands the gold over (the device adds it), so a
+		// friend's gold is answered to every call until the device's progress holds it (Store).
 		private object FBFriendToAward(Request request, object[] args)
 		{
 			Player me = request.Player;
@@ -619,7 +624,6 @@ namespace GameServer
 			{
 				return awards;
 			}
-			var pictures = new List<string>();
 			foreach (string friendId in me.FacebookFriends)
 			{
 				Player friend = State.Find(ServerState.FacebookPrefix + friendId);
@@ -629,14 +633,10 @@ namespace GameServer
 					continue;
 				}
 				me.AwardedFriends.Add(friendId);
-				pictures.Add(friend.FacebookPictureUrl);
+				me.UntakenFriends.Add(friendId);
 			}
-			if (pictures.Count > 0)
-			{
-				awards.GoldReceived = pictures.Count * GoldPerInvitedFriend;
-				awards.LastFriendIconsUrls = pictures.ToArray();
-				Change(request, progress => progress.AddConsumable(ConsumableType.Gold, awards.GoldReceived));
-			}
+			awards.GoldReceived = me.UntakenFriends.Count * GoldPerInvitedFriend;
+			awards.LastFriendIconsUrls = me.UntakenFriends.Select(id => State.Find(ServerState.FacebookPrefix + id).FacebookPictureUrl).ToArray();
 			return awards;
 		}
 

@@ -56,6 +56,8 @@ namespace GameServer
 
 		public List<string> FacebookFriends = new List<string>();
 		public List<string> AwardedFriends = new List<string>();
+		// Awarded friends whose gold the device has not taken yet.
+		public List<string> UntakenFriends = new List<string>();
 		public Dictionary<int, LevelScore> Scores = new Dictionary<int, LevelScore>();
 		public List<RealPurchase> RealPurchases = new List<RealPurchase>();
 		public List<Feedback> Feedbacks = new List<Feedback>();

@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using Facebook.Unity;
 using GameServer;
 using Host;
 using UnityEngine;
+using UniversalLib;
+using UniversalLib.Messages;
 using Xunit;
 
 namespace Game.Tests
@@ -33,6 +36,28 @@ namespace Game.Tests
 		private string[] CallsSince(int count)
 		{
 			return _server.ReceivedCalls().Skip(count).Select(c => c.FunctionName).ToArray();
+		}
+
+		// Another player's device: its calls in one message under its own ids, as the game sends them.
+		private void FromAnotherDevice(string facebookId, params RpcCall[] calls)
+		{
+			var message = new RpcMessage { DeviceId = "device-" + facebookId, FacebookId = facebookId, RpcCalls = calls.ToList() };
+			using (var client = new HttpClient())
+			{
+				client.PostAsync(_server.Url, new ByteArrayContent(message.Serialize())).Result.EnsureSuccessStatusCode();
+			}
+		}
+
+		// A Facebook friend starts playing: the friend signs in to Facebook in the game on another device.
+		private void FriendJoins(string id, string name, params RpcCall[] calls)
+		{
+			FB.AddFriend(id, name, "", true);
+			FromAnotherDevice(id, new[] { new RpcCall("SetFacebookData", null, new object[] { id, name, "" }) }.Concat(calls).ToArray());
+		}
+
+		private static int Gold
+		{
+			get { return InGameData.Instance.Progress.PlayerProgress.GoldAmount; }
 		}
 
 		private static string FacebookButtonSprite()
@@ -108,6 +133,54 @@ namespace Game.Tests
 			InGameData.Instance.SyncProgress();
 			Run("wait 1");
 			Assert.NotEqual(MainMenuController.MainMenuState.Popup, Menu.MenuState);
+		}
+
+		[Fact]
+		public void J43_PostsScreenshotsAndInvitesGoThroughFacebook()
+		{
+			SaveReturningPlayer();
+			FB.AddFriend("2001", "Ann", "", false);
+			FB.AddFriend("2002", "Bob", "", false);
+			OpenMap();
+			bool? failed = null;
+
+			Facebook.PostToWall(null, error => failed = error != null);
+			Run("wait 0.5");
+			Assert.True(Facebook.IsLoggedIn);
+			Assert.False(failed);
+			Assert.Equal(new[] { "market://details?id=fatal.fight" }, FB.Posts);
+
+			Facebook.ShareScreenshot();
+			Run("wait 0.2");
+			UnityEngine.Object.FindObjectOfType<UIInput>().value = "my score";
+			Run("click ShareButton", "wait 0.2");
+			Assert.Equal("me/photos", FB.Posts.Last());
+
+			Run("click GiftsButton", "wait 1", "click InviteButton", "wait 0.5");
+			Assert.Equal(MainMenuController.MainMenuState.FriendsInviteDialog, Menu.MenuState);
+			Run("click InviteButton", "wait 0.5");
+			Assert.Equal(new[] { "2001", "2002" }, FB.RequestedIds);
+			Assert.Equal(new[] { "2001", "2002" }, InGameData.Instance.Progress.PlayerProgress.InvitedFacebookFriendsIds);
+		}
+
+		[Fact]
+		public void InvitedFriendWhoJoinedGivesTheirGoldOnce()
+		{
+			SaveReturningPlayer();
+			FB.AddFriend("2001", "Ann", "", false);
+			OpenMap();
+			InGameData.Instance.Progress.PlayerProgress.InvitedFacebookFriendsIds.Add("2001");
+			Run("click GiftsButton", "wait 1", "click CloseButton", "wait 0.5");
+			int gold = Gold;
+
+			FriendJoins("2001", "Ann");
+			Run("click GiftsButton", "wait 1", "click InviteButton", "wait 0.5");
+			Assert.Equal(gold + Calls.GoldPerInvitedFriend, Gold);
+
+			InGameData.Instance.SyncProgress();
+			Run("wait 1", "click CloseButton", "wait 0.5", "click GiftsButton", "wait 1", "click CloseButton", "wait 0.5");
+			Assert.Equal(gold + Calls.GoldPerInvitedFriend, Gold);
+			Assert.Equal(Gold, _server.GetProgress(FacebookId).GoldAmount);
 		}
 	}
 }

@@ -137,7 +137,7 @@ namespace Facebook.Unity
 		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null,
 			FacebookDelegate<IShareResult> callback = null)
 		{
-			PostList.Add(contentURL == null ? "" : contentURL.ToString());
+			PostList.Add(contentURL == null ? "" : contentURL.OriginalString);
 			Answer(callback, new Result(new JObject { { "postId", LocalUserId + "_" + NextObjectId() } }.ToString(Formatting.None)));
 		}
 
