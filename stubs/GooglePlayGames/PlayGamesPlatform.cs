@@ -1,6 +1,6 @@
 // Stand-in for Google Play Games' GooglePlayGames.PlayGamesPlatform: the Play Games social platform.
 // Activate makes it UnityEngine.Social's platform; its one local player signs in at once; its
-// screens show nothing.
+// screens show nothing (Social notes them).
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -62,6 +62,7 @@ namespace GooglePlayGames
 
 		public void ShowLeaderboardUI(string leaderboardId)
 		{
+			Social.ShowLeaderboardUI(leaderboardId);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Social: the active social platform (Game Center by default, Google
 // Play Games once PlayGamesPlatform.Activate ran). Its local player signs in at once; scores and
 // achievement progress reported in this run are kept (the best of each) and acknowledged; the
-// platform screens show nothing.
+// platform screens show nothing and are noted.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -12,6 +12,7 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
 		private static readonly Dictionary<string, double> Progress = new Dictionary<string, double>();
+		private static readonly List<string> Screens = new List<string>();
 		private static ILocalUser _localUser;
 
 		public static ILocalUser localUser
@@ -31,12 +32,20 @@ namespace UnityEngine
 			get { return Progress; }
 		}
 
+		// Host/test read-out: the platform screens shown, in order ("achievements", "leaderboards", or
+		// the id of the one leaderboard shown).
+		public static IReadOnlyList<string> ShownScreens
+		{
+			get { return Screens; }
+		}
+
 		// Host/test hook: back to the default platform, signed out, nothing reported.
 		public static void ResetStandIn()
 		{
 			_localUser = null;
 			Scores.Clear();
 			Progress.Clear();
+			Screens.Clear();
 		}
 
 		internal static void Activate(ILocalUser platformUser)
@@ -77,10 +86,17 @@ namespace UnityEngine
 
 		public static void ShowAchievementsUI()
 		{
+			Screens.Add("achievements");
 		}
 
 		public static void ShowLeaderboardUI()
 		{
+			Screens.Add("leaderboards");
+		}
+
+		internal static void ShowLeaderboardUI(string leaderboardId)
+		{
+			Screens.Add(leaderboardId);
 		}
 	}
 }

@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Facebook.Unity;
 using GameServer;
 using Host;
@@ -19,6 +22,7 @@ namespace Game.Tests
 		private const string LoginPromptKey = "bn92hb02n96b94h3o4i696hv";
 		private const string TokenKey = "FacebookNetwork.AccessToken";
 		private const string FacebookId = "100000000000001";
+		private const string PictureServer = "http://localhost:7490/";
 
 		private readonly Server _server = Server.Start();
 
@@ -51,8 +55,60 @@ namespace Game.Tests
 		// A Facebook friend starts playing: the friend signs in to Facebook in the game on another device.
 		private void FriendJoins(string id, string name, params RpcCall[] calls)
 		{
-			FB.AddFriend(id, name, "", true);
-			FromAnotherDevice(id, new[] { new RpcCall("SetFacebookData", null, new object[] { id, name, "" }) }.Concat(calls).ToArray());
+			FB.AddFriend(id, name, PictureServer + id, true);
+			FromAnotherDevice(id, new[] { Call("SetFacebookData", id, name, PictureServer + id) }.Concat(calls).ToArray());
+		}
+
+		private static RpcCall Call(string name, params object[] args)
+		{
+			return new RpcCall(name, null, args);
+		}
+
+		// Players' pictures, served on this machine as Facebook's picture server would (any path, a
+		// blank image).
+		private static HttpListener ServePictures()
+		{
+			var pictures = new HttpListener();
+			pictures.Prefixes.Add(PictureServer);
+			pictures.Start();
+			Task.Run(() =>
+			{
+				while (pictures.IsListening)
+				{
+					try
+					{
+						HttpListenerContext context = pictures.GetContext();
+						context.Response.OutputStream.Write(new byte[8], 0, 8);
+						context.Response.Close();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+				}
+			});
+			return pictures;
+		}
+
+		// The program ends and starts again with what it saved (PlayerPrefs, its files, the server's state).
+		private void Restart()
+		{
+			string data = Application.persistentDataPath;
+			PlayerPrefs.FilePath = Path.Combine(data, "PlayerPrefs.json");
+			PlayerPrefs.Save();
+			EngineLoop.Reset();
+			StaticState.Restore();
+			EngineLoop.PersistentDataPath = data;
+			PlayerPrefs.FilePath = Path.Combine(data, "PlayerPrefs.json");
+			PlayerPrefs.Load();
+			GameHost.Start();
+		}
+
+		// The rows the open leaderboard shows: place, name, score, and whether it is the player's.
+		private static string[] Rows()
+		{
+			return GameHost.FindActive("Grid").GetComponentsInChildren<PlayerHighscoreItem>()
+				.Select(r => r.PlaceLabel.text + " " + (r.Highlight.activeSelf ? "me" : r.NameLabel.text) + " " + r.ScoreLabel.text).ToArray();
 		}
 
 		private static int Gold
@@ -181,6 +237,55 @@ namespace Game.Tests
 			Run("wait 1", "click CloseButton", "wait 0.5", "click GiftsButton", "wait 1", "click CloseButton", "wait 0.5");
 			Assert.Equal(gold + Calls.GoldPerInvitedFriend, Gold);
 			Assert.Equal(Gold, _server.GetProgress(FacebookId).GoldAmount);
+		}
+
+		[Fact]
+		public void J44_GooglePlaySignsInAtTheStartItsButtonsOpenThePlatformScreensAndAWinPostsTheGlobalScore()
+		{
+			SaveReturningPlayer();
+			OpenMap();
+			Assert.True(SocialNetworkManager.GooglePlayController.IsLoggedIn);
+			Assert.Equal(1, PlayerPrefs.GetInt("LoggedToGooglePlay"));
+			Assert.NotNull(_server.GetProgress(Social.localUser.id));
+
+			Run("click HighScoresButton", "click AchievementsButton");
+			Assert.Equal(new[] { "YOUR_LEADERBOARD_ID", "achievements" }, Social.ShownScreens);
+
+			WinLevel("ep1_level_1");
+			Assert.Equal(InGameData.Instance.Progress.PlayerProgress.Score, Social.ReportedScores["YOUR_LEADERBOARD_ID"]);
+		}
+
+		[Fact]
+		public void J45_LevelLeaderboardShowsDailyOverallAndFriendsRowsAndFriendsProgressShowsOnTheMap()
+		{
+			using (ServePictures())
+			{
+				SaveReturningPlayer(("ep1_level_1", 300));
+				var annProgress = new PlayerProgress();
+				annProgress.OnDeserialized();
+				annProgress.Progress["ep1_level_3"] = new LevelProgressData("ep1_level_3", 100, true, false);
+				FriendJoins("2001", "Ann", Call("SetLeaderboardScore", 500L, new string[0], 1),
+					Call("SyncPlayerProgress", annProgress, ProgressHandling.UseBackupProgress));
+				FromAnotherDevice("3001", Call("SetFacebookData", "3001", "Carl", PictureServer + "carl"),
+					Call("SetLeaderboardScore", 900L, new string[0], 1));
+				GameHost.Start();
+				Run("wait 2", "click FacebookButton", "wait 1");
+
+				Restart();
+				FB.AddFriend("2001", "Ann", PictureServer + "2001", true);
+				Run("wait 2", "click PlayButton", "wait 1");
+				UITexture[] annIcons = Selector("ep1_level_3").GetComponentsInChildren<UITexture>();
+				Assert.True(annIcons[0].enabled && annIcons[0].mainTexture != null);
+				Assert.All(annIcons.Skip(1), icon => Assert.False(icon.enabled));
+				Assert.All(Selector("ep1_level_1").GetComponentsInChildren<UITexture>(), icon => Assert.False(icon.enabled));
+
+				Run("click ep1_level_1", "wait 1");
+				Assert.Equal(new[] { "1 Carl 900", "2 Ann 500", "3 me 0" }, Rows());
+				Run("click DailyTab", "wait 0.2");
+				Assert.Equal(new[] { "1 Carl 900", "2 Ann 500", "3 me 0" }, Rows());
+				Run("click FriendsTab", "wait 0.2");
+				Assert.Equal(new[] { "1 Ann 500", "2 me 0" }, Rows());
+			}
 		}
 	}
 }

@@ -72,12 +72,16 @@ namespace Facebook.Unity
 			}
 		}
 
-		// Host/test hook: back to not initialized, signed out, no scores.
+		// Host/test hook: back to not initialized, signed out, nothing given or kept.
 		public static void ResetStandIn()
 		{
 			IsInitialized = false;
+			DeclineLogin = false;
 			AccessToken.CurrentAccessToken = null;
 			Scores.Clear();
+			Friends.Clear();
+			PostList.Clear();
+			RequestList.Clear();
 			_lastObjectId = 0;
 		}
 
