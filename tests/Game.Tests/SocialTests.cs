@@ -148,6 +148,12 @@ namespace Game.Tests
 			Assert.False(EncryptedPlayerPrefs.HasKey(TokenKey));
 			Assert.Equal(0, PlayerPrefs.GetInt("LoggedToFacebook"));
 			Assert.Equal("Social_Off", FacebookButtonSprite());
+
+			Run("click PlayButton", "wait 1");
+			Menu.ShowAskFacebookLoginDialog();
+			Run("click FacebookButton", "wait 1");
+			Assert.True(Facebook.IsLoggedIn);
+			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
 		}
 
 		[Fact]
