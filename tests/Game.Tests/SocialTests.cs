@@ -94,12 +94,13 @@ namespace Game.Tests
 		private void Restart()
 		{
 			string data = Application.persistentDataPath;
-			PlayerPrefs.FilePath = Path.Combine(data, "PlayerPrefs.json");
+			string prefs = Path.Combine(data, "PlayerPrefs.json");
+			PlayerPrefs.FilePath = prefs;
 			PlayerPrefs.Save();
 			EngineLoop.Reset();
 			StaticState.Restore();
 			EngineLoop.PersistentDataPath = data;
-			PlayerPrefs.FilePath = Path.Combine(data, "PlayerPrefs.json");
+			PlayerPrefs.FilePath = prefs;
 			PlayerPrefs.Load();
 			GameHost.Start();
 		}
@@ -119,6 +120,15 @@ namespace Game.Tests
 		private static string FacebookButtonSprite()
 		{
 			return GameHost.FindActive("FacebookButton").GetComponent<UISprite>().spriteName;
+		}
+
+		// Logged out: no token or login kept for the next start, and the start screen's button shows it.
+		private static void AssertLoggedOut()
+		{
+			Assert.False(Facebook.IsLoggedIn);
+			Assert.False(EncryptedPlayerPrefs.HasKey(TokenKey));
+			Assert.Equal(0, PlayerPrefs.GetInt("LoggedToFacebook"));
+			Assert.Equal("Social_Off", FacebookButtonSprite());
 		}
 
 		[Fact]
@@ -143,11 +153,8 @@ namespace Game.Tests
 
 			Run("click FacebookButton", "wait 1");
 
-			Assert.False(Facebook.IsLoggedIn);
+			AssertLoggedOut();
 			Assert.Null(Facebook.CurrentPlayer);
-			Assert.False(EncryptedPlayerPrefs.HasKey(TokenKey));
-			Assert.Equal(0, PlayerPrefs.GetInt("LoggedToFacebook"));
-			Assert.Equal("Social_Off", FacebookButtonSprite());
 
 			Run("click PlayButton", "wait 1");
 			Menu.ShowAskFacebookLoginDialog();
@@ -167,11 +174,8 @@ namespace Game.Tests
 
 			Run("click FacebookButton", "wait 1");
 
-			Assert.False(Facebook.IsLoggedIn);
+			AssertLoggedOut();
 			Assert.False(Facebook.IsLoggingIn);
-			Assert.False(EncryptedPlayerPrefs.HasKey(TokenKey));
-			Assert.Equal(0, PlayerPrefs.GetInt("LoggedToFacebook"));
-			Assert.Equal("Social_Off", FacebookButtonSprite());
 			Assert.DoesNotContain("SetFacebookData", CallsSince(received));
 		}
 
