@@ -166,7 +166,7 @@ public class UIMedal : MonoBehaviour
 			{
 				this.SetInstant(LiveController.Instance.Lives);
 			}
-			this.SetPartsCount(LiveController.Instance.Lives, false, false);
+			this.SetPartsCount(LiveController.Instance.Lives, false, UIMedal.InstatLiveInitialization);
 		}
 		UIMedal.InstatLiveInitialization = false;
 	}
