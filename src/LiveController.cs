@@ -369,7 +369,7 @@ public class LiveController : MonoBehaviour
 
         // The flag is cleared first so one unfinished combat costs exactly one life.
         OnCombatEnded();
-        DecreaseLive();
+        OnLiveLost();
         CheckLives();
         if (InGameData.Instance != null && InGameData.Instance.Progress != null)
         {

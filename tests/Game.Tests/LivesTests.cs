@@ -208,7 +208,8 @@ namespace Game.Tests
 		[Fact]
 		public void LeavingTheProgramMidFightCostsALifeAtTheNextStart_AFinishedFightDoesNot()
 		{
-			SaveReturningPlayer(("ep1_level_1", 250));
+			// Lives have been full for an hour: the lost life's time starts at the loss.
+			SavePlayer(p => p.LastLiveUpdateTime = DateTime.UtcNow.AddHours(-1));
 			OpenMap();
 			Run("wait 1");
 			EnterLevel("ep1_level_2");
