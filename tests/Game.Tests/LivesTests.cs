@@ -24,10 +24,13 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		private void Advance(TimeSpan span)
+		// Moves both clocks on, then runs the frames in which the game polls them (once a second for
+		// lives, once a minute for stamina).
+		private void Advance(TimeSpan span, string wait = "wait 1.5")
 		{
 			var offset = UnbiasedTime.Offset += span;
 			_server.UtcClock = () => DateTime.UtcNow + offset;
+			Run(wait);
 		}
 
 		// Quits the program and starts it again on the same device (the PlayerPrefs file, which the
@@ -139,10 +142,8 @@ namespace Game.Tests
 			Assert.Equal(4, _server.GetProgress(SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer.SocialNetworkId).LivesCount);
 
 			Advance(TimeSpan.FromSeconds(300));
-			Run("wait 1.5");
 			Assert.Matches("^04:5\\d$", MapLabel("Medal/Timer/Time"));
 			Advance(TimeSpan.FromSeconds(300));
-			Run("wait 1.5");
 			Assert.Equal(5, Lives.Lives);
 			Assert.Equal("5/5", MapLabel("Medal/Lives"));
 			Assert.False(GameHost.FindActive("Medal").GetComponentInChildren<UITimeLabel>().Active);
@@ -159,21 +160,16 @@ namespace Game.Tests
 			OpenMap();
 
 			Advance(TimeSpan.FromSeconds(599));
-			Run("wait 1.5");
 			Assert.Equal(1, Lives.Lives);
 			Advance(TimeSpan.FromSeconds(901));
-			Run("wait 1.5");
 			Assert.Equal(3, Lives.Lives);
 			Advance(TimeSpan.FromSeconds(300));
-			Run("wait 1.5");
 			Assert.Equal(4, Lives.Lives);
 			Advance(TimeSpan.FromHours(2));
-			Run("wait 1.5");
 			Assert.Equal(5, Lives.Lives);
 
 			Lives.OnLiveLost();
 			Advance(TimeSpan.FromSeconds(599));
-			Run("wait 1.5");
 			Assert.Equal(4, Lives.Lives);
 			Assert.Equal("4/5", MapLabel("Medal/Lives"));
 		}
@@ -239,11 +235,9 @@ namespace Game.Tests
 			var stamina = StaminaController.Instance;
 			Assert.Equal(0, stamina.StaminaAmount);
 
-			Advance(TimeUtility.TimeToNewDay - TimeSpan.FromMinutes(1));
-			Run("wait 61");
+			Advance(TimeUtility.TimeToNewDay - TimeSpan.FromMinutes(1), "wait 61");
 			Assert.Equal(0, stamina.StaminaAmount);
-			Advance(TimeSpan.FromMinutes(2));
-			Run("wait 61");
+			Advance(TimeSpan.FromMinutes(2), "wait 61");
 			Assert.Equal(2, stamina.StaminaAmount);
 
 			Run("wait 1");
@@ -256,11 +250,9 @@ namespace Game.Tests
 			Run("wait 1");
 			Assert.Equal(new[] { "UseConsumable", "UseConsumable", "UseConsumable" }, CallsSince(received));
 
-			Advance(TimeSpan.FromHours(20));
-			Run("wait 61");
+			Advance(TimeSpan.FromHours(20), "wait 61");
 			Assert.Equal(0, stamina.StaminaAmount);
-			Advance(TimeSpan.FromHours(4));
-			Run("wait 61");
+			Advance(TimeSpan.FromHours(4), "wait 61");
 			Assert.Equal(2, stamina.StaminaAmount);
 		}
 
