@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZentaRia.Utility;
+using UniversalLib.Messages;
 using UnityEngine;
 
 
@@ -48,7 +49,15 @@ namespace QuestAndEvents
         /// </summary>
         public static bool RewardAvailable
         {
-            get { return _availableQuests.Values.Any(q => q.CanBeCompleted && q.Reward != null && q.Reward.Enabled); }
+            get { return _availableQuests.Values.Any(IsRewardAvailable); }
+        }
+
+        /// <summary>
+        /// True when the quest is done and its reward is enabled.
+        /// </summary>
+        public static bool IsRewardAvailable(Quest quest)
+        {
+            return quest.CanBeCompleted && quest.Reward != null && quest.Reward.Enabled;
         }
 
         /// <summary>
@@ -111,6 +120,29 @@ namespace QuestAndEvents
             {
                 SaveProgress();
             }
+        }
+
+        /// <summary>
+        /// Gives one of the reward's consumable for the day's done quest of this difficulty; the
+        /// quest then leaves the day's quests, so its reward is given once. False when nothing is
+        /// given.
+        /// </summary>
+        public static bool TakeReward(QuestDifficulty difficulty)
+        {
+            Quest quest;
+            if (!_availableQuests.TryGetValue(difficulty, out quest) || !IsRewardAvailable(quest))
+            {
+                return false;
+            }
+
+            _availableQuests.Remove(difficulty);
+            SaveProgress();
+            DropController.AddConsumables(new List<ProgressMessage.ConsumableData>
+            {
+                new ProgressMessage.ConsumableData { Type = quest.Reward.TypeConsumable, AddedAmount = 1 }
+            });
+            InGameData.Instance.SaveProgress();
+            return true;
         }
 
         /// <summary>

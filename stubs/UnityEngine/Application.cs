@@ -23,10 +23,8 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.LinuxPlayer; }
-		}
+		// Test hook: a test may play as another platform (Unity's is read-only).
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
 		public static SystemLanguage systemLanguage
 		{

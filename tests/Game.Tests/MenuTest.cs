@@ -22,12 +22,13 @@ namespace Game.Tests
 			return LevelSelector.AllLevelSelectors.Single(ls => ls.LevelName == level);
 		}
 
-		// A returning player: the tutorial is done, today's quests were seen, and the given levels
+		// A returning player: the tutorial is done, today's quests were seen (none is left), and the given levels
 		// are won with these scores.
 		protected static void SaveReturningPlayer(params (string Level, int Score)[] levels)
 		{
 			GameTuturialController.IsTutorialComplete = true;
 			QuestAndEvents.QuestSystem.FirstLogin = false;
+			EncryptedPlayerPrefs.SetObject("getQuestTime", System.DateTime.UtcNow);
 
 			var progress = new GameProgress();
 			progress.CreateEmptyProgress();
