@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Application: reports this machine (a Linux player, not the editor);
-// Quit asks the host to stop.
+// Stand-in for Unity's UnityEngine.Application: reports this machine (a Linux player, not the editor;
+// a test may play as another platform); Quit asks the host to stop.
 using System;
 using System.IO;
 
