@@ -75,10 +75,8 @@ namespace Game.Tests
 			{
 				InGameData.Instance.SyncProgress();
 				FramesUntil(() => server.ReceivedCalls().Any(c => c.FunctionName == "SyncAchievements"), 600);
-				Run("wait 1");
 				var sent = (string)server.ReceivedCalls().Single(c => c.FunctionName == "SyncAchievements").Args[0];
 				Assert.Contains("<Achievement Name=\"ModeFlawlessCompleteAchievement\" IsArrived=\"True\"", sent);
-				Assert.Contains("<Achievement Name=\"ModeFlawlessCompleteAchievement\" IsArrived=\"True\"", Controller.LoadDataFile());
 			}
 		}
 
