@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Application: reports this machine (a Linux player, not the editor);
-// Quit asks the host to stop.
+// Stand-in for Unity's UnityEngine.Application: reports this machine (a Linux player, not the editor;
+// a test may play as another platform); Quit asks the host to stop.
 using System;
 using System.IO;
 
@@ -23,10 +23,8 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.LinuxPlayer; }
-		}
+		// Test hook: a test may play as another platform (Unity's is read-only).
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
 		public static SystemLanguage systemLanguage
 		{
