@@ -99,8 +99,7 @@ namespace Game.Tests
 		[Fact]
 		public void J31_ANewPlayersWonLevelAndCurrenciesAreThereAtTheNextStart_SavedUnderTheDevicesKey()
 		{
-			GameTuturialController.IsTutorialComplete = true;
-			QuestAndEvents.QuestSystem.FirstLogin = false;
+			SkipTutorialAndTodaysQuests();
 			OpenMap();
 			Assert.Equal(5, Lives.Lives);
 			Assert.Equal("5/5", MapLabel("Medal/Lives"));
@@ -259,8 +258,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnOldXmlSaveIsReadAtTheStartAndReplacedByTheNewOne()
 		{
-			GameTuturialController.IsTutorialComplete = true;
-			QuestAndEvents.QuestSystem.FirstLogin = false;
+			SkipTutorialAndTodaysQuests();
 			EncryptedPlayerPrefs.SetObject("GameProgress",
 				"<?xml version=\"1.0\" encoding=\"utf-16\"?>" +
 				"<PlayerProgress xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">" +

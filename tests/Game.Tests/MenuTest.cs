@@ -26,9 +26,7 @@ namespace Game.Tests
 		// are won with these scores.
 		protected static void SaveReturningPlayer(params (string Level, int Score)[] levels)
 		{
-			GameTuturialController.IsTutorialComplete = true;
-			QuestAndEvents.QuestSystem.FirstLogin = false;
-			EncryptedPlayerPrefs.SetObject("getQuestTime", System.DateTime.UtcNow);
+			SkipTutorialAndTodaysQuests();
 
 			var progress = new GameProgress();
 			progress.CreateEmptyProgress();
@@ -38,6 +36,14 @@ namespace Game.Tests
 				progress.AddProgress(new LevelProgressData(level.Level, level.Score, true, true));
 			}
 			progress.SaveProgress();
+		}
+
+		// The tutorial is done and today's quests were seen (none is left).
+		protected static void SkipTutorialAndTodaysQuests()
+		{
+			GameTuturialController.IsTutorialComplete = true;
+			QuestAndEvents.QuestSystem.FirstLogin = false;
+			EncryptedPlayerPrefs.SetObject("getQuestTime", System.DateTime.UtcNow);
 		}
 
 		// Starts the program and leaves the start screen for the map, as the player does.
