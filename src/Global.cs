@@ -279,6 +279,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 	private void InitInputControllers() {
 		var touchController = gameObject.AddComponent<TouchController>();
 		_inputControllers.Add(touchController);
+		_inputControllers.Add(gameObject.AddComponent<KeyboardController>());
 
 		if (BuildSettings.AppVersionProfile.Profile.ServerType != ServerController.ServerType.Production) {
 			var autoController = gameObject.AddComponent<AutoController>();

@@ -1,11 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// Polls no input each frame; only the base listener list and gating apply.
+/// Taps from the keyboard or gamepad: Rewired's left and right hit actions, at most one a frame.
 /// </summary>
 public class KeyboardController : InputcontrollerBase
 {
     protected override void OnUpdate()
     {
+        if (InputHelper.LeftHitDown)
+        {
+            OnLeftTouch();
+        }
+        else if (InputHelper.RightHitDown)
+        {
+            OnRightTouch();
+        }
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for FMOD's Unity integration FMODUnity.RuntimeManager: makes event instances and holds the
-// low-level system; nothing is loaded and nothing plays.
+// low-level system; nothing is loaded and nothing plays. The instances made are kept, in order, for
+// tests to read.
+using System.Collections.Generic;
 using FMOD.Studio;
 
 namespace FMODUnity
@@ -7,6 +9,13 @@ namespace FMODUnity
 	public static class RuntimeManager
 	{
 		private static readonly FMOD.System LowLevel = new FMOD.System();
+		private static readonly List<EventInstance> Created = new List<EventInstance>();
+
+		// Test read-out: every event instance made in this run.
+		public static IReadOnlyList<EventInstance> Instances
+		{
+			get { return Created; }
+		}
 
 		public static FMOD.System LowlevelSystem
 		{
@@ -15,7 +24,9 @@ namespace FMODUnity
 
 		public static EventInstance CreateInstance(string path)
 		{
-			return new EventInstance(path);
+			var instance = new EventInstance(path);
+			Created.Add(instance);
+			return instance;
 		}
 	}
 }

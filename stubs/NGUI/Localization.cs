@@ -1,9 +1,12 @@
 // Stand-in for NGUI's Localization: the key table of the game's texts. A table is a dictionary of
-// key -> one text per language, whose "KEY" row names the languages. When none is loaded (none
-// ships), Get returns the key itself and the current language is the only known one. Changing the
-// language sends OnLocalize to every script in the scene.
+// key -> one text per language, whose "KEY" row names the languages. It is read on first use from
+// the asset "Localization" under Resources (Localization.json: {"KEY": [languages], key: [texts]}),
+// as NGUI reads its Localization asset. With no table, the current language is the only known one.
+// Changing the language sends OnLocalize to every script in the scene.
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using Newtonsoft.Json;
 using UnityEngine;
 
 public static class Localization
@@ -11,13 +14,19 @@ public static class Localization
 	private static Dictionary<string, string[]> mDictionary = new Dictionary<string, string[]>();
 	private static string[] mLanguages;
 	private static string mLanguage;
+	private static bool mLoaded;
 
 	// Host hook as well: setting a table loads it (its "KEY" row names the languages).
 	public static Dictionary<string, string[]> dictionary
 	{
-		get { return mDictionary; }
+		get
+		{
+			Load();
+			return mDictionary;
+		}
 		set
 		{
+			mLoaded = true;
 			mDictionary = value ?? new Dictionary<string, string[]>();
 			mLanguages = mDictionary.TryGetValue("KEY", out var names) ? names : null;
 		}
@@ -25,7 +34,25 @@ public static class Localization
 
 	public static string[] knownLanguages
 	{
-		get { return mLanguages ?? new[] { language }; }
+		get
+		{
+			Load();
+			return mLanguages ?? new[] { language };
+		}
+	}
+
+	private static void Load()
+	{
+		if (mLoaded)
+		{
+			return;
+		}
+		mLoaded = true;
+		string file = Path.Combine(Resources.Root, "Localization.json");
+		if (File.Exists(file))
+		{
+			dictionary = JsonConvert.DeserializeObject<Dictionary<string, string[]>>(File.ReadAllText(file));
+		}
 	}
 
 	public static string language
@@ -52,22 +79,19 @@ public static class Localization
 
 	public static bool Exists(string key)
 	{
-		return key != null && mDictionary.ContainsKey(key);
+		return key != null && dictionary.ContainsKey(key);
 	}
 
-	// The key's text in the current language; the key itself when there is none.
+	// The key's text in the current language, else in the first language (as NGUI falls back); the
+	// key itself when the table has no such key.
 	public static string Get(string key)
 	{
-		if (key == null)
+		if (key == null || !dictionary.TryGetValue(key, out var texts) || texts.Length == 0)
 		{
-			return null;
+			return key;
 		}
-		int index = mLanguages == null ? -1 : System.Array.IndexOf(mLanguages, language);
-		if (index >= 0 && mDictionary.TryGetValue(key, out var texts) && index < texts.Length && texts[index] != null)
-		{
-			return texts[index];
-		}
-		return key;
+		int index = System.Array.IndexOf(knownLanguages, language);
+		return index >= 0 && index < texts.Length && !string.IsNullOrEmpty(texts[index]) ? texts[index] : texts[0];
 	}
 
 	private static void Broadcast(string message)
@@ -109,5 +133,6 @@ public static class Localization
 		mDictionary = new Dictionary<string, string[]>();
 		mLanguages = null;
 		mLanguage = null;
+		mLoaded = false;
 	}
 }

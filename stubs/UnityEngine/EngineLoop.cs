@@ -1,6 +1,6 @@
 // Part of the stand-in engine, for the host: runs frames as Unity's player loop does (scene loads,
-// Start, Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred destruction), with a
-// fixed time step, and resets the engine's state between tests.
+// Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, then deferred destruction),
+// with a fixed time step, and resets the engine's state between tests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,6 +119,16 @@ namespace UnityEngine
 			}
 		}
 
+		// Host hook: the player leaves the game (true) or comes back to it (false); every script gets
+		// OnApplicationPause, as Unity sends it.
+		public static void PauseApplication(bool paused)
+		{
+			foreach (var behaviour in Behaviours())
+			{
+				Lifecycle.Send(behaviour, "OnApplicationPause", paused);
+			}
+		}
+
 		internal static void DestroySceneObjects()
 		{
 			foreach (var go in SceneObjects().Where(o => o.transform.parent == null && !o.dontDestroyOnLoad).ToList())
@@ -159,6 +169,11 @@ namespace UnityEngine
 			if (lateUpdate != null)
 			{
 				mono.lateUpdate = (Action)Delegate.CreateDelegate(typeof(Action), mono, lateUpdate);
+			}
+			var onGUI = Lifecycle.FindMessage(mono.GetType(), "OnGUI");
+			if (onGUI != null)
+			{
+				mono.onGUI = (Action)Delegate.CreateDelegate(typeof(Action), mono, onGUI);
 			}
 		}
 
@@ -279,6 +294,14 @@ namespace UnityEngine
 				if (mono.lateUpdate != null && mono.started && mono.isActiveAndEnabled)
 				{
 					Call(mono.lateUpdate);
+				}
+			}
+			// Immediate-mode GUI: one pass a frame, after LateUpdate.
+			foreach (var mono in behaviours)
+			{
+				if (mono.onGUI != null && mono.started && mono.isActiveAndEnabled)
+				{
+					Call(mono.onGUI);
 				}
 			}
 			Coroutines.ResumeEndOfFrame();

@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal bool messagesResolved;
 		internal System.Action update;
 		internal System.Action lateUpdate;
+		internal System.Action onGUI;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{

@@ -176,7 +176,7 @@ namespace Game.Tests
 
 			Run("click PauseButton", "wait 0.5", "click RestartButton");
 			var dialog = GameHost.FindActive("LeaveDialogContainer(Clone)").GetComponent<LeaveDialogController>();
-			Assert.Equal("restart_combat_message", dialog.Message.text);
+			Assert.Equal("Restarting costs a life.", dialog.Message.text);
 			Assert.Equal("5/5", dialog.LiveCounter.text);
 			Run("click YesButton", "wait 2");
 			Assert.Equal(4, LiveController.Instance.Lives);
@@ -186,7 +186,7 @@ namespace Game.Tests
 
 			Run("click PauseButton", "wait 0.5", "click MenuButton");
 			dialog = GameHost.FindActive("LeaveDialogContainer(Clone)").GetComponent<LeaveDialogController>();
-			Assert.Equal("leave_combat_message", dialog.Message.text);
+			Assert.Equal("You will lose a life.", dialog.Message.text);
 			Assert.Equal("4/5", dialog.LiveCounter.text);
 			Run("click YesButton", "wait 2");
 			Assert.Equal("Map", SceneManager.activeSceneName);

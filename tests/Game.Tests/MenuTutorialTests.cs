@@ -50,10 +50,10 @@ namespace Game.Tests
 			SceneManager.LoadScene("Map");
 			Run("wait 0.5");
 			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
-			Assert.Equal("teach_this_is_map_1", Object.FindObjectOfType<TutorialGuiNote>().Note.text);
+			Assert.Equal("This is the map of your journey.", Object.FindObjectOfType<TutorialGuiNote>().Note.text);
 
 			Run("wait 2");
-			Assert.Equal("teach_this_is_map_2", Object.FindObjectOfType<TutorialGuiNote>().Note.text);
+			Assert.Equal("Tap the next level to fight on.", Object.FindObjectOfType<TutorialGuiNote>().Note.text);
 			Run("wait 2.5");
 			Assert.Null(Object.FindObjectOfType<TutorialGuiNote>());
 		}

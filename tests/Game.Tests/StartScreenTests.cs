@@ -34,7 +34,7 @@ namespace Game.Tests
 
 			Run("key Escape", "wait 0.2");
 			Assert.Equal(MainMenuController.MainMenuState.QuitDialog, Menu.MenuState);
-			Assert.Equal("quit_question", GameHost.FindActive("Text").GetComponent<UILabel>().text);
+			Assert.Equal("Do you really want to quit?", GameHost.FindActive("Text").GetComponent<UILabel>().text);
 
 			Run("key Escape", "wait 0.2");
 			Assert.Equal(MainMenuController.MainMenuState.MainMenu, Menu.MenuState);
