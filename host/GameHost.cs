@@ -82,11 +82,6 @@ namespace Host
 				case "quit":
 					Application.Quit();
 					break;
-				// The player leaves the game for another app, or comes back to it.
-				case "app" when argument == "pause" || argument == "resume":
-					EngineLoop.PauseApplication(argument == "pause");
-					EngineLoop.RunFrames(2);
-					break;
 				default:
 					output.WriteLine("Commands: wait <seconds>, tap left|right, key <KeyCode>, click <object name>, show, quit");
 					break;

@@ -1,5 +1,5 @@
 // Stand-in for Unity Ads' UnityEngine.Advertisements.Advertisement: every placement is ready, and an ad
-// shows nothing and reports itself finished at once.
+// shows nothing (it says so in the log) and reports itself finished at once.
 using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
@@ -32,6 +32,7 @@ namespace UnityEngine.Advertisements
 		public static void Show(string placementId, ShowOptions showOptions)
 		{
 			Shown.Add(placementId);
+			Debug.Log("Ad shown: " + placementId);
 			if (showOptions != null && showOptions.resultCallback != null)
 			{
 				showOptions.resultCallback(ShowResult.Finished);

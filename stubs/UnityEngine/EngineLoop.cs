@@ -119,16 +119,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Host hook: the player leaves the game (true) or comes back to it (false); every script gets
-		// OnApplicationPause, as Unity sends it.
-		public static void PauseApplication(bool paused)
-		{
-			foreach (var behaviour in Behaviours())
-			{
-				Lifecycle.Send(behaviour, "OnApplicationPause", paused);
-			}
-		}
-
 		internal static void DestroySceneObjects()
 		{
 			foreach (var go in SceneObjects().Where(o => o.transform.parent == null && !o.dontDestroyOnLoad).ToList())
