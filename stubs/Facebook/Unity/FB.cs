@@ -109,8 +109,17 @@ namespace Facebook.Unity
 			Answer(callback, new Result(raw.ToString(Formatting.None)));
 		}
 
+		private static readonly List<string> AppEvents = new List<string>();
+
+		// Test read-out: the app events logged in this run.
+		public static IReadOnlyList<string> LoggedAppEvents
+		{
+			get { return AppEvents; }
+		}
+
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
+			AppEvents.Add(logEvent);
 		}
 
 		public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
