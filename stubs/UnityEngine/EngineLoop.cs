@@ -1,6 +1,6 @@
 // Part of the stand-in engine, for the host: runs frames as Unity's player loop does (scene loads,
-// Start, Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred destruction), with a
-// fixed time step, and resets the engine's state between tests.
+// Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, then deferred destruction),
+// with a fixed time step, and resets the engine's state between tests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -160,6 +160,11 @@ namespace UnityEngine
 			{
 				mono.lateUpdate = (Action)Delegate.CreateDelegate(typeof(Action), mono, lateUpdate);
 			}
+			var onGUI = Lifecycle.FindMessage(mono.GetType(), "OnGUI");
+			if (onGUI != null)
+			{
+				mono.onGUI = (Action)Delegate.CreateDelegate(typeof(Action), mono, onGUI);
+			}
 		}
 
 		private static void Call(Action action)
@@ -279,6 +284,14 @@ namespace UnityEngine
 				if (mono.lateUpdate != null && mono.started && mono.isActiveAndEnabled)
 				{
 					Call(mono.lateUpdate);
+				}
+			}
+			// Immediate-mode GUI: one pass a frame, after LateUpdate.
+			foreach (var mono in behaviours)
+			{
+				if (mono.onGUI != null && mono.started && mono.isActiveAndEnabled)
+				{
+					Call(mono.onGUI);
 				}
 			}
 			Coroutines.ResumeEndOfFrame();
