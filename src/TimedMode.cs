@@ -146,6 +146,8 @@ public class TimedMode : GameModeBase<TimedModeProfile>
         if (damage <= 0)
             return;
 
+        _timer -= damage * Profile.HurtFine;
+
         if (TimeModeWidget.Instance != null)
             TimeModeWidget.Instance.Hurt();
 
