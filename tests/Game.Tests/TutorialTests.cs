@@ -35,8 +35,8 @@ namespace Game.Tests
 
 		// A new player's Play goes to the tutorial level. Its notes come in the profile's order: the
 		// hero's bubble, the enemy's bubble, the hit (a tap on the wrong side does nothing), the health
-		// bar, the blocker, the fight; each holds the game until the right action. The end saves that
-		// the tutorial was done and leads to the map.
+		// bar, the blocker, the projectile, the fight; each holds the game until the right action. The
+		// end saves that the tutorial was done and leads to the map.
 		[Fact]
 		public void J52_FirstStartPlaysTheTutorial_EachNoteWaitsForTheRightAction_ThenTheMap()
 		{
@@ -97,6 +97,15 @@ namespace Game.Tests
 			Assert.False(Tutorial.IsEnemiesLocked);
 			Assert.Null(Finger);
 			PlayUntil(() => blocker.IsDead);
+
+			// A shooter's projectile in reach holds the game; only its side strikes it.
+			Assert.True(FramesUntil(() => Finger != null, 600));
+			var projectile = Global.AllInteractiveObjects.OfType<Projectile>().Single();
+			var side = Hero.GetOrientationTo(projectile);
+			Assert.True(Tutorial.IsEnemiesLocked && Tutorial.IsLeftTouchLocked == (side != UnitBase.Side.Left));
+			Run(Tap(side), "wait 0.2");
+			Assert.True(projectile.IsDead);
+			Assert.Null(Finger);
 			Assert.True(Tutorial.IsRunning);
 
 			// The last note sends the player to fight; the tutorial ends with the level.
