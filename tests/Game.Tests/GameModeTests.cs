@@ -93,11 +93,12 @@ namespace Game.Tests
 			Assert.Equal(new[] { "6", "5", "4", "3", "2", "1", "0" }, counts);
 		}
 
-		// From the map: the weapon level's start dialog, the preloader, then the fight.
+		// From the map (past the gate and ep2_level_6): the weapon level's start dialog, the preloader,
+		// then the fight.
 		[Fact]
 		public void J26_WeaponLevelFromTheMap_TheWeaponDoesNotBreakAndEnemiesSpeedUp()
 		{
-			SaveReturningPlayer(("ep2_level_6", 100));
+			SaveReturningPlayer(("ep1_gate", 0), ("ep2_level_6", 100));
 			OpenMap();
 			Run("click ep2_level_7", "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
 			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
