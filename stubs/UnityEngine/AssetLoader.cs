@@ -89,7 +89,9 @@ namespace UnityEngine
 			return type == "GameObject" || type == "UnityEngine.GameObject" || json["components"] != null || json["children"] != null;
 		}
 
-		internal static Object LoadAssetFile(string file, string assetName)
+		// created sees a data asset before its fields are set, so assets that refer to each other load
+		// (as in Unity).
+		internal static Object LoadAssetFile(string file, string assetName, Action<Object> created = null)
 		{
 			var json = JObject.Parse(File.ReadAllText(file));
 			var context = new Context { Source = file };
@@ -100,7 +102,7 @@ namespace UnityEngine
 				go.name = assetName;
 				return go;
 			}
-			var asset = CreateAsset(json, typeof(Object), context);
+			var asset = CreateAsset(json, typeof(Object), context, created);
 			if (asset != null)
 			{
 				asset.name = assetName;
@@ -221,7 +223,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static Object CreateAsset(JObject json, Type expected, Context context)
+		private static Object CreateAsset(JObject json, Type expected, Context context, Action<Object> created = null)
 		{
 			var typeName = (string)json["$type"];
 			var type = typeName == null ? expected : FindType(typeName);
@@ -231,6 +233,7 @@ namespace UnityEngine
 				return null;
 			}
 			var asset = (Object)Activator.CreateInstance(type, true);
+			created?.Invoke(asset);
 			Populate(asset, json, context);
 			return asset;
 		}

@@ -68,7 +68,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			var asset = AssetLoader.LoadAssetFile(file, Path.GetFileNameWithoutExtension(file));
+			var asset = AssetLoader.LoadAssetFile(file, Path.GetFileNameWithoutExtension(file), a => Loaded[path.ToLowerInvariant()] = a);
 			Loaded[path.ToLowerInvariant()] = asset;
 			return asset;
 		}

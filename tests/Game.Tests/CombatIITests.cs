@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Levels ep2_level_1..6 as a player plays them: taps land one at a time, each once the hero is
+	// free again, since a tap during a hit starts that hit over.
+	public class CombatIITests : CombatTest
+	{
+		protected static bool CanTap
+		{
+			get { return !Hero.IsMissed && Hero.CurrentState != Unit.UnitState.Attack; }
+		}
+
+		// Plays until the condition holds, tapping a side with something in reach that the filter
+		// accepts.
+		protected void TapUntil(Func<bool> condition, int maxFrames = 3000, Func<IInteractiveObject, bool> accept = null)
+		{
+			for (int i = 0; i < maxFrames && !condition(); i++)
+			{
+				var side = new[] { UnitBase.Side.Left, UnitBase.Side.Right }.FirstOrDefault(s => InReach(s) != null && (accept == null || accept(InReach(s))));
+				var target = InReach(side);
+				if (target != null && (accept == null || accept(target)) && CanTap)
+				{
+					Run(Tap(side));
+				}
+				else
+				{
+					Frames(1);
+				}
+			}
+		}
+
+		private static Projectile EnemyProjectile
+		{
+			get { return Global.AllInteractiveObjects.OfType<Projectile>().FirstOrDefault(p => !p.IsDead && p.Team == Unit.Team.Enemy); }
+		}
+
+		[Fact]
+		public void J11_ALyingWeaponIsTakenByATapAndHitsUntilItsTimeRunsOut_AThrownKnifeIsCaughtAndThrownBack_AProjectileLeftAloneHurts()
+		{
+			StartLevel("ep2_level_1");
+			FramesUntil(() => InReach(UnitBase.Side.Right) != null, 600);
+			var armed = (Enemy)InReach(UnitBase.Side.Right);
+			Assert.Equal("Katana", armed.CurrentWeapon.Profile.name);
+			Run("tap right");
+			Assert.True(armed.IsDead);
+
+			FramesUntil(() => InReach(UnitBase.Side.Right) is Weapon, 120);
+			var katana = (Weapon)InReach(UnitBase.Side.Right);
+			Assert.Null(Hero.CurrentWeapon);
+			Frames(20);
+			Run("tap right");
+			Assert.Same(katana, Hero.CurrentWeapon);
+			Assert.Equal(5f, katana.StartUsingTime);
+			Assert.DoesNotContain(katana, Global.AllInteractiveObjects);
+
+			int kills = EnemySpawner.Instance.SpawnedEnemiesCount;
+			TapUntil(() => Hero.CurrentWeapon == null, 900, o => o is Enemy);
+			Assert.True(EnemySpawner.Instance.SpawnedEnemiesCount > kills);
+			Assert.True(katana.UsingTime <= 0f);
+			Assert.DoesNotContain(Global.AllInteractiveObjects, o => o is Weapon);
+
+			// The knife thrower's knife is caught by a tap and becomes the hero's, for one throw.
+			FramesUntil(() => EnemyProjectile != null && InReach(Hero.GetOrientationTo(EnemyProjectile)) == EnemyProjectile, 900);
+			var knife = EnemyProjectile;
+			Assert.Equal("KnifeProjectile", knife.Profile.name);
+			int health = Hero.Health;
+			Run(Tap(Hero.GetOrientationTo(knife)));
+			Assert.True(knife.IsDead);
+			Assert.Equal("Knife", Hero.CurrentWeapon.Profile.name);
+			Assert.Equal(1, Hero.CurrentWeapon.HitCount);
+
+			FramesUntil(() => InReach(UnitBase.Side.Right) is Enemy, 600);
+			var target = (Enemy)InReach(UnitBase.Side.Right);
+			Run("tap right");
+			FramesUntil(() => Hero.CurrentWeapon == null, 60);
+			var thrown = Global.AllInteractiveObjects.OfType<Projectile>().Single(p => p.Team == Unit.Team.Character);
+			Assert.Equal(UnitBase.Side.Right, thrown.FlightSide);
+			FramesUntil(() => target.IsDead, 120);
+			Assert.True(target.IsDead);
+			Assert.Equal(health, Hero.Health);
+
+			// A shuriken is struck away; the next one, left alone, hurts.
+			FramesUntil(() => EnemyProjectile != null && InReach(Hero.GetOrientationTo(EnemyProjectile)) == EnemyProjectile, 900);
+			var shuriken = EnemyProjectile;
+			Run(Tap(Hero.GetOrientationTo(shuriken)), "wait 0.5");
+			Assert.True(shuriken.IsDead);
+			Assert.Equal(health, Hero.Health);
+
+			FramesUntil(() => EnemyProjectile != null, 900);
+			FramesUntil(() => Hero.Health < health, 600);
+			Assert.Equal(health - 1, Hero.Health);
+		}
+	}
+}
