@@ -94,5 +94,52 @@ namespace Game.Tests
 			FramesUntil(() => Hero.Health < health, 600);
 			Assert.Equal(health - 1, Hero.Health);
 		}
+
+		[Fact]
+		public void J12_ASubBossStrikeOpensItsHintColumn_RightTapsClearHints_AnExpiredHintHurts_ItDiesAtTheEnd()
+		{
+			StartLevel("ep2_level_2");
+			TapUntil(() => Enemies.Any(e => e.IsSubboss) && InReach(UnitBase.Side.Right) is Enemy && ((Enemy)InReach(UnitBase.Side.Right)).IsSubboss, 900);
+			var boss = Enemies.Single(e => e.IsSubboss);
+			Run("tap right");
+			FramesUntil(() => BossGUI.Instance != null, 30);
+			Assert.Same(boss, Global.CurrentBoss);
+			var hints = BossGUI.Instance.BossHitHintTransforms.ToList();
+			Assert.Equal(boss.Actions.Count, hints.Count);
+			// Hints stand on the side each hit must land: right, then left after the flip.
+			Assert.Equal(new[] { 1f, 1f, 1f, 1f, -1f, -1f, -1f }, hints.Select(h => Mathf.Sign(h.localPosition.x)));
+
+			FramesUntil(() => CanTap, 60);
+			Run("tap right");
+			Assert.Equal(hints.Count - 1, BossGUI.Instance.BossHitHintTransforms.Count());
+
+			// Left alone, the nearest hint runs out: the boss strikes and the column moves back.
+			int health = Hero.Health;
+			float nearest = 0f;
+			FramesUntil(() => Hero.Health < health || (nearest = BossGUI.Instance.BossHitHintTransforms.First().localPosition.y) < 0f, 600);
+			Assert.Equal(health - 1, Hero.Health);
+			Assert.Equal(hints.Count - 1, BossGUI.Instance.BossHitHintTransforms.Count());
+			Assert.True(BossGUI.Instance.BossHitHintTransforms.First().localPosition.y > nearest + 100f);
+
+			// Each tap on the side its nearest hint shows, once the boss stands there.
+			for (int i = 0; i < 900 && Global.CurrentBoss != null; i++)
+			{
+				var side = BossGUI.Instance.BossHitHintTransforms.First().localPosition.x < 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
+				if (CanTap && boss.CurrentState != Unit.UnitState.Flip && Hero.GetOrientationTo(boss) == side)
+				{
+					Run(Tap(side));
+				}
+				else
+				{
+					Frames(1);
+				}
+			}
+			FramesUntil(() => boss.IsDead, 60);
+			Assert.True(boss.IsDead);
+			Assert.Null(Global.CurrentBoss);
+			Assert.Equal(health - 1, Hero.Health);
+			FramesUntil(() => BossGUI.Instance == null, 120);
+			Assert.Null(BossGUI.Instance);
+		}
 	}
 }
