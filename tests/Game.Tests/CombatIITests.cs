@@ -141,5 +141,34 @@ namespace Game.Tests
 			FramesUntil(() => BossGUI.Instance == null, 120);
 			Assert.Null(BossGUI.Instance);
 		}
+
+		private void TapWhenInReach(UnitBase.Side side)
+		{
+			FramesUntil(() => InReach(side) is Enemy && CanTap, 600);
+			Run(Tap(side));
+		}
+
+		[Fact]
+		public void J14_LeftRightLeftWithinTheComboTimeGrantsItsBuffAndRaisesTheMultiplier()
+		{
+			StartLevel("ep2_level_3");
+			var combo = Resources.LoadAll<ComboProfile>("DesignData/Combos").Single();
+			var buff = (KiStrikesBuffProfile)combo.Buff;
+			TapWhenInReach(UnitBase.Side.Left);
+			TapWhenInReach(UnitBase.Side.Right);
+			Assert.Empty(AbstractBuff.AllBuffs);
+			TapWhenInReach(UnitBase.Side.Left);
+			int multiplier = Multiplier;
+			FramesUntil(() => AbstractBuff.ExecutedBuffs.Any(), 30);
+
+			var running = Assert.IsType<KiStrikesBuff>(AbstractBuff.ExecutedBuffs.Single());
+			Assert.Same(buff, running.BaseProfile);
+			Assert.Same(ComboController.Instance, running.BuffStarter);
+			Assert.Equal(multiplier + buff.ScoreMultiplierIncrease, Multiplier);
+			Assert.Equal(Hero.HitRange * (buff.RangeFactor - 1f), Hero.AdditionalHitRange, 3);
+
+			FramesUntil(() => !AbstractBuff.AllBuffs.Any(), (int)(buff.Duration * 60) + 30);
+			Assert.Empty(AbstractBuff.AllBuffs);
+		}
 	}
 }
