@@ -170,5 +170,41 @@ namespace Game.Tests
 			FramesUntil(() => !AbstractBuff.AllBuffs.Any(), (int)(buff.Duration * 60) + 30);
 			Assert.Empty(AbstractBuff.AllBuffs);
 		}
+
+		[Fact]
+		public void J15_KillsChargeEachSelectedSkill_AFullSkillFiresItsBuff_KillsByLethalBlowChargeNothing()
+		{
+			StartLevel("ep2_level_4", () => InGameData.Instance.Progress.PlayerProgress.SelectedSkillsModifiable = new System.Collections.Generic.List<string> { "lethal_blow", "tree_of_life" });
+			var skills = SkillsController.Instance.CurrentSkills;
+			Assert.Equal(new[] { "lethal_blow", "tree_of_life" }, skills.Select(s => s.SkillName));
+			var icons = CombatSceneGuiMap.Instance.SkillsGrid.GetChildList().Where(c => c.FindChild("Image") != null).Select(c => c.FindChild("Image").GetComponent<UI2DSprite>()).ToList();
+			Assert.Equal(0f, icons[0].fillAmount);
+
+			TapUntil(() => skills[0].KillCount == 2, 900, o => o is Enemy);
+			Assert.Equal(2, skills[1].KillCount);
+			Assert.Equal(2f / 5f, icons[0].fillAmount, 3);
+			Assert.Equal(2f / 6f, icons[1].fillAmount, 3);
+			Assert.Empty(AbstractBuff.AllBuffs);
+
+			TapUntil(() => AbstractBuff.AllBuffs.Any(), 900, o => o is Enemy);
+			var lethalBlow = Assert.IsType<LethalBlowBuff>(AbstractBuff.AllBuffs.Single());
+			Assert.Same(skills[0], lethalBlow.BuffStarter);
+			Assert.True(skills[0].IsSkillStarted);
+			Assert.Equal(0, skills[0].KillCount);
+
+			// Lethal blow fells the next blockers at the first strike; kills by it charge nothing.
+			TapUntil(() => Enemies.Any(e => e.Profile.name == "Blocker"), 600, o => o is Enemy);
+			var blocker = Enemies.Where(e => e.Profile.name == "Blocker").OrderBy(e => Mathf.Abs(e.Pos.x - Hero.Pos.x)).First();
+			FramesUntil(() => InReach(Hero.GetOrientationTo(blocker)) == blocker && CanTap, 600);
+			Run(Tap(Hero.GetOrientationTo(blocker)));
+			Assert.True(blocker.IsDead);
+			Assert.Equal(5, skills[1].KillCount);
+
+			int maxHealth = Hero.MaxHealth;
+			TapUntil(() => Hero.MaxHealth > maxHealth, 1800, o => o is Enemy);
+			Assert.True(lethalBlow == null);
+			Assert.Equal(maxHealth + 1, Hero.MaxHealth);
+			Assert.False(skills[0].IsSkillStarted);
+		}
 	}
 }
