@@ -7,7 +7,7 @@ namespace Game.Tests
 {
 	// Levels ep2_level_1..6 as a player plays them: taps land one at a time, each once the hero is
 	// free again, since a tap during a hit starts that hit over.
-	public class CombatIITests : CombatTest
+	public abstract class CombatIITest : CombatTest
 	{
 		protected static bool CanTap
 		{
@@ -33,6 +33,10 @@ namespace Game.Tests
 			}
 		}
 
+	}
+
+	public class CombatIITests : CombatIITest
+	{
 		private static Projectile EnemyProjectile
 		{
 			get { return Global.AllInteractiveObjects.OfType<Projectile>().FirstOrDefault(p => !p.IsDead && p.Team == Unit.Team.Enemy); }

@@ -1,0 +1,141 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The skill buffs' own rules, by kind, on ep2_level_4 with its timeline held: the enemies are set
+	// where a case needs them, and each buff is cast as a full skill casts it.
+	public class SkillBuffTests : CombatIITest
+	{
+		private void Start()
+		{
+			StartLevel("ep2_level_4");
+			EnemySpawner.Instance.Pause = true;
+			Run("wait 1");
+		}
+
+		private static SkillProfile Skill(string name)
+		{
+			return Resources.Load<SkillProfile>("DesignData/Skills/" + name);
+		}
+
+		private static AbstractBuff Cast(string skill, bool instantStart = false)
+		{
+			var profile = Skill(skill);
+			Hero.AddReadyBuff(profile.Buff, new Skill(profile) { RequiredKillCount = int.MaxValue }, instantStart);
+			Frames(2);
+			return AbstractBuff.AllBuffs.LastOrDefault(b => b.BaseProfile == profile.Buff);
+		}
+
+		private static Enemy Spawn(UnitBase.Side side, float distance, string profile = "Ninja")
+		{
+			var position = Hero.Pos + new Vector3(side == UnitBase.Side.Left ? -distance : distance, 0f, 0f);
+			var enemy = EnemySpawner.Instance.SpawnEnemy(Resources.Load<EnemyProfile>("DesignData/Enemies/" + profile), side, false, position);
+			Frames(1);
+			return enemy;
+		}
+
+		private static bool Gone(Object buff)
+		{
+			return buff == null;
+		}
+
+		[Fact]
+		public void KillBuffs_EachKillsWhatItsProfileSays()
+		{
+			Start();
+
+			// Earth quake: armed, it waits for a touch; its wave then fells all within half the scene.
+			var left = Spawn(UnitBase.Side.Left, 1.5f);
+			var right = Spawn(UnitBase.Side.Right, 3f);
+			var quake = (EarthQuakeBuff)Cast("earth_quake");
+			Assert.False(quake.IsStarted);
+			Run("tap left");
+			Assert.True(quake.IsStarted);
+			Assert.False(left.IsDead);
+			FramesUntil(() => left.IsDead && right.IsDead, 120);
+			Assert.True(left.IsDead && right.IsDead);
+			FramesUntil(() => Gone(quake), 200);
+			Assert.True(Gone(quake));
+
+			// Tornado: pulls all in view to the hero, then fells them.
+			left = Spawn(UnitBase.Side.Left, 2.5f);
+			var tornado = (TornadoBuff)Cast("tornado");
+			Run("tap right", "wait 1.5");
+			Assert.True(tornado.IsStarted);
+			Assert.False(left.IsDead);
+			Assert.True(Mathf.Abs(left.Pos.x - Hero.Pos.x) < 2f);
+			FramesUntil(() => left.IsDead, 90);
+			Assert.True(left.IsDead);
+			FramesUntil(() => Gone(tornado), 120);
+
+			// Wings of the phoenix: all in view burn, then die.
+			left = Spawn(UnitBase.Side.Left, 2f);
+			right = Spawn(UnitBase.Side.Right, 3f);
+			var wings = Cast("wings_of_the_phoenix");
+			Run("tap left", "wait 0.3");
+			Assert.False(left.IsDead);
+			FramesUntil(() => left.IsDead && right.IsDead, 90);
+			Assert.True(left.IsDead && right.IsDead);
+			FramesUntil(() => Gone(wings), 180);
+
+			// Frost ray: only the touched side freezes and dies.
+			left = Spawn(UnitBase.Side.Left, 3f);
+			right = Spawn(UnitBase.Side.Right, 3f);
+			var frost = Cast("frost_ray");
+			Run("tap right");
+			FramesUntil(() => right.IsDead, 60);
+			Assert.True(right.IsDead);
+			Assert.False(left.IsDead);
+			FramesUntil(() => Gone(frost), 120);
+			Assert.True(Gone(frost));
+			TapUntil(() => left.IsDead, 600, o => o is Enemy);
+			Run("wait 0.5");
+
+			// Flaming strike: the next strike fells every foe in reach on that side.
+			var near = Spawn(UnitBase.Side.Right, 0.8f);
+			var next = Spawn(UnitBase.Side.Right, 1.2f, "Blocker");
+			var flaming = Cast("flaming_strike");
+			Run("tap right");
+			FramesUntil(() => near.IsDead, 30);
+			Assert.True(near.IsDead && next.IsDead);
+			Frames(2);
+			Assert.True(Gone(flaming));
+
+			// Corpse throw: the next foe struck flies off as a corpse and fells the one behind it.
+			near = Spawn(UnitBase.Side.Right, 1f);
+			var behind = Spawn(UnitBase.Side.Right, 3f, "Blocker");
+			var corpse = Cast("corpse_throw");
+			Run("tap right");
+			FramesUntil(() => behind.IsDead, 120);
+			Assert.True(near.IsDead && behind.IsDead);
+			Assert.True(Gone(corpse));
+
+			// Ripper: a touch throws its blade through all on that side.
+			right = Spawn(UnitBase.Side.Right, 2f, "Blocker");
+			behind = Spawn(UnitBase.Side.Right, 3.5f, "Blocker");
+			var ripper = Cast("ripper");
+			Run("tap right");
+			FramesUntil(() => right.IsDead && behind.IsDead, 120);
+			Assert.True(right.IsDead && behind.IsDead);
+			Assert.True(Gone(ripper));
+
+			// Heavenly swords: a katana lies on each side for the hero to take.
+			var swords = Cast("heavenly_swords");
+			var katanas = Global.AllInteractiveObjects.OfType<Weapon>().ToList();
+			Assert.Equal(2, katanas.Count);
+			Assert.All(katanas, k => Assert.Equal("Katana", k.Profile.name));
+			Assert.Equal(new[] { -1f, 1f }, katanas.Select(k => Mathf.Round(k.Pos.x - Hero.Pos.x)).OrderBy(x => x));
+
+			// Rage blast: each health point lost widens the hero's reach.
+			Run("wait 2");
+			Assert.True(Gone(swords));
+			var rage = Cast("rage_blast");
+			float range = Hero.AdditionalHitRange;
+			left = Spawn(UnitBase.Side.Left, 1f);
+			FramesUntil(() => Hero.Health < Hero.MaxHealth, 300);
+			Assert.Equal(range + ((RageBlastBuffProfile)rage.BaseProfile).RangeAddPerLostHealth, Hero.AdditionalHitRange, 3);
+		}
+	}
+}
