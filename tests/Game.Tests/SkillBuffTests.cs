@@ -137,5 +137,61 @@ namespace Game.Tests
 			FramesUntil(() => Hero.Health < Hero.MaxHealth, 300);
 			Assert.Equal(range + ((RageBlastBuffProfile)rage.BaseProfile).RangeAddPerLostHealth, Hero.AdditionalHitRange, 3);
 		}
+
+		[Fact]
+		public void SlowBuffs_WinterChillSlowsAllForItsTime_WeaknessSendsGrayFoes_CrushingStreamStuns_MasteryLengthensWeapons()
+		{
+			Start();
+
+			// Winter chill: after its stance every foe, and each newcomer, runs at its time factor.
+			var first = Spawn(UnitBase.Side.Left, 2.2f);
+			var chill = Cast("winter_chill");
+			var profile = (WinterChillBuffProfile)chill.BaseProfile;
+			Assert.True(AbstractBuff.LockEnemiesAny);
+			Run("wait 1.1");
+			Assert.False(AbstractBuff.LockEnemiesAny);
+			var late = Spawn(UnitBase.Side.Right, 3f);
+			Assert.Equal(profile.TimeFactor, first.SkillTimeFactor);
+			Assert.Equal(profile.TimeFactor, late.SkillTimeFactor);
+			float x = late.Pos.x;
+			Run("wait 0.5");
+			Assert.Equal(late.Profile.CommonProfile.WalkVelocity * profile.TimeFactor * 0.5f, x - late.Pos.x, 1);
+			int multiplier = Multiplier;
+			TapUntil(() => first.IsDead, 600, o => o == first);
+			Assert.True(Multiplier > multiplier);
+			FramesUntil(() => Gone(chill), 300);
+			Assert.Equal(1f, late.SkillTimeFactor);
+			TapUntil(() => late.IsDead, 600, o => o is Enemy);
+
+			// Weakness: once changed, the timeline sends its gray foe in place of each foe.
+			var weakness = Cast("weakness");
+			Run("wait 1.6");
+			Assert.NotNull(WeaknessBuff.Instance);
+			EnemySpawner.Instance.Pause = false;
+			FramesUntil(() => Enemies.Any(), 300);
+			Assert.Equal("Gray", Enemies.Single().Profile.name);
+			EnemySpawner.Instance.Pause = true;
+			TapUntil(() => !Enemies.Any(), 600, o => o is Enemy);
+			FramesUntil(() => Gone(weakness), 400);
+			Assert.Null(WeaknessBuff.Instance);
+
+			// Path of the crushing stream: a strike that moves a foe on stuns it.
+			Cast("path_of_crushing_stream");
+			var blocker = Spawn(UnitBase.Side.Right, 1f, "Blocker");
+			Run("tap right");
+			FramesUntil(() => blocker.IsStun, 30);
+			Assert.True(blocker.IsStun);
+			FramesUntil(() => !blocker.IsStun, 90);
+			Assert.False(blocker.IsStun);
+			TapUntil(() => blocker.IsDead, 600, o => o is Enemy);
+
+			// Weapon mastery: a melee weapon taken lasts its multiplier times longer.
+			Cast("weapon_mastery");
+			var katana = Weapon.SpawnWeapon(Resources.Load<WeaponProfile>("DesignData/Weapons/Katana"), Hero.Pos + new Vector3(0.5f, 0f, 0f));
+			FramesUntil(() => InReach(UnitBase.Side.Right) == katana && CanTap, 60);
+			Run("tap right");
+			Assert.Same(katana, Hero.CurrentWeapon);
+			Assert.Equal(katana.Profile.UsingTime * 2f, katana.StartUsingTime);
+		}
 	}
 }
