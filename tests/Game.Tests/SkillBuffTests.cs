@@ -8,9 +8,9 @@ namespace Game.Tests
 	// where a case needs them, and each buff is cast as a full skill casts it.
 	public class SkillBuffTests : CombatIITest
 	{
-		private void Start()
+		private void Start(System.Action onMap = null)
 		{
-			StartLevel("ep2_level_4");
+			StartLevel("ep2_level_4", onMap);
 			EnemySpawner.Instance.Pause = true;
 			Run("wait 1");
 		}
@@ -192,6 +192,123 @@ namespace Game.Tests
 			Run("tap right");
 			Assert.Same(katana, Hero.CurrentWeapon);
 			Assert.Equal(katana.Profile.UsingTime * 2f, katana.StartUsingTime);
+		}
+
+		private void HurtOnce()
+		{
+			int health = Hero.Health;
+			var enemy = Spawn(UnitBase.Side.Left, 1.2f);
+			FramesUntil(() => Hero.Health < health, 300);
+			enemy.DieInstantly(null, false);
+			Run("wait 0.5");
+		}
+
+		[Fact]
+		public void HealBuffs_EachAddsTheHealthItsProfileSays_ThePhoenixRisesAndBurnsAllInView()
+		{
+			var booster = ScriptableObject.CreateInstance<ResurrectionBoosterProfile>();
+			booster.ResurrectionTypes = new[] { ResurrectionBoosterProfile.ResurrectionType.OneHit };
+			Start(() => InGameData.Instance.SelectedBoostersProfiles.Add(booster));
+			HurtOnce();
+			HurtOnce();
+			Assert.Equal(Hero.MaxHealth - 2, Hero.Health);
+
+			// Internal reserves: its health points, up to the maximum.
+			int maxHealth = Hero.MaxHealth;
+			Cast("internal_reserves");
+			Assert.Equal(maxHealth, Hero.Health);
+
+			// Tree of life: one more point of maximum and one of health.
+			HurtOnce();
+			Cast("tree_of_life");
+			Assert.Equal(maxHealth + 1, Hero.MaxHealth);
+			Assert.Equal(maxHealth, Hero.Health);
+
+			// Path of humility: a point for each of skin, heels and hero not worn, two more for none.
+			Cast("path_of_humility");
+			Frames(2);
+			Assert.Equal(maxHealth + 1 + 5, Hero.MaxHealth);
+			Assert.Equal(maxHealth + 5, Hero.Health);
+
+			// Hellfire: on the touched side foes burn; the third to burn heals a point.
+			var burning = new[] { Spawn(UnitBase.Side.Right, 1.4f), Spawn(UnitBase.Side.Right, 1.7f), Spawn(UnitBase.Side.Right, 2f) };
+			var hellfire = (HellfireBuff)Cast("hellfire");
+			Assert.True(AbstractBuff.LockInputAny);
+			Run("tap right");
+			Assert.True(hellfire.IsStarted);
+			Frames(2);
+			Assert.Equal(maxHealth + 6, Hero.Health);
+			FramesUntil(() => burning.All(e => e.IsDead), 120);
+			Assert.True(burning.All(e => e.IsDead));
+			FramesUntil(() => Gone(hellfire), 300);
+
+			// The phoenix: the booster revives the hero, who rises and burns all in view.
+			var foes = new[] { Spawn(UnitBase.Side.Left, 1f), Spawn(UnitBase.Side.Right, 1f) };
+			Hero.Hurt(foes[0], Hero.Health, Scoring.HitType.Unarmed);
+			Assert.True(Hero.IsDead);
+			FramesUntil(() => !Hero.IsDead, 600);
+			Assert.Equal(1, Hero.Health);
+			FramesUntil(() => AbstractBuff.ExecutedBuffs.Any(), 10);
+			Assert.IsType<ResurrectionBuff>(AbstractBuff.ExecutedBuffs.Single());
+			Assert.True(AbstractBuff.LockInputAny);
+			FramesUntil(() => foes.All(e => e.IsDead), 300);
+			Assert.True(foes.All(e => e.IsDead));
+			Assert.Equal(1, Hero.Health);
+		}
+
+		[Fact]
+		public void BlockBuffs_DeflectionTurnsHitsBack_TheZombieIsNotHit_PerfectionTurnsBuffsIntoMultiplier_EmptyHandThrowsWeapons()
+		{
+			Start();
+			int health = Hero.Health;
+
+			// Lesser deflection: its hits come back on the striker, then a hit hurts again.
+			var deflection = Cast("lesser_deflection");
+			var first = Spawn(UnitBase.Side.Left, 1.2f);
+			FramesUntil(() => first.IsDead, 300);
+			Assert.True(first.IsDead);
+			var second = Spawn(UnitBase.Side.Right, 1.2f);
+			FramesUntil(() => second.IsDead, 300);
+			Assert.True(second.IsDead);
+			Assert.Equal(health, Hero.Health);
+			Frames(2);
+			Assert.True(Gone(deflection));
+			var third = Spawn(UnitBase.Side.Left, 1.2f);
+			FramesUntil(() => Hero.Health < health, 300);
+			Assert.Equal(health - 1, Hero.Health);
+			third.DieInstantly(null, false);
+			Run("wait 0.5");
+			health = Hero.Health;
+
+			// The zombie: for its time no foe lands a hit.
+			var zombie = Resources.Load<ResurrectionProfile>("DesignData/Common/ZombieResurrectionProfile").AfterResurrectionBuff;
+			Hero.AddReadyBuff(zombie, ComboController.Instance, true);
+			var walker = Spawn(UnitBase.Side.Right, 1.2f);
+			Run("wait 2.5");
+			Assert.Equal(health, Hero.Health);
+			Assert.False(walker.IsDead);
+			Run("wait 1");
+			Assert.Empty(AbstractBuff.AllBuffs);
+			FramesUntil(() => Hero.Health < health, 300);
+			Assert.Equal(health - 1, Hero.Health);
+			walker.DieInstantly(null, false);
+
+			// Hidden perfection: it turns other active buffs away; the listed ones raise the multiplier.
+			Cast("hidden_perfection");
+			int multiplier = Multiplier;
+			Hero.AddReadyBuff(Resources.Load<BuffProfile>("DesignData/Buffs/LethalBlow"), ComboController.Instance);
+			Hero.AddReadyBuff(Skill("tree_of_life").Buff, ComboController.Instance);
+			Frames(3);
+			Assert.Equal(multiplier + 4, Multiplier);
+			Assert.DoesNotContain(AbstractBuff.AllBuffs, b => b is LethalBlowBuff || b is TreeOfLifeBuff);
+
+			// Path of the empty hand: a melee weapon taken turns into one to throw.
+			Cast("path_of_empty_hand");
+			var katana = Weapon.SpawnWeapon(Resources.Load<WeaponProfile>("DesignData/Weapons/Katana"), Hero.Pos + new Vector3(0.5f, 0f, 0f));
+			FramesUntil(() => InReach(UnitBase.Side.Right) == katana && CanTap, 120);
+			Run("tap right");
+			FramesUntil(() => Hero.CurrentWeapon != katana, 10);
+			Assert.Equal("ThrowingKatana", Hero.CurrentWeapon.Profile.name);
 		}
 	}
 }
