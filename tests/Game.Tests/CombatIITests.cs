@@ -210,5 +210,35 @@ namespace Game.Tests
 			Assert.Equal(maxHealth + 1, Hero.MaxHealth);
 			Assert.False(skills[0].IsSkillStarted);
 		}
+
+		[Fact]
+		public void J16_TheLastFoeDiesByAFinishingMove_SlowMotionCloseUpWithoutTheHud_ATouchEndsIt()
+		{
+			StartLevel("ep2_level_5");
+			TapUntil(() => EnemySpawner.Instance.IsAllEnemiesSpawned && Enemies.Count() == 1, 1800, o => o is Enemy);
+			var last = Enemies.Single();
+			var side = Hero.GetOrientationTo(last);
+			FramesUntil(() => InReach(side) == last && CanTap, 600);
+			Run(Tap(side));
+
+			var finishing = CriticalDeathBuff.Instance;
+			Assert.NotNull(finishing);
+			Assert.Same(last, finishing.Enemy);
+			Assert.True(last.KilledByCriticalDeath);
+			Assert.Equal(0.5f, Mathf.Abs(last.Pos.x - Hero.Pos.x), 1);
+			Assert.Equal(CombatCamera.CameraMode.Custom, CombatCamera.Instance.CurrentMode);
+			Assert.False(CombatSceneGuiMap.Instance.LeftHitZone.gameObject.activeSelf);
+			Assert.True(AbstractBuff.LockInputAny);
+			Run("wait 0.3");
+			Assert.True(TimeWarpContoller.Instance.CharacterTimeWarpFactor < 1f);
+			Assert.Same(finishing, CriticalDeathBuff.Instance);
+
+			Run(Tap(side), "wait 0.1");
+			Assert.True(last.IsDead);
+			Assert.Null(CriticalDeathBuff.Instance);
+			Assert.True(CombatSceneGuiMap.Instance.LeftHitZone.gameObject.activeSelf);
+			FramesUntil(() => Global.IsLevelComplete, 600);
+			Assert.True(Global.IsLevelComplete);
+		}
 	}
 }
