@@ -240,5 +240,40 @@ namespace Game.Tests
 			FramesUntil(() => Global.IsLevelComplete, 600);
 			Assert.True(Global.IsLevelComplete);
 		}
+
+		[Fact]
+		public void J17_AStrikeSlowsTheFoesForItsWarpsTime_ATouchOrAHurtCancelsTheWarpsThatSaySo()
+		{
+			StartLevel("ep2_level_5");
+			var warps = TimeWarpContoller.Instance.CurrentTimeWarps;
+			FramesUntil(() => InReach(UnitBase.Side.Right) is Enemy && CanTap, 600);
+			Run("tap right");
+			var death = warps.Single();
+			Assert.Equal(TimeWarp.WarpType.EnemyDeath, death.Profile.WarpType);
+			Frames(10);
+			Assert.True(TimeWarpContoller.Instance.EnemyTimeWarpFactor < 1f);
+			Assert.Equal(1f, TimeWarpContoller.Instance.CharacterTimeWarpFactor);
+			FramesUntil(() => !warps.Any(), 60);
+			Assert.True(death.IsDone);
+			Frames(1);
+			Assert.Equal(1f, TimeWarpContoller.Instance.EnemyTimeWarpFactor);
+
+			// The blocker's block slows the foes until the next touch.
+			FramesUntil(() => InReach(UnitBase.Side.Left) is Enemy && CanTap, 600);
+			Run("tap left");
+			var block = warps.Single();
+			Assert.Equal(TimeWarp.WarpType.EnemyBlock, block.Profile.WarpType);
+			FramesUntil(() => CanTap, 60);
+			Run("tap left");
+			Assert.DoesNotContain(block, warps);
+
+			// A hurt ends a warp that stops on it, and starts the hurt's own.
+			FramesUntil(() => Enemies.Any(e => e.CurrentState == Unit.UnitState.Attack), 900);
+			var slow = TimeWarpContoller.Instance.StartTimeWarp(TimeWarp.WarpType.EnemyDeath);
+			int health = Hero.Health;
+			FramesUntil(() => Hero.Health < health, 120);
+			Assert.DoesNotContain(slow, warps);
+			Assert.Equal(TimeWarp.WarpType.CharacterHurt, warps.Single().Profile.WarpType);
+		}
 	}
 }

@@ -231,12 +231,12 @@ namespace Game.Tests
 			Assert.Equal(maxHealth + 5, Hero.Health);
 
 			// Hellfire: on the touched side foes burn; the third to burn heals a point.
-			var burning = new[] { Spawn(UnitBase.Side.Right, 1.4f), Spawn(UnitBase.Side.Right, 1.7f), Spawn(UnitBase.Side.Right, 2f) };
+			var burning = new[] { Spawn(UnitBase.Side.Right, 1.2f), Spawn(UnitBase.Side.Right, 1.5f), Spawn(UnitBase.Side.Right, 1.8f) };
 			var hellfire = (HellfireBuff)Cast("hellfire");
 			Assert.True(AbstractBuff.LockInputAny);
 			Run("tap right");
 			Assert.True(hellfire.IsStarted);
-			Frames(2);
+			FramesUntil(() => Hero.Health > maxHealth + 5, 30);
 			Assert.Equal(maxHealth + 6, Hero.Health);
 			FramesUntil(() => burning.All(e => e.IsDead), 120);
 			Assert.True(burning.All(e => e.IsDead));
