@@ -275,5 +275,80 @@ namespace Game.Tests
 			Assert.DoesNotContain(slow, warps);
 			Assert.Equal(TimeWarp.WarpType.CharacterHurt, warps.Single().Profile.WarpType);
 		}
+
+		[Fact]
+		public void J23_TheCameraFollowsTheHeroAndZoomsOnASubBoss_BackgroundsAndPropsLoadBlank_AQuakeCrashesTheProps()
+		{
+			StartLevel("ep2_level_6", () => InGameData.Instance.Progress.PlayerProgress.SelectedSkillsModifiable = new System.Collections.Generic.List<string> { "earth_quake" });
+			var camera = CombatCamera.Instance;
+			Assert.NotNull(camera.BackgroundSwitchController.CurrentBackground);
+			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Billboard>().Length);
+			float combatFov = camera.CombatFov;
+			Assert.Equal(combatFov, camera.GetComponent<Camera>().fieldOfView, 1);
+
+			// Props fall in and lie on the ground, two at the start.
+			Run("wait 1");
+			var props = DestructibleObjectsController.Instance.AllDestructibleObjects.ToList();
+			Assert.Equal(2, props.Count);
+			Assert.All(props, p => Assert.Equal(Global.StartCharacterPosition.y, p.transform.position.y, 3));
+
+			// The camera eases after the hero as he slides to a strike.
+			FramesUntil(() => InReach(UnitBase.Side.Left) is Enemy && CanTap, 600);
+			Run("tap left");
+			Frames(8);
+			float gap = Mathf.Abs(camera.transform.position.x - Hero.Pos.x);
+			Assert.True(gap > 0.1f);
+			Run("wait 1");
+			Assert.True(Mathf.Abs(camera.transform.position.x - Hero.Pos.x) < gap / 2f);
+
+			// A sub-boss fight narrows the view; its end widens it again.
+			TapUntil(() => Global.CurrentBoss != null, 1200, o => o is Enemy);
+			Run("wait 1.5");
+			Assert.Equal(camera.CameraProfile.BossFightFov, camera.GetComponent<Camera>().fieldOfView, 1);
+			var boss = Global.CurrentBoss;
+			for (int i = 0; i < 900 && Global.CurrentBoss != null; i++)
+			{
+				var side = BossGUI.Instance.BossHitHintTransforms.First().localPosition.x < 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
+				if (CanTap && boss.CurrentState != Unit.UnitState.Flip && Hero.GetOrientationTo(boss) == side)
+				{
+					Run(Tap(side));
+				}
+				else
+				{
+					Frames(1);
+				}
+			}
+			Run("wait 1.5");
+			Assert.Equal(combatFov, camera.GetComponent<Camera>().fieldOfView, 1);
+
+			// The quake, once charged and touched off, crashes every prop in view.
+			TapUntil(() => AbstractBuff.AllBuffs.OfType<EarthQuakeBuff>().Any(), 1800, o => o is Enemy);
+			var inView = DestructibleObjectsController.Instance.AllDestructibleObjects.Where(p => Mathf.Abs(p.transform.position.x - Hero.Pos.x) < camera.SceneWidth / 2f).ToList();
+			Assert.NotEmpty(inView);
+			Run("tap left", "wait 1");
+			Assert.All(inView, p => Assert.DoesNotContain(p, DestructibleObjectsController.Instance.AllDestructibleObjects));
+			Assert.All(inView, p => Assert.False(p.gameObject.activeSelf));
+		}
+
+		[Fact]
+		public void J59_AHurtShakesTheCameraAndItSettles_AFallingPropShakesItToo()
+		{
+			StartLevel("ep2_level_6");
+			var camera = CombatCamera.Instance;
+			FramesUntil(() => camera.GetComponent<CameraVerticalShaker>() != null, 120);
+			Assert.NotNull(camera.GetComponent<CameraVerticalShaker>());
+			FramesUntil(() => camera.GetComponent<CameraVerticalShaker>() == null, 120);
+			Assert.Equal(Quaternion.identity, camera.transform.rotation);
+
+			int health = Hero.Health;
+			FramesUntil(() => Hero.Health < health, 900);
+			var shaker = camera.GetComponent<CameraHorisontalShaker>();
+			Assert.NotNull(shaker);
+			Frames(3);
+			Assert.NotEqual(0f, camera.transform.rotation.eulerAngles.y);
+			FramesUntil(() => shaker == null, 60);
+			Assert.True(shaker == null);
+			Assert.Equal(Quaternion.identity, camera.transform.rotation);
+		}
 	}
 }
