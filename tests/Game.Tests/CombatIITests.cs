@@ -33,6 +33,25 @@ namespace Game.Tests
 			}
 		}
 
+
+		// Fights the current boss out: each tap on the side its nearest hint shows, once the boss
+		// stands there.
+		protected void FightBoss()
+		{
+			var boss = Global.CurrentBoss;
+			for (int i = 0; i < 900 && Global.CurrentBoss != null; i++)
+			{
+				var side = BossGUI.Instance.BossHitHintTransforms.First().localPosition.x < 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
+				if (CanTap && boss.CurrentState != Unit.UnitState.Flip && Hero.GetOrientationTo(boss) == side)
+				{
+					Run(Tap(side));
+				}
+				else
+				{
+					Frames(1);
+				}
+			}
+		}
 	}
 
 	public class CombatIITests : CombatIITest
@@ -125,19 +144,7 @@ namespace Game.Tests
 			Assert.Equal(hints.Count - 1, BossGUI.Instance.BossHitHintTransforms.Count());
 			Assert.True(BossGUI.Instance.BossHitHintTransforms.First().localPosition.y > nearest + 100f);
 
-			// Each tap on the side its nearest hint shows, once the boss stands there.
-			for (int i = 0; i < 900 && Global.CurrentBoss != null; i++)
-			{
-				var side = BossGUI.Instance.BossHitHintTransforms.First().localPosition.x < 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
-				if (CanTap && boss.CurrentState != Unit.UnitState.Flip && Hero.GetOrientationTo(boss) == side)
-				{
-					Run(Tap(side));
-				}
-				else
-				{
-					Frames(1);
-				}
-			}
+			FightBoss();
 			FramesUntil(() => boss.IsDead, 60);
 			Assert.True(boss.IsDead);
 			Assert.Null(Global.CurrentBoss);
@@ -305,19 +312,7 @@ namespace Game.Tests
 			TapUntil(() => Global.CurrentBoss != null, 1200, o => o is Enemy);
 			Run("wait 1.5");
 			Assert.Equal(camera.CameraProfile.BossFightFov, camera.GetComponent<Camera>().fieldOfView, 1);
-			var boss = Global.CurrentBoss;
-			for (int i = 0; i < 900 && Global.CurrentBoss != null; i++)
-			{
-				var side = BossGUI.Instance.BossHitHintTransforms.First().localPosition.x < 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
-				if (CanTap && boss.CurrentState != Unit.UnitState.Flip && Hero.GetOrientationTo(boss) == side)
-				{
-					Run(Tap(side));
-				}
-				else
-				{
-					Frames(1);
-				}
-			}
+			FightBoss();
 			Run("wait 1.5");
 			Assert.Equal(combatFov, camera.GetComponent<Camera>().fieldOfView, 1);
 
