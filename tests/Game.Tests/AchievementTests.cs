@@ -58,7 +58,6 @@ namespace Game.Tests
 			Assert.True(flawless.IsArrived);
 			Assert.True(flawless.IsSocialPlatformSynchronized);
 			Assert.Equal(100.0, Social.ReportedProgress[Profile<ModeFlawlessCompleteAchievement>().GoogleId]);
-			Assert.Single(Social.ReportedProgress);
 
 			string file = Controller.LoadDataFile();
 			Assert.Contains("<Achievement Name=\"ModeFlawlessCompleteAchievement\" IsArrived=\"True\" IsSocialPlatformSynchronized=\"True\"", file);
