@@ -78,6 +78,7 @@ public class ArenaResultsDialog : MonoBehaviour
                 }
                 return kv;
             }).ToList();
+        InGameData.Instance.SaveProgress();
         
         // Each row gets its labels hidden, then shown one at a time with StatAppearInterval
         // between them.

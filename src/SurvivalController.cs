@@ -369,12 +369,12 @@ public class SurvivalController : MonoBehaviour
 
 
     /// <summary>
-    /// Gold is scaled by every GoldMultiplier modifier. Coins get a flat X bonus for each
+    /// Silver is scaled by every SilverMultiplier modifier. Coins get a flat X bonus for each
     /// GoldGainOnScoreReached modifier whose score threshold Y has been reached.
     /// </summary>
     public float ProcessTotalCurrency(CurrencyInfo currency)
     {
-        if (currency.Type == CurrencyInfo.Currency.Gold)
+        if (currency.Type == CurrencyInfo.Currency.Silver)
         {
             foreach (var modifier in Arena.ActiveModifiers)
             {

@@ -90,10 +90,10 @@ namespace FatalFight.Arena
             private int _maxUsagesPerDay;
             
             /// <summary>
-            /// The key holds the current UTC day, so the usage count starts again at zero each day.
-            /// The editor uses the local clock's UTC time instead of TimeUtility.
+            /// The key holds the modifier's type and the current UTC day, so the usage count starts
+            /// again at zero each day. The editor uses the local clock's UTC time instead of TimeUtility.
             /// </summary>
-            private string TodayUsageKey => $"ModifierUsages {(Application.isEditor ? DateTime.UtcNow : TimeUtility.UtcNow).Date.ToFileTime()}";
+            private string TodayUsageKey => $"ModifierUsages {Type} {(Application.isEditor ? DateTime.UtcNow : TimeUtility.UtcNow).Date.ToFileTime()}";
 
             public int UsagesToday
             {
