@@ -9,7 +9,7 @@ using SceneMode = CommonMaterialPropertiesMap.SceneTypeMap.SceneMode;
 
 namespace Game.Tests
 {
-	// One level of each game mode (ep2_level_7..11), played as the host builds the combat scene.
+	// One level of each game mode (ep1_level_7..10, ep2_level_7), played as the host builds the combat scene.
 	public class GameModeTests : MenuTest
 	{
 		// Records what the game reports of its interactive objects, in order: "started Boss_1",
@@ -40,7 +40,7 @@ namespace Game.Tests
 		[Fact]
 		public void J24_BossComesBackThroughItsForms_WaveAndThrowsOpenTheRounds_LastFormsDeathCompletes()
 		{
-			StartLevel("ep2_level_10");
+			StartLevel("ep1_level_10");
 			var log = Listen();
 			var formsDeadWhenComplete = new HashSet<int>();
 			PlayUntil(() => Global.IsLevelComplete, eachFrame: () =>
@@ -67,7 +67,7 @@ namespace Game.Tests
 		[Fact]
 		public void J25_DefenderHeroKeepsHisWeaponAndOnlyStruckProjectilesCount()
 		{
-			StartLevel("ep2_level_8");
+			StartLevel("ep1_level_8");
 			var log = Listen();
 			var sword = Hero.CurrentWeapon;
 			Assert.IsType<DefenderMode>(GameModeController.Instance.CurrentGameMode);
@@ -98,14 +98,14 @@ namespace Game.Tests
 		[Fact]
 		public void J26_WeaponLevelFromTheMap_TheWeaponDoesNotBreakAndEnemiesSpeedUp()
 		{
-			SaveReturningPlayer(("ep1_gate", 0), ("ep2_level_6", 100));
+			SaveReturningPlayer(("ep1_level_6", 100));
 			OpenMap();
-			Run("click ep2_level_7", "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
+			Run("click ep1_level_7", "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
 			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
 			Run("tap left");
 			FramesUntil(() => Global.IsBattleStarted, 600);
 
-			Assert.Equal("ep2_level_7", Global.CurrentLevel.name);
+			Assert.Equal("ep1_level_7", Global.CurrentLevel.name);
 			var mode = Assert.IsType<WeaponMode>(GameModeController.Instance.CurrentGameMode);
 			var sword = Hero.CurrentWeapon;
 			Assert.Equal("ModeSword", sword.Profile.name);
@@ -130,13 +130,13 @@ namespace Game.Tests
 			Run("wait 3", "click NextButton", "wait 1");
 			Assert.Equal("Map", SceneManager.activeSceneName);
 			int score;
-			Assert.True(InGameData.Instance.Progress.GetProgress("ep2_level_7", out score));
+			Assert.True(InGameData.Instance.Progress.GetProgress("ep1_level_7", out score));
 		}
 
 		[Fact]
 		public void J27_TimedLevelCountsDownWhileThePlayerFights_AndStopsAtTheWin()
 		{
-			StartLevel("ep2_level_9");
+			StartLevel("ep1_level_9");
 			Frames(2);
 			Assert.True(TimeModeWidget.Instance.gameObject.activeSelf);
 			Assert.Null(GameHost.FindActive("HealthBar"));
@@ -158,7 +158,7 @@ namespace Game.Tests
 		[Fact]
 		public void TimedMode_HitsCostTime_AtItsEndTheHeroStopsAndTheNextHitKills()
 		{
-			StartLevel("ep2_level_9");
+			StartLevel("ep1_level_9");
 			var mode = TimedMode.Instance;
 			var hits = new List<(float Before, float After)>();
 			float before = 0f;
@@ -191,7 +191,7 @@ namespace Game.Tests
 		[Fact]
 		public void J28_ThunderstormFlashesSwitchTheSceneBetweenDarkAndLight()
 		{
-			StartLevel("ep2_level_11");
+			StartLevel("ep2_level_7");
 			var modes = new List<SceneMode>();
 			PlayUntil(() => Global.IsLevelComplete, eachFrame: () =>
 			{

@@ -126,7 +126,8 @@ namespace Game.Tests
 		[Fact]
 		public void J37_GateKeyAndGoldPackGoToTheStoreWhichDeclines_LivesForGoldAreTakenGrantedAndSent()
 		{
-			SavePlayer(100, 0, null, ("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100));
+			SavePlayer(100, 0, null, ("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100),
+				("ep1_level_7", 0), ("ep1_level_8", 0), ("ep1_level_9", 0), ("ep1_level_10", 0));
 			OpenMap();
 
 			Run("click ep1_gate", "wait 0.5", "click shop_gate_key", "wait 0.5");
