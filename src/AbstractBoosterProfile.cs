@@ -27,8 +27,21 @@ public abstract class AbstractBoosterProfile : ScriptableObject
     /// Unique key of the booster among the consumables; each booster kind starts with its own.
     /// </summary>
     public ConsumableType ConsumableType;
-    public ConsumableType PriceType = ConsumableType.Silver;
-    public int Price;
+
+    /// <summary>
+    /// What is bought when the booster is chosen with none left; its price is the price table's.
+    /// </summary>
+    public IngameCurrencyPurchase Purchase;
+
+    public ConsumableType PriceType
+    {
+        get { return IngamePrices.Current.Prices[Purchase].Type; }
+    }
+
+    public int Price
+    {
+        get { return IngamePrices.Current.Prices[Purchase].Value; }
+    }
 
     /// <summary>
     /// Usages needed on each level to reach the next one: with {2, 3} the booster is level 1 for

@@ -354,11 +354,11 @@ public class UIBoosterSelectionDialog : MonoBehaviour
 
         foreach (var profile in InGameData.Instance.SelectedBoostersProfiles)
         {
-            // Without stock, the booster is paid for at its price instead of lowering Amount.
+            // Without stock, the booster goes through Purchase instead of lowering Amount.
             // Consume, usage count, quest and achievement updates run in both cases.
             if (profile.Amount < 1)
             {
-				InGameData.Instance.Progress.PlayerProgress.AddConsumable(profile.PriceType, -profile.Price);
+				BillingController.Instance.Purchase(profile.Purchase, (res) => { });
             }
             else
             {

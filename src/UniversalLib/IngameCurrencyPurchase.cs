@@ -56,6 +56,15 @@ namespace UniversalLib
         Lives_Pack_1,
 
         // The key that opens the first gate.
-        Gatekeeper_1
+        Gatekeeper_1,
+
+        // A booster bought before a level when none is left.
+        Booster_Adrenaline,
+        Booster_DeathStrike,
+        Booster_GetRich,
+        Booster_Health,
+        Booster_Painkiller,
+        Booster_Resurrection,
+        Booster_Score
     }
 }

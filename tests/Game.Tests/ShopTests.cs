@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using FatalFight.Shop;
-using GameServer;
 using Host;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -13,46 +12,12 @@ namespace Game.Tests
 {
 	// The shops as the player opens them on the map, with the server's stand-in in-process and the store's
 	// stand-in, which declines what no test marked paid.
-	public class ShopTests : MenuTest
+	public class ShopTests : ServerMenuTest
 	{
-		private readonly Server _server = Server.Start();
-
-		public override void Dispose()
-		{
-			_server.Stop();
-			base.Dispose();
-		}
-
-		private static PlayerProgress Progress
-		{
-			get { return InGameData.Instance.Progress.PlayerProgress; }
-		}
-
-		private PlayerProgress ServerProgress
-		{
-			get { return _server.GetProgress(SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer.SocialNetworkId); }
-		}
-
-		private int Calls(string function)
-		{
-			return _server.ReceivedCalls().Count(c => c.FunctionName == function);
-		}
 
 		private static string PopupText
 		{
 			get { return Object.FindObjectOfType<PopupController>().TextLabel.text; }
-		}
-
-		// A returning player (level 1 won, unless other levels are given) with this wallet and these items.
-		private static void SavePlayer(int gold, int silver, IngameCurrencyPurchase[] owned = null, params (string, int)[] levels)
-		{
-			SaveReturningPlayer(levels.Length > 0 ? levels : new[] { ("ep1_level_1", 250) });
-			var progress = new GameProgress();
-			progress.LoadProgress();
-			progress.PlayerProgress.GoldAmount = gold;
-			progress.PlayerProgress.SilverAmount = silver;
-			progress.PlayerProgress.CustomizeationShopItems.PurchasedItems.AddRange(owned ?? new IngameCurrencyPurchase[0]);
-			progress.SaveProgress();
 		}
 
 		// The parts the customization shop's model wears.
