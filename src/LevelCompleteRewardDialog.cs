@@ -138,6 +138,13 @@ public class LevelCompleteRewardDialog : MonoBehaviour
                 case ConsumableType.ExtraStamina:
                     CreateRewardItem("extra_stamina", "+" + consumablem.AddedAmount, "Stamina", modifierIconSprite);
                     break;
+                case ConsumableType.SlowTime:
+                case ConsumableType.CriticalShots:
+                case ConsumableType.GoldMultiplier:
+                case ConsumableType.StartUpHealth:
+                case ConsumableType.DamageBlock:
+                case ConsumableType.Resurrection:
+                case ConsumableType.ScoreMultiplier:
                 case ConsumableType.FreezeBooster:
                 case ConsumableType.BlockerBooster:
                 case ConsumableType.DeadlyRocketBooster:

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -74,6 +75,91 @@ namespace Game.Tests
 
 			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
 			Assert.Equal(new[] { "Health", "Score" }, BoosterController.Instance.Boosters.Select(b => b.AbstractProfile.name));
+		}
+
+		[Fact]
+		public void J19_ChosenBoostersPlayInTheLevelAtTheirUpgradeLevelsEachWithItsPopup()
+		{
+			var levels = new[] { ("ep1_level_1", 250), ("ep1_level_2", 250), ("ep1_level_3", 250), ("ep1_level_4", 250), ("ep1_level_5", 250), ("ep1_level_6", 250), ("ep1_gate", 0) };
+			var names = new[] { "Health", "Score", "GetRich", "Painkiller", "Adrenaline", "Resurrection", "DeathStrike" };
+			SaveBoosterPlayer(0, 0, levels, names.Select(n => (n, 1)).ToArray());
+			var progress = new GameProgress();
+			progress.LoadProgress();
+			progress.PlayerProgress.OpenedSkills.Add("heavenly_swords");
+			progress.PlayerProgress.SelectedSkillsModifiable = new List<string> { "heavenly_swords" };
+			progress.SaveProgress();
+			Booster("Health").TotalUsages = 2;
+			Booster("GetRich").TotalUsages = 2;
+			OpenBoosterDialog("ep1_level_1");
+			foreach (var name in names)
+			{
+				Choose(name);
+			}
+			Run("click PlayButton");
+			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
+			Run("tap left");
+			var popups = new List<string>();
+			FramesUntil(() =>
+			{
+				popups.AddRange(Object.FindObjectsOfType<BoosterActivatedPopup>().Select(p => p.GetComponentInChildren<UILabel>().text).Except(popups));
+				return Global.IsBattleStarted;
+			}, 1200);
+			Assert.Equal(names.Select(n => Localization.Get(Booster(n).NameKey)), popups);
+
+			Assert.Equal(5, Hero.MaxHealth);
+			Assert.Equal(8, SkillsController.Instance.CurrentSkills.Single().RequiredKillCount);
+			Assert.Equal(0.5f, EventController.ProcessSilverDropChance(0.25f));
+			Assert.Equal(ResurrectionBoosterProfile.ResurrectionType.OneHit, ResurrectionBooster.Instance.ResurrectionType);
+			Assert.NotNull(DeathStrikeBooster.Instance);
+			PlayUntil(() => Score > 0);
+			Assert.True(Score == 12 || Score == 18, Score.ToString());
+
+			FramesUntil(() => Hero.Health < 5, 1200);
+			Assert.All(Global.AllInteractiveObjects, o => Assert.Equal(0.5f, o.SkillTimeFactor));
+			float hurt = Time.time;
+			int health = Hero.Health;
+			PlayUntil(() => Enemies.Any() && Enemies.All(e => e.SkillTimeFactor == 1f), 600, () =>
+			{
+				hurt = Hero.Health < health ? Time.time : hurt;
+				health = Hero.Health;
+			});
+			Assert.InRange(Time.time - hurt, 2f, 2.1f);
+		}
+
+		[Fact]
+		public void ABoostersLevelFollowsItsUsages_TheDialogTellsOfANewLevelOnce_WithoutMoneyNothingIsChosenAndTheShopOpens()
+		{
+			SaveBoosterPlayer(0, 100, new[] { ("ep1_level_1", 250), ("ep1_level_2", 250) });
+			var health = Booster("Health");
+			var levels = new List<int>();
+			var told = new List<bool>();
+			for (int usages = 0; usages <= 6; usages++)
+			{
+				health.TotalUsages = usages;
+				levels.Add(health.Level);
+				told.Add(health.IsRecievedNewUpgradeLevel);
+			}
+			Assert.Equal(new[] { 1, 1, 2, 2, 2, 3, 3 }, levels);
+			Assert.Equal(new[] { false, false, true, true, true, true, true }, told);
+			health.TotalUsages = 3;
+			Assert.Equal(2, health.Level);
+			Assert.Equal(2, health.PrevUsageLevel);
+			Assert.Equal(2, health.RemainingUsagesToLevelUp);
+
+			OpenBoosterDialog("ep1_level_3");
+			var popup = Object.FindObjectOfType<BoosterUpgradePopup>();
+			Assert.Equal(Localization.Get(health.DescriptionKeys[1]), popup.DescriptionLabel.text);
+			Assert.False(health.IsRecievedNewUpgradeLevel);
+			Run("click OkButton", "wait 0.1");
+			Assert.Null(Object.FindObjectOfType<BoosterUpgradePopup>());
+
+			Choose("Score");
+			Assert.Empty(InGameData.Instance.SelectedBoostersProfiles);
+			Assert.Equal(100, UIBoosterSelectionDialog.Instance.RemainingSilver);
+			Assert.NotNull(Object.FindObjectOfType<FatalFight.Shop.NoMoneyPopup>());
+			Run("wait 1.5");
+			Assert.Equal(UniversalLib.ItemType.Silver, Object.FindObjectOfType<FatalFight.Shop.MainShopDialog>().StartType);
+			Assert.Equal(100, Progress.SilverAmount);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using UniversalLib;
@@ -40,7 +41,12 @@ namespace Game.Tests
 
 		protected int Calls(string function)
 		{
-			return _server.ReceivedCalls().Count(c => c.FunctionName == function);
+			return CallArgs(function).Count();
+		}
+
+		protected IEnumerable<object[]> CallArgs(string function)
+		{
+			return _server.ReceivedCalls().Where(c => c.FunctionName == function).Select(c => c.Args);
 		}
 	}
 }
