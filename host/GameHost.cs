@@ -43,8 +43,8 @@ namespace Host
 			SceneManager.LoadScene(FirstScene);
 		}
 
-		// Runs one typed command: wait <seconds>, tap left|right, key <KeyCode>, click <object name>, show,
-		// quit. Returns false once the program should stop.
+		// Runs one typed command: wait <seconds>, tap left|right, key <KeyCode>, click <object name>,
+		// drag <object name> <target name>, show, quit. Returns false once the program should stop.
 		public static bool Execute(string line, TextWriter output)
 		{
 			string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -76,6 +76,9 @@ namespace Host
 				case "click":
 					Click(argument, output);
 					break;
+				case "drag":
+					Drag(argument, output);
+					break;
 				case "show":
 					Show(output);
 					break;
@@ -83,7 +86,7 @@ namespace Host
 					Application.Quit();
 					break;
 				default:
-					output.WriteLine("Commands: wait <seconds>, tap left|right, key <KeyCode>, click <object name>, show, quit");
+					output.WriteLine("Commands: wait <seconds>, tap left|right, key <KeyCode>, click <object name>, drag <object name> <target name>, show, quit");
 					break;
 			}
 			return !EngineLoop.QuitRequested;
@@ -136,6 +139,38 @@ namespace Host
 				UICamera.SimulateClick(target);
 			};
 			EngineLoop.FrameStarted += click;
+			EngineLoop.RunFrames(2);
+		}
+
+		// An NGUI drag of the first active object of that name that can be dragged, dropped on the target.
+		private static void Drag(string names, TextWriter output)
+		{
+			string[] parts = names.Split(' ');
+			var item = UnityEngine.Object.FindObjectsOfType<UIDragDropItem>()
+				.FirstOrDefault(d => d.enabled && d.gameObject.activeInHierarchy && (d.name == parts[0] || ("/" + PathBelow(null, d.transform)).EndsWith("/" + parts[0])));
+			var target = parts.Length == 2 ? FindActive(parts[1]) : null;
+			if (item == null || target == null)
+			{
+				output.WriteLine("Nothing to drag: " + names);
+				return;
+			}
+			Drag(item.gameObject, target);
+		}
+
+		// The object is pressed, dragged over the target, dropped there and released.
+		public static void Drag(GameObject item, GameObject target)
+		{
+			Action drag = null;
+			drag = () =>
+			{
+				EngineLoop.FrameStarted -= drag;
+				UICamera.SimulatePress(item, true);
+				UICamera.SimulateDrag(item, Vector2.zero);
+				UICamera.SimulateDragOver(target);
+				UICamera.SimulateDragEnd();
+				UICamera.SimulatePress(item, false);
+			};
+			EngineLoop.FrameStarted += drag;
 			EngineLoop.RunFrames(2);
 		}
 

@@ -132,9 +132,15 @@ public class UICamera : MonoBehaviour
 		Notify(go, "OnDrag", delta);
 	}
 
-	// Host hook: during a drag the pointer moves onto the target (null: onto nothing).
+	// Host hook: during a drag the pointer moves onto the target (null: onto nothing). An object whose
+	// collider is off is not hit, so the pointer is then over nothing.
 	public static void SimulateDragOver(GameObject target)
 	{
+		var collider = target == null ? null : target.GetComponent<Collider>();
+		if (collider != null && !collider.enabled)
+		{
+			target = null;
+		}
 		if (mDragged == null || mDragOver == target)
 		{
 			return;
@@ -144,16 +150,18 @@ public class UICamera : MonoBehaviour
 		Notify(target, "OnDragOver", mDragged);
 	}
 
-	// Host hook: the drag ends; the object under the pointer gets OnDrop and the dragged one OnDragEnd.
+	// Host hook: the drag ends over the object under the pointer (hoveredObject): it gets OnDrop and the
+	// dragged one OnDragEnd.
 	public static void SimulateDragEnd()
 	{
 		var dragged = mDragged;
+		var over = mDragOver;
 		if (dragged == null)
 		{
 			return;
 		}
-		Begin(dragged);
-		Notify(mDragOver, "OnDrop", dragged);
+		Begin(over);
+		Notify(over, "OnDrop", dragged);
 		mDragged = null;
 		mDragOver = null;
 		Notify(dragged, "OnDragEnd", null);

@@ -1,6 +1,7 @@
 // Part of the stand-in engine: Instantiate. A GameObject is copied with its children and its components'
-// serialized fields; references inside the copied hierarchy point to the copies; the copy's name ends in
-// "(Clone)"; Awake and OnEnable run once all fields are set. An asset is copied by its serialized fields.
+// serialized fields and enabled flags; references inside the copied hierarchy point to the copies; the
+// copy's name ends in "(Clone)"; Awake and OnEnable run once all fields are set. An asset is copied by
+// its serialized fields.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -68,6 +69,10 @@ namespace UnityEngine
 				if (pair.Key is Component source)
 				{
 					SerializedFields.CopyFields(source, pair.Value, map);
+				}
+				if (pair.Key is Behaviour behaviour)
+				{
+					((Behaviour)pair.Value).enabled = behaviour.enabled;
 				}
 			}
 			root.name = original.name + "(Clone)";
