@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UniversalLib;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -53,15 +52,16 @@ namespace Game.Tests
 		public void J33_ABoosterInStockIsTakenFromIt_OneWithoutIsBoughtThroughTheStoreAndTheServerHearsOfBoth()
 		{
 			SaveBoosterPlayer(0, 200, new[] { ("ep1_level_1", 250), ("ep1_level_2", 250) }, ("Health", 1));
-			OpenBoosterDialog("ep1_level_3");
+			OpenMap();
+			StartFromMap("ep1_level_3", () =>
+			{
+				Choose("Health");
+				Choose("Score");
+				Assert.Equal(50, UIBoosterSelectionDialog.Instance.RemainingSilver);
+				Assert.Equal(new[] { Booster("Health"), Booster("Score") }, InGameData.Instance.SelectedBoostersProfiles);
+			});
 
-			Choose("Health");
-			Choose("Score");
-			var dialog = UIBoosterSelectionDialog.Instance;
-			Assert.Equal(50, dialog.RemainingSilver);
-			Assert.Equal(new[] { Booster("Health"), Booster("Score") }, InGameData.Instance.SelectedBoostersProfiles);
-
-			Run("click PlayButton", "wait 1");
+			Assert.Equal(new[] { "Health", "Score" }, BoosterController.Instance.Boosters.Select(b => b.AbstractProfile.name));
 			Assert.Equal(0, Booster("Health").Amount);
 			Assert.Equal(0, Booster("Score").Amount);
 			Assert.Equal(50, Progress.SilverAmount);
@@ -72,9 +72,6 @@ namespace Game.Tests
 			Assert.Equal(50, ServerProgress.SilverAmount);
 			Assert.Equal(0, ServerProgress.GetConsumable(ConsumableType.StartUpHealth));
 			Assert.Equal(0, ServerProgress.GetConsumable(ConsumableType.ScoreMultiplier));
-
-			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
-			Assert.Equal(new[] { "Health", "Score" }, BoosterController.Instance.Boosters.Select(b => b.AbstractProfile.name));
 		}
 
 		[Fact]

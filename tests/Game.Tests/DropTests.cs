@@ -1,5 +1,4 @@
 using System.Linq;
-using Host;
 using UnityEngine;
 using UniversalLib;
 using UniversalLib.Messages;
@@ -15,10 +14,7 @@ namespace Game.Tests
 		// From the map: the level is played to its end; the complete dialog stays open.
 		private void PlayLevel(string level)
 		{
-			Run("click " + level, "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
-			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
-			Run("tap left");
-			FramesUntil(() => Global.IsBattleStarted, 600);
+			StartFromMap(level);
 			PlayUntil(() => Global.IsLevelComplete);
 			Run("wait 3");
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using BuffProfiles;
 using FatalFight.Shop;
-using Host;
 using UnityEngine;
 using UniversalLib;
 using Xunit;
@@ -61,10 +60,7 @@ namespace Game.Tests
 			SavePlayer(0, 0, new[] { IngameCurrencyPurchase.Body_17 });
 			OpenMap();
 			Run("click CustomizeShopButton", "wait 0.5", "click BodyTab", "click body_17/Action", "wait 0.5", "click ExitButton", "wait 0.5");
-			Run("click ep1_level_1", "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
-			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
-			Run("tap left");
-			FramesUntil(() => Global.IsBattleStarted, 600);
+			StartFromMap("ep1_level_1");
 
 			Assert.Equal(new[] { typeof(KaiAccessoryBackpackItemBuff), typeof(KaiHatGeneralItemBuff), typeof(KaiCostumeTraditionalItemBuff) },
 				ItemBuffController.Instance.GetComponents<AbstractItemBuff>().Select(b => b.GetType()));

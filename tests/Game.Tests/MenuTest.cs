@@ -50,14 +50,26 @@ namespace Game.Tests
 		// for one), the fight played to its end, then the complete dialog's next button back to the map.
 		protected void WinLevel(string level)
 		{
-			Run("click " + level, "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
-			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
-			Run("tap left");
-			FramesUntil(() => Global.IsBattleStarted, 600);
+			StartFromMap(level);
 			PlayUntil(() => Global.IsLevelComplete);
 			Assert.True(Global.IsLevelComplete);
 			Run("wait 3", "click NextButton", "wait 1");
 			Assert.Equal("Map", SceneManager.activeSceneName);
+		}
+
+		// From the map: the level's start dialog, the booster selector (where inBoosterDialog runs), the
+		// preloader, up to the fight.
+		protected void StartFromMap(string level, System.Action inBoosterDialog = null)
+		{
+			Run("click " + level, "wait 0.5", "click PlayButton", "wait 0.5");
+			if (inBoosterDialog != null)
+			{
+				inBoosterDialog();
+			}
+			Run("click PlayButton");
+			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
+			Run("tap left");
+			FramesUntil(() => Global.IsBattleStarted, 600);
 		}
 
 		// The skills that the open skill selector highlights as new.

@@ -46,8 +46,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "heavenly_swords", "tornado" }, Progress.SelectedSkillsModifiable);
 			Assert.Equal(40, ServerProgress.GoldAmount);
 
-			Run("click ep1_level_6", "wait 0.5", "click PlayButton", "wait 0.5", "click PlayButton");
-			FramesUntil(() => GameHost.FindActive("TapToStart") != null && Global.Instance != null && Global.IsScriptsPrewarmed, 600);
+			StartFromMap("ep1_level_6");
 			Assert.Equal(new[] { "heavenly_swords", "tornado" }, SkillsController.Instance.CurrentSkills.Select(s => s.SkillName));
 		}
 
