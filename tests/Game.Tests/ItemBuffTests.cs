@@ -69,7 +69,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HealthPerks_AddToTheHerosHealthAtTheStartAndWithKills()
+		public void HealthPerks_AddToTheHerosHealthAtTheStartAndWithKills_OnceAgainOnARestart()
 		{
 			StartWearing(
 				Profile<GirlCharacterItemBuffProfile>(p => p.Skill = Resources.Load<SkillProfile>("DesignData/Skills/tornado")),
@@ -83,6 +83,11 @@ namespace Game.Tests
 			PlayUntil(() => EnemySpawner.Instance.SpawnedEnemiesCount - Enemies.Count() >= 2);
 			Assert.Equal(9, Hero.MaxHealth);
 			Assert.Equal(9, Hero.Health);
+
+			Run("click PauseButton", "wait 0.5", "click RestartButton", "click YesButton", "wait 2", "click PlayButton", "wait 0.5");
+			Assert.Equal(3, ItemBuffController.Instance.GetComponents<AbstractItemBuff>().Length);
+			Assert.Equal(8, Hero.MaxHealth);
+			Assert.Equal(8, Hero.Health);
 		}
 
 		[Fact]
