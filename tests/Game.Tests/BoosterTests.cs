@@ -113,14 +113,15 @@ namespace Game.Tests
 
 			FramesUntil(() => Hero.Health < 5, 1200);
 			Assert.All(Global.AllInteractiveObjects, o => Assert.Equal(0.5f, o.SkillTimeFactor));
-			float hurt = Time.time;
+			var clock = TimeWarpContoller.Instance;
+			float hurt = clock.CharacterTime;
 			int health = Hero.Health;
 			PlayUntil(() => Enemies.Any() && Enemies.All(e => e.SkillTimeFactor == 1f), 600, () =>
 			{
-				hurt = Hero.Health < health ? Time.time : hurt;
+				hurt = Hero.Health < health ? clock.CharacterTime : hurt;
 				health = Hero.Health;
 			});
-			Assert.InRange(Time.time - hurt, 2f, 2.1f);
+			Assert.InRange(clock.CharacterTime - hurt, 2f, 2.1f);
 		}
 
 		[Fact]
