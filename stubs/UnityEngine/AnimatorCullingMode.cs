@@ -4,7 +4,6 @@ namespace UnityEngine
 	public enum AnimatorCullingMode
 	{
 		AlwaysAnimate = 0,
-		CullUpdateTransforms = 1,
-		CullCompletely = 2
+		CullUpdateTransforms = 1
 	}
 }

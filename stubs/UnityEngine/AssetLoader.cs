@@ -17,7 +17,6 @@ namespace UnityEngine
 	internal static class AssetLoader
 	{
 		private static readonly Dictionary<string, Type> TypesByName = new Dictionary<string, Type>();
-		private static readonly string[] GameObjectKeys = { "$type", "name", "active", "layer", "tag", "localPosition", "localEulerAngles", "localScale", "components", "children" };
 
 		private class Context
 		{

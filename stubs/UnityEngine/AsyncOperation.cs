@@ -7,6 +7,6 @@ namespace UnityEngine
 
 		public float progress { get; internal set; }
 
-		public bool allowSceneActivation { get; set; } = true;
+		public bool allowSceneActivation { get; } = true;
 	}
 }

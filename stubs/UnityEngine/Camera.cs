@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Camera: renders nothing, but projects as Unity does. It looks along
 // its Transform's forward axis, with a perspective (vertical fieldOfView) or orthographic
-// (orthographicSize = half the view height) projection over the whole screen (Screen.width x
+// (its size = half the view height) projection over the whole screen (Screen.width x
 // Screen.height); screen z and viewport z are the distance in front of the camera in world units.
 using System.Linq;
 
@@ -17,13 +17,9 @@ namespace UnityEngine
 		[SerializeField]
 		private float m_NearClipPlane = 0.3f;
 		[SerializeField]
-		private float m_FarClipPlane = 1000f;
-		[SerializeField]
 		private float m_Depth;
 		[SerializeField]
 		private Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		[SerializeField]
-		private int m_CullingMask = -1;
 
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main
@@ -57,24 +53,6 @@ namespace UnityEngine
 			set { m_Orthographic = value; }
 		}
 
-		public float orthographicSize
-		{
-			get { return m_OrthographicSize; }
-			set { m_OrthographicSize = value; }
-		}
-
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
-		}
-
-		public float farClipPlane
-		{
-			get { return m_FarClipPlane; }
-			set { m_FarClipPlane = value; }
-		}
-
 		public float depth
 		{
 			get { return m_Depth; }
@@ -85,12 +63,6 @@ namespace UnityEngine
 		{
 			get { return m_BackgroundColor; }
 			set { m_BackgroundColor = value; }
-		}
-
-		public int cullingMask
-		{
-			get { return m_CullingMask; }
-			set { m_CullingMask = value; }
 		}
 
 		public float aspect
@@ -154,11 +126,6 @@ namespace UnityEngine
 			Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
 			Vector3 direction = m_Orthographic ? transform.rotation * Vector3.forward : origin - transform.position;
 			return new Ray(origin, direction);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			return ViewportPointToRay(ScreenToViewportPoint(position));
 		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Color32 (value type; channels 0 to 255).
-using System;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -20,19 +19,9 @@ namespace UnityEngine
 			this.a = a;
 		}
 
-		public static implicit operator Color32(Color c)
-		{
-			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-		}
-
 		public static implicit operator Color(Color32 c)
 		{
 			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		}
-
-		private static byte ToByte(float f)
-		{
-			return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
 		}
 
 		public override string ToString()

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component: a part of a GameObject, with the GameObject's lookups.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,29 +29,14 @@ namespace UnityEngine
 			set { _gameObject.tag = value; }
 		}
 
-		public bool CompareTag(string value)
-		{
-			return _gameObject.CompareTag(value);
-		}
-
 		public T GetComponent<T>()
 		{
 			return _gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return _gameObject.GetComponents<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return _gameObject.GetComponents(type);
 		}
 
 		public void GetComponents<T>(List<T> results)
@@ -65,11 +49,6 @@ namespace UnityEngine
 			return _gameObject.GetComponentInChildren<T>();
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return _gameObject.GetComponentInChildren<T>(includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return _gameObject.GetComponentsInChildren<T>();
@@ -78,11 +57,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return _gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			_gameObject.GetComponentsInChildren(includeInactive, results);
 		}
 
 		public T GetComponentInParent<T>()

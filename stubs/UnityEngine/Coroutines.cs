@@ -43,14 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (var coroutine in Running.Where(c => c.owner == owner && c.routine == routine).ToList())
-			{
-				Finish(coroutine);
-			}
-		}
-
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (var coroutine in Running.Where(c => ReferenceEquals(c.owner, owner)).ToList())

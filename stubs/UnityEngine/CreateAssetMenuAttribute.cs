@@ -6,8 +6,5 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
 	public sealed class CreateAssetMenuAttribute : Attribute
 	{
-		public string menuName { get; set; }
-		public string fileName { get; set; }
-		public int order { get; set; }
 	}
 }

@@ -5,14 +5,12 @@ namespace UnityEngine
 	public enum CursorLockMode
 	{
 		None = 0,
-		Locked = 1,
-		Confined = 2
+		Locked = 1
 	}
 
 	public enum CursorMode
 	{
-		Auto = 0,
-		ForceSoftware = 1
+		Auto = 0
 	}
 
 	public static class Cursor
@@ -23,13 +21,6 @@ namespace UnityEngine
 		// There is no cursor image to show headless.
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
 		{
-		}
-
-		// Host hook: back to the defaults.
-		public static void Reset()
-		{
-			visible = true;
-			lockState = CursorLockMode.None;
 		}
 	}
 }

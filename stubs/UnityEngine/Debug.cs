@@ -26,11 +26,6 @@ namespace UnityEngine
 			Write(LogType.Warning, message, null);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Write(LogType.Warning, message, null);
-		}
-
 		public static void LogError(object message)
 		{
 			Write(LogType.Error, message, Environment.StackTrace);
@@ -44,11 +39,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 
 		private static void Write(LogType type, object message, string stackTrace)

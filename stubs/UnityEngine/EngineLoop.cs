@@ -246,12 +246,6 @@ namespace UnityEngine
 			return AssetLoader.BuildScene(file);
 		}
 
-		// Gives blank objects to the unset widget and art references of a scene object built in code.
-		public static void FillBlanks(GameObject root)
-		{
-			Blanks.Fill(root);
-		}
-
 		// Runs one frame.
 		public static void Frame()
 		{

@@ -8,7 +8,7 @@ namespace UnityEngine
 
 		public static Event current { get { return Empty; } }
 
-		public KeyCode keyCode { get; set; }
-		public float pressure { get; set; }
+		public KeyCode keyCode { get; }
+		public float pressure { get; }
 	}
 }

@@ -26,14 +26,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (var type in components)
-			{
-				AddComponent(type);
-			}
-		}
-
 		internal GameObject(string name, bool prefabAsset)
 		{
 			this.name = name;
@@ -170,11 +162,6 @@ namespace UnityEngine
 			return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
-		}
-
 		public void GetComponents<T>(List<T> results)
 		{
 			results.Clear();
@@ -201,12 +188,6 @@ namespace UnityEngine
 			var result = new List<T>();
 			CollectInChildren(this, includeInactive, result);
 			return result.ToArray();
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			CollectInChildren(this, includeInactive, results);
 		}
 
 		private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)

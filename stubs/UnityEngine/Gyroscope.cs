@@ -7,6 +7,6 @@ namespace UnityEngine
 		public bool enabled { get; set; }
 
 		// Unity's gravity is read-only; the setter is a host/test hook.
-		public Vector3 gravity { get; set; }
+		public Vector3 gravity { get; }
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Input: keys, mouse buttons, mouse position and axes come from
-// events the host queues. The engine loop calls BeginFrame() once at the start of every frame;
+// Stand-in for Unity's UnityEngine.Input: keys, mouse buttons and mouse position come from events the
+// host queues; there is no axis. The engine loop calls BeginFrame() once at the start of every frame;
 // each queued event then takes effect in its own frame, in the order queued.
 using System.Collections.Generic;
 
@@ -13,7 +13,6 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> DownThisFrame = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> UpThisFrame = new HashSet<KeyCode>();
-		private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
 		private static readonly Gyroscope Gyro = new Gyroscope();
 
 		// In screen pixels, from the bottom-left corner, as in Unity.
@@ -34,12 +33,10 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return DownThisFrame.Contains(MouseKey(button)); }
 		public static bool GetMouseButtonUp(int button) { return UpThisFrame.Contains(MouseKey(button)); }
 
-		// 0 unless the host set the axis.
+		// No joystick or axis here: 0.
 		public static float GetAxis(string axisName)
 		{
-			float value;
-			lock (Sync)
-				return axisName != null && Axes.TryGetValue(axisName, out value) ? value : 0f;
+			return 0f;
 		}
 
 		// Host hook: a key press: down (and held) in one frame, up in the next.
@@ -83,42 +80,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Host hook: the mouse moves to position and the button goes down and stays held.
-		public static void QueueMouseDown(int button, Vector3 position)
-		{
-			lock (Sync)
-			{
-				FrameEvents events = At(NextFreeMouseFrame());
-				events.MousePosition = position;
-				events.Down.Add(MouseKey(button));
-			}
-		}
-
-		// Host hook: the mouse moves to position (one frame per move, so a drag takes a frame a step).
-		public static void QueueMouseMove(Vector3 position)
-		{
-			lock (Sync)
-				At(NextFreeMouseFrame()).MousePosition = position;
-		}
-
-		// Host hook: the mouse moves to position and a held button goes up.
-		public static void QueueMouseUp(int button, Vector3 position)
-		{
-			lock (Sync)
-			{
-				FrameEvents events = At(NextFreeMouseFrame());
-				events.MousePosition = position;
-				events.Up.Add(MouseKey(button));
-			}
-		}
-
-		// Host hook: the value GetAxis returns for that axis from now on.
-		public static void SetAxis(string axisName, float value)
-		{
-			lock (Sync)
-				Axes[axisName] = value;
-		}
-
 		// Called by the engine loop once at the start of every frame: what went down or up last
 		// frame is no longer "down"/"up", and the next queued frame of events takes effect.
 		public static void BeginFrame()
@@ -143,22 +104,6 @@ namespace UnityEngine
 					Held.Add(key);
 					DownThisFrame.Add(key);
 				}
-			}
-		}
-
-		// Host hook: forgets all input, queued or held (between tests).
-		public static void Reset()
-		{
-			lock (Sync)
-			{
-				Pending.Clear();
-				Held.Clear();
-				DownThisFrame.Clear();
-				UpThisFrame.Clear();
-				Axes.Clear();
-				mousePosition = Vector3.zero;
-				Gyro.enabled = false;
-				Gyro.gravity = Vector3.zero;
 			}
 		}
 

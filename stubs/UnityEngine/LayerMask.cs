@@ -24,13 +24,5 @@ namespace UnityEngine
 					return i;
 			return -1;
 		}
-
-		// "" for a layer without a name.
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= LayerNames.Length)
-				return "";
-			return LayerNames[layer] ?? "";
-		}
 	}
 }

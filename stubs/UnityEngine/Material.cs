@@ -58,12 +58,6 @@ namespace UnityEngine
 			m_RenderQueue = source.m_RenderQueue;
 		}
 
-		public Shader shader
-		{
-			get { return m_Shader; }
-			set { m_Shader = value; }
-		}
-
 		public Color color
 		{
 			get { return GetColor("_Color"); }
@@ -115,20 +109,10 @@ namespace UnityEngine
 			return Find(nameID) != null || (m_Shader != null && m_Shader.Declares(nameID));
 		}
 
-		public float GetFloat(string propertyName)
-		{
-			return GetFloat(Shader.PropertyToID(propertyName));
-		}
-
 		public float GetFloat(int nameID)
 		{
 			var p = Find(nameID);
 			return p == null ? 0f : p.floatValue;
-		}
-
-		public void SetFloat(string propertyName, float value)
-		{
-			FindOrAdd(Shader.PropertyToID(propertyName), propertyName).floatValue = value;
 		}
 
 		public void SetFloat(int nameID, float value)
@@ -190,11 +174,6 @@ namespace UnityEngine
 		public void DisableKeyword(string keyword)
 		{
 			m_Keywords.Remove(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return m_Keywords.Contains(keyword);
 		}
 	}
 }

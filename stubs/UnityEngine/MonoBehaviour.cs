@@ -23,11 +23,6 @@ namespace UnityEngine
 			Coroutines.Stop(this, routine);
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, routine);
-		}
-
 		// Unity stops a coroutine by name only when it was started by name; none is here.
 		public void StopCoroutine(string methodName)
 		{

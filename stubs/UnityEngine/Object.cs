@@ -113,19 +113,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Clone(original, null, null, null);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Cloner.Clone(original, position, rotation, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Clone(original, null, null, parent);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -136,11 +126,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Cloner.Clone(original, position, rotation, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Cloner.Clone(original, null, null, parent);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object

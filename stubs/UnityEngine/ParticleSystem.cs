@@ -10,10 +10,7 @@ namespace UnityEngine
 	{
 		public struct Particle
 		{
-			public Vector3 position { get; set; }
-			public float startLifetime { get; set; }
 			public float remainingLifetime { get; set; }
-			public Color32 startColor { get; set; }
 		}
 
 		[SerializeField]
@@ -93,13 +90,7 @@ namespace UnityEngine
 			Simulate();
 			for (int i = 0; i < count; i++)
 			{
-				_particles.Add(new Particle
-				{
-					position = transform.position,
-					startLifetime = m_StartLifetime,
-					remainingLifetime = m_StartLifetime,
-					startColor = m_StartColor
-				});
+				_particles.Add(new Particle { remainingLifetime = m_StartLifetime });
 			}
 		}
 

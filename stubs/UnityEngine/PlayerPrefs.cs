@@ -15,13 +15,10 @@ namespace UnityEngine
 		public static string FilePath { get; set; }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 
@@ -42,12 +39,6 @@ namespace UnityEngine
 		{
 			lock (Sync)
 				Values.Clear();
-		}
-
-		// Empties the preferences in memory and leaves the file alone (for tests).
-		public static void Clear()
-		{
-			DeleteAll();
 		}
 
 		public static void Save()

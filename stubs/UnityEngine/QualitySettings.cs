@@ -1,29 +1,15 @@
-// Stand-in for Unity's UnityEngine.QualitySettings: keeps the values set on it.
+// Stand-in for Unity's UnityEngine.QualitySettings: keeps the values set on it (not the quality level,
+// which nothing reads).
 namespace UnityEngine
 {
 	public static class QualitySettings
 	{
-		private static int _qualityLevel;
-
 		public static int antiAliasing { get; set; }
 		public static int vSyncCount { get; set; } = 1;
 
-		public static int GetQualityLevel()
-		{
-			return _qualityLevel;
-		}
-
+		// There is nothing to draw, so the level changes nothing.
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
 		{
-			_qualityLevel = index;
-		}
-
-		// Host hook: back to the defaults.
-		public static void Reset()
-		{
-			_qualityLevel = 0;
-			antiAliasing = 0;
-			vSyncCount = 1;
 		}
 	}
 }

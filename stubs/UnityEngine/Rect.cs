@@ -21,14 +21,6 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public Rect(Vector2 position, Vector2 size)
-		{
-			x = position.x;
-			y = position.y;
-			width = size.x;
-			height = size.y;
-		}
-
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
 		public Vector2 position
@@ -40,22 +32,19 @@ namespace UnityEngine
 		public Vector2 size
 		{
 			get { return new Vector2(width, height); }
-			set { width = value.x; height = value.y; }
 		}
 
 		public Vector2 center
 		{
 			get { return new Vector2(x + width / 2f, y + height / 2f); }
-			set { x = value.x - width / 2f; y = value.y - height / 2f; }
 		}
 
-		// Setting an edge moves that edge only; the opposite edge stays where it was.
 		public float xMin
 		{
 			get { return x; }
-			set { float oldXMax = xMax; x = value; width = oldXMax - x; }
 		}
 
+		// Setting an edge moves that edge only; the opposite edge stays where it was.
 		public float yMin
 		{
 			get { return y; }
@@ -65,7 +54,6 @@ namespace UnityEngine
 		public float xMax
 		{
 			get { return x + width; }
-			set { width = value - x; }
 		}
 
 		public float yMax
@@ -79,24 +67,9 @@ namespace UnityEngine
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
 		public bool Overlaps(Rect other)
 		{
 			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
-		public static bool operator ==(Rect lhs, Rect rhs)
-		{
-			return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
-		}
-
-		public static bool operator !=(Rect lhs, Rect rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public bool Equals(Rect other)

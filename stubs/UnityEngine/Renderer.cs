@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		// The copy that `material` made for this renderer.
 		private Material _instance;
-		// The values SetPropertyBlock gave last.
-		internal MaterialPropertyBlock propertyBlock;
 
 		public bool enabled
 		{
@@ -83,9 +81,9 @@ namespace UnityEngine
 			}
 		}
 
+		// There is nothing to draw with the block.
 		public void SetPropertyBlock(MaterialPropertyBlock properties)
 		{
-			propertyBlock = properties == null ? null : properties.Copy();
 		}
 	}
 }

@@ -14,16 +14,10 @@ namespace UnityEngine
 		private static Dictionary<string, string> _files;
 		private static readonly Dictionary<string, Object> Loaded = new Dictionary<string, Object>();
 
-		// Host: the folder that holds the assets (default: "Resources" beside the program).
+		// The folder that holds the assets: "Resources" beside the program.
 		public static string Root
 		{
 			get { return _root ?? (_root = Path.Combine(AppContext.BaseDirectory, "Resources")); }
-			set
-			{
-				_root = value;
-				_files = null;
-				Loaded.Clear();
-			}
 		}
 
 		private static Dictionary<string, string> Files
@@ -92,19 +86,9 @@ namespace UnityEngine
 			return LoadAsset(path);
 		}
 
-		public static Object Load(string path, Type systemTypeInstance)
-		{
-			return As(LoadAsset(path), systemTypeInstance);
-		}
-
 		public static T Load<T>(string path) where T : Object
 		{
 			return (T)As(LoadAsset(path), typeof(T));
-		}
-
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
 		}
 
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
@@ -135,11 +119,6 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object
 		{
 			return new ResourceRequest { asset = Load<T>(path), progress = 1f, isDone = true };
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return new ResourceRequest { asset = Load(path), progress = 1f, isDone = true };
 		}
 
 		public static AsyncOperation UnloadUnusedAssets()

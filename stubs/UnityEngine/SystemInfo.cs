@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.SystemInfo: reports this machine. The setters are host/test
-// hooks that override what is reported; Reset() goes back to the machine's values.
+// hooks that override what is reported.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -46,15 +46,7 @@ namespace UnityEngine
 			set { _processorCount = value; }
 		}
 
-		public static bool supportsGyroscope { get; set; }
-
-		public static void Reset()
-		{
-			_deviceUniqueIdentifier = null;
-			_systemMemorySize = null;
-			_processorCount = null;
-			supportsGyroscope = false;
-		}
+		public static bool supportsGyroscope { get; }
 
 		private static int ReadMemorySize()
 		{

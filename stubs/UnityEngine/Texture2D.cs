@@ -25,11 +25,6 @@ namespace UnityEngine
 			m_Format = textureFormat;
 		}
 
-		public TextureFormat format
-		{
-			get { return m_Format; }
-		}
-
 		// The screen holds nothing drawn, so the pixels stay blank.
 		public void ReadPixels(Rect source, int destX, int destY)
 		{

@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		Alpha8 = 1,
 		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
+		RGBA32 = 4
 	}
 }

@@ -68,12 +68,6 @@ namespace UnityEngine
 			set { m_LocalRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return _parent == null ? m_LocalScale : Vector3.Scale(_parent.lossyScale, m_LocalScale); }
@@ -83,16 +77,6 @@ namespace UnityEngine
 		{
 			get { return rotation * Vector3.forward; }
 			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
 		}
 
 		public Transform parent
@@ -173,32 +157,6 @@ namespace UnityEngine
 			return children[index];
 		}
 
-		public int GetSiblingIndex()
-		{
-			return _parent == null ? 0 : _parent.children.IndexOf(this);
-		}
-
-		public void SetAsLastSibling()
-		{
-			if (_parent != null)
-			{
-				_parent.children.Remove(this);
-				_parent.children.Add(this);
-			}
-		}
-
-		public bool IsChildOf(Transform other)
-		{
-			for (var t = this; t != null; t = t._parent)
-			{
-				if (t == other)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		// Finds a child by name, or a descendant by a path of names separated by '/'.
 		public Transform Find(string path)
 		{
@@ -230,11 +188,6 @@ namespace UnityEngine
 			return Find(path);
 		}
 
-		public Vector3 TransformPoint(Vector3 point)
-		{
-			return localToWorldMatrix.MultiplyPoint3x4(point);
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
 			return worldToLocalMatrix.MultiplyPoint3x4(point);
@@ -245,24 +198,9 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
 			m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			Rotate(eulers.x, eulers.y, eulers.z);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			localPosition += translation;
 		}
 
 		public IEnumerator GetEnumerator()

@@ -4,7 +4,6 @@
 // network". Either way it is done one frame after it was made (the loop waits for a loopback answer
 // then, so runs repeat).
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -23,7 +22,6 @@ namespace UnityEngine
 		private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 		private static HttpClient _client;
 
-		private readonly string _url;
 		private readonly int _frame;
 		private readonly CancellationTokenSource _cancel = new CancellationTokenSource();
 		private readonly Task<Response> _request;
@@ -32,29 +30,20 @@ namespace UnityEngine
 		private string _error;
 		private Texture2D _texture;
 
-		public WWW(string url) : this(url, null, null, false)
+		public WWW(string url) : this(url, null, false)
 		{
 		}
 
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers, true)
+		public WWW(string url, byte[] postData) : this(url, postData, true)
 		{
 		}
 
-		public WWW(string url, byte[] postData) : this(url, postData, null, true)
+		private WWW(string url, byte[] postData, bool post)
 		{
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, true)
-		{
-		}
-
-		private WWW(string url, byte[] postData, Dictionary<string, string> headers, bool post)
-		{
-			_url = url;
 			_frame = Time.frameCount;
 			if (IsLoopback(url))
 			{
-				_request = Send(url, post ? postData ?? new byte[0] : null, headers, _cancel.Token);
+				_request = Send(url, post ? postData ?? new byte[0] : null, _cancel.Token);
 			}
 		}
 
@@ -77,7 +66,7 @@ namespace UnityEngine
 			return uri.IsLoopback || (IPAddress.TryParse(uri.DnsSafeHost, out address) && IPAddress.IsLoopback(address));
 		}
 
-		private static async Task<Response> Send(string url, byte[] postData, Dictionary<string, string> headers, CancellationToken cancel)
+		private static async Task<Response> Send(string url, byte[] postData, CancellationToken cancel)
 		{
 			try
 			{
@@ -87,21 +76,6 @@ namespace UnityEngine
 					{
 						request.Content = new ByteArrayContent(postData);
 						request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-					}
-					if (headers != null)
-					{
-						foreach (var header in headers)
-						{
-							if (request.Content != null && header.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-							{
-								request.Content.Headers.Remove(header.Key);
-								request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-							}
-							else
-							{
-								request.Headers.TryAddWithoutValidation(header.Key, header.Value);
-							}
-						}
 					}
 					using (var response = await Client.SendAsync(request, cancel).ConfigureAwait(false))
 					{
@@ -139,11 +113,6 @@ namespace UnityEngine
 			_error = response.Error;
 		}
 
-		public string url
-		{
-			get { return _url; }
-		}
-
 		public bool isDone
 		{
 			get
@@ -175,11 +144,6 @@ namespace UnityEngine
 				Finish();
 				return _bytes;
 			}
-		}
-
-		public string text
-		{
-			get { return System.Text.Encoding.UTF8.GetString(bytes); }
 		}
 
 		// The downloaded image as a blank texture of its size (a PNG's; 8x8 for other data); null while

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 		public float scaleFactor
 		{
 			get { return m_ScaleFactor; }
-			set { m_ScaleFactor = value; }
 		}
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		public Text textComponent
 		{
 			get { return m_TextComponent; }
-			set { m_TextComponent = value; }
 		}
 
 		public string text
