@@ -1,5 +1,5 @@
 // Stand-in for NGUI's EventDelegate: a serialized call of a script's method by name (with optional
-// parameters), as the prefabs wire buttons, toggles and tweens; or a plain callback made in code.
+// parameters), as the prefabs wire buttons, toggles and tweens.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,8 +48,6 @@ public class EventDelegate
 		}
 	}
 
-	public delegate void Callback();
-
 	[SerializeField]
 	private MonoBehaviour mTarget;
 	[SerializeField]
@@ -57,42 +55,9 @@ public class EventDelegate
 	[SerializeField]
 	private Parameter[] mParameters = new Parameter[0];
 
-	[NonSerialized]
-	private Callback mCallback;
-
-	public EventDelegate()
-	{
-	}
-
-	public EventDelegate(Callback call)
-	{
-		mCallback = call;
-	}
-
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		mTarget = target;
-		mMethodName = methodName;
-	}
-
-	public MonoBehaviour target
-	{
-		get { return mTarget; }
-	}
-
-	public string methodName
-	{
-		get { return mMethodName; }
-	}
-
 	// Calls the method; false when there is nothing to call.
 	public bool Execute()
 	{
-		if (mCallback != null)
-		{
-			mCallback();
-			return true;
-		}
 		if (mTarget == null || string.IsNullOrEmpty(mMethodName))
 		{
 			return false;
@@ -188,12 +153,5 @@ public class EventDelegate
 				Debug.LogException(e);
 			}
 		}
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-	{
-		var del = new EventDelegate(callback);
-		list.Add(del);
-		return del;
 	}
 }

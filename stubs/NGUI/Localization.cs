@@ -127,12 +127,4 @@ public static class Localization
 		}
 		return null;
 	}
-
-	internal static void ResetStatics()
-	{
-		mDictionary = new Dictionary<string, string[]>();
-		mLanguages = null;
-		mLanguage = null;
-		mLoaded = false;
-	}
 }

@@ -8,23 +8,6 @@ public class TweenColor : UITweener
 
 	private UIWidget mWidget;
 
-	private Color value
-	{
-		get
-		{
-			var widget = Widget();
-			return widget != null ? widget.color : Color.black;
-		}
-		set
-		{
-			var widget = Widget();
-			if (widget != null)
-			{
-				widget.color = value;
-			}
-		}
-	}
-
 	private UIWidget Widget()
 	{
 		if (mWidget == null)
@@ -36,16 +19,10 @@ public class TweenColor : UITweener
 
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
-		value = Color.Lerp(from, to, factor);
-	}
-
-	public override void SetStartToCurrentValue()
-	{
-		from = value;
-	}
-
-	public override void SetEndToCurrentValue()
-	{
-		to = value;
+		var widget = Widget();
+		if (widget != null)
+		{
+			widget.color = Color.Lerp(from, to, factor);
+		}
 	}
 }

@@ -7,34 +7,16 @@ public class TweenPosition : UITweener
 	public Vector3 to;
 	public bool worldSpace;
 
-	private Vector3 value
-	{
-		get { return worldSpace ? transform.position : transform.localPosition; }
-		set
-		{
-			if (worldSpace)
-			{
-				transform.position = value;
-			}
-			else
-			{
-				transform.localPosition = value;
-			}
-		}
-	}
-
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
-		value = from * (1f - factor) + to * factor;
-	}
-
-	public override void SetStartToCurrentValue()
-	{
-		from = value;
-	}
-
-	public override void SetEndToCurrentValue()
-	{
-		to = value;
+		var value = from * (1f - factor) + to * factor;
+		if (worldSpace)
+		{
+			transform.position = value;
+		}
+		else
+		{
+			transform.localPosition = value;
+		}
 	}
 }

@@ -5,14 +5,11 @@
 // project's input override hooks are kept as set.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	private static readonly List<UICamera> list = new List<UICamera>();
-
 	// Host hook: what Raycast answers, i.e. whether the pointer is over an NGUI widget (default
 	// false: taps land on the game).
 	public static bool PointerOverUI;
@@ -20,7 +17,6 @@ public class UICamera : MonoBehaviour
 	public static Action<GameObject, bool> onPress;
 	public static Action<GameObject, Vector2> onDrag;
 
-	public static UICamera current;
 	public static GameObject hoveredObject;
 
 	private static GameObject mSelected;
@@ -69,19 +65,8 @@ public class UICamera : MonoBehaviour
 		return PointerOverUI;
 	}
 
-	private void OnEnable()
-	{
-		list.Add(this);
-	}
-
-	private void OnDisable()
-	{
-		list.Remove(this);
-	}
-
 	private static void Begin(GameObject go)
 	{
-		current = list.Count > 0 ? list[0] : null;
 		hoveredObject = go;
 	}
 
@@ -225,24 +210,5 @@ public class UICamera : MonoBehaviour
 			}
 		}
 		return withoutArgument;
-	}
-
-	// Host hook: forgets every static state of the NGUI stand-in (between tests).
-	public static void ResetAll()
-	{
-		list.Clear();
-		PointerOverUI = false;
-		onPress = null;
-		onDrag = null;
-		current = null;
-		hoveredObject = null;
-		mSelected = null;
-		mDragged = null;
-		mDragOver = null;
-		UIRoot.list.Clear();
-		UIButton.current = null;
-		UIToggle.ResetStatics();
-		UIInput.current = null;
-		Localization.ResetStatics();
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIInput: a text field. Setting its value runs its onChange list and Submit runs
-// its onSubmit list, each with UIInput.current set to it.
+// Stand-in for NGUI's UIInput: a text field. Setting its value runs its onChange list, with
+// UIInput.current set to it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +8,6 @@ public class UIInput : MonoBehaviour
 	public static UIInput current;
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	[SerializeField]
 	private string mValue = "";
@@ -26,11 +25,6 @@ public class UIInput : MonoBehaviour
 			mValue = value;
 			Run(onChange);
 		}
-	}
-
-	public void Submit()
-	{
-		Run(onSubmit);
 	}
 
 	private void Run(List<EventDelegate> list)

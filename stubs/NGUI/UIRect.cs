@@ -5,28 +5,18 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
-	// One edge's anchor: the target it follows, the relative point on it and a pixel offset.
+	// One edge's anchor: the target it follows and a pixel offset.
 	[Serializable]
 	public class AnchorPoint
 	{
 		public Transform target;
-		public float relative;
 		public int absolute;
-
-		public AnchorPoint()
-		{
-		}
-
-		public AnchorPoint(float relative)
-		{
-			this.relative = relative;
-		}
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint(0f);
-	public AnchorPoint rightAnchor = new AnchorPoint(1f);
-	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
-	public AnchorPoint topAnchor = new AnchorPoint(1f);
+	public AnchorPoint leftAnchor = new AnchorPoint();
+	public AnchorPoint rightAnchor = new AnchorPoint();
+	public AnchorPoint bottomAnchor = new AnchorPoint();
+	public AnchorPoint topAnchor = new AnchorPoint();
 
 	public abstract float alpha { get; set; }
 
@@ -51,16 +41,15 @@ public abstract class UIRect : MonoBehaviour
 	public void SetAnchor(GameObject go, int left, int bottom, int right, int top)
 	{
 		var target = go == null ? null : go.transform;
-		SetEdge(leftAnchor, target, 0f, left);
-		SetEdge(rightAnchor, target, 1f, right);
-		SetEdge(bottomAnchor, target, 0f, bottom);
-		SetEdge(topAnchor, target, 1f, top);
+		SetEdge(leftAnchor, target, left);
+		SetEdge(rightAnchor, target, right);
+		SetEdge(bottomAnchor, target, bottom);
+		SetEdge(topAnchor, target, top);
 	}
 
-	private static void SetEdge(AnchorPoint anchor, Transform target, float relative, int absolute)
+	private static void SetEdge(AnchorPoint anchor, Transform target, int absolute)
 	{
 		anchor.target = target;
-		anchor.relative = relative;
 		anchor.absolute = absolute;
 	}
 }

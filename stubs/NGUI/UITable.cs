@@ -3,18 +3,15 @@
 // Start and when asked (Reposition, or repositionNow for the next Update).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class UITable : UIWidgetContainer
 {
+	// The numbers are UIGrid.Sorting's, which the layout casts to.
 	public enum Sorting
 	{
-		None,
-		Alphabetic,
-		Horizontal,
-		Vertical,
-		Custom,
+		None = 0,
+		Custom = 4,
 	}
 
 	public int columns;

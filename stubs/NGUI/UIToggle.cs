@@ -2,7 +2,6 @@
 // The OnClick message flips its value; each change runs its onChange list with UIToggle.current set
 // to it.
 using System.Collections.Generic;
-using UnityEngine;
 
 public class UIToggle : UIWidgetContainer
 {
@@ -90,11 +89,5 @@ public class UIToggle : UIWidgetContainer
 		{
 			value = !value;
 		}
-	}
-
-	internal static void ResetStatics()
-	{
-		current = null;
-		list.Clear();
 	}
 }

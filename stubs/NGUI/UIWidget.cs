@@ -10,7 +10,6 @@ public class UIWidget : UIRect
 		Top,
 		TopRight,
 		Left,
-		Center,
 		Right,
 		BottomLeft,
 		Bottom,
