@@ -14,12 +14,6 @@ namespace UnityEngine.Advertisements
 			get { return Shown; }
 		}
 
-		// Host/test hook: forgets the shown placements.
-		public static void ResetStandIn()
-		{
-			Shown.Clear();
-		}
-
 		public static void Initialize(string gameId)
 		{
 		}
