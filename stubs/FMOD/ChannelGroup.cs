@@ -1,4 +1,4 @@
-// Stand-in for FMOD's FMOD.ChannelGroup: a mixer group; it keeps its paused flag and plays nothing.
+// Stand-in for FMOD's FMOD.ChannelGroup: a mixer group; it plays nothing, so pausing changes nothing.
 namespace FMOD
 {
 	public class ChannelGroup
@@ -7,12 +7,8 @@ namespace FMOD
 		{
 		}
 
-		// Host/test read-out: the last value given to setPaused.
-		public bool Paused { get; private set; }
-
 		public RESULT setPaused(bool paused)
 		{
-			Paused = paused;
 			return RESULT.OK;
 		}
 	}

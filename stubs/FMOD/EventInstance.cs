@@ -24,11 +24,6 @@ namespace FMOD.Studio
 
 		public float Volume { get; private set; }
 
-		public VECTOR Position
-		{
-			get { return _attributes.position; }
-		}
-
 		public RESULT start()
 		{
 			Started = true;
