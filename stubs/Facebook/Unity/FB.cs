@@ -72,19 +72,6 @@ namespace Facebook.Unity
 			}
 		}
 
-		// Host/test hook: back to not initialized, signed out, nothing given or kept.
-		public static void ResetStandIn()
-		{
-			IsInitialized = false;
-			DeclineLogin = false;
-			AccessToken.CurrentAccessToken = null;
-			Scores.Clear();
-			Friends.Clear();
-			PostList.Clear();
-			RequestList.Clear();
-			_lastObjectId = 0;
-		}
-
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
 			Later(() =>
