@@ -27,12 +27,6 @@ namespace GooglePlayGames
 			get { return _localUser; }
 		}
 
-		// Host/test hook: forgets the instance and its signed-in player.
-		public static void ResetStandIn()
-		{
-			_instance = null;
-		}
-
 		public static PlayGamesPlatform Activate()
 		{
 			Social.Activate(Instance._localUser);
