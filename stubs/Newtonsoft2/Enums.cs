@@ -11,7 +11,6 @@ namespace Newtonsoft2.Json
 
 	public enum TypeNameHandling
 	{
-		None = (int)Newtonsoft.Json.TypeNameHandling.None,
 		All = (int)Newtonsoft.Json.TypeNameHandling.All
 	}
 
