@@ -8,8 +8,6 @@ namespace UnityEngine.Purchasing
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
 
-		void OnInitializeFailed(InitializationFailureReason error);
-
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 
 		void OnPurchaseFailed(Product i, PurchaseFailureReason p);

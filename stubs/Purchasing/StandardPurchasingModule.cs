@@ -31,12 +31,6 @@ namespace UnityEngine.Purchasing
 			PaidProducts.Add(productId);
 		}
 
-		// Host/test hook: forgets every mark.
-		public static void ResetStandIn()
-		{
-			PaidProducts.Clear();
-		}
-
 		internal static bool TakePaid(ProductDefinition definition)
 		{
 			return PaidProducts.Remove(definition.id) || PaidProducts.Remove(definition.storeSpecificId);
