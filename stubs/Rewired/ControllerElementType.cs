@@ -1,9 +1,9 @@
-// Stand-in for Rewired's Rewired.ControllerElementType: whether a device element is an axis or a button.
+// Stand-in for Rewired's Rewired.ControllerElementType: the kind of a device element (only buttons are
+// bound here; the number is Rewired's, as saved maps hold it).
 namespace Rewired
 {
 	public enum ControllerElementType
 	{
-		Axis = 0,
 		Button = 1
 	}
 }

@@ -6,12 +6,10 @@ namespace Rewired
 {
 	public struct ElementAssignment
 	{
-		internal readonly ControllerType type;
 		internal readonly ControllerElementType elementType;
 		internal readonly int elementIdentifierId;
 		internal readonly AxisRange axisRange;
 		internal readonly KeyCode keyboardKey;
-		internal readonly ModifierKeyFlags modifierKeyFlags;
 		internal readonly int actionId;
 		internal readonly Pole axisContribution;
 		internal readonly bool invert;
@@ -21,12 +19,10 @@ namespace Rewired
 		public ElementAssignment(ControllerType type, ControllerElementType elementType, int elementIdentifierId, AxisRange axisRange,
 			KeyCode keyboardKey, ModifierKeyFlags modifierKeyFlags, int actionId, Pole axisContribution, bool invert)
 		{
-			this.type = type;
 			this.elementType = elementType;
 			this.elementIdentifierId = elementIdentifierId;
 			this.axisRange = axisRange;
 			this.keyboardKey = keyboardKey;
-			this.modifierKeyFlags = modifierKeyFlags;
 			this.actionId = actionId;
 			this.axisContribution = axisContribution;
 			this.invert = invert;

@@ -29,15 +29,6 @@ namespace Rewired
 			get { EnsureStarted(); return _userDataStore; }
 		}
 
-		// Host/test hook: forgets the player and its maps; the next use starts afresh from PlayerPrefs.
-		public static void ResetStandIn()
-		{
-			_players = null;
-			_controllers = null;
-			_mapping = null;
-			_userDataStore = null;
-		}
-
 		private static void EnsureStarted()
 		{
 			if (_players != null)
