@@ -8,12 +8,6 @@ namespace Steamworks
 	{
 		private static readonly Dictionary<string, int> Stats = new Dictionary<string, int>();
 
-		// Host/test hook: forgets every stat.
-		public static void ResetStandIn()
-		{
-			Stats.Clear();
-		}
-
 		public static bool RequestCurrentStats()
 		{
 			return true;
