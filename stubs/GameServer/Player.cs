@@ -70,15 +70,6 @@ namespace GameServer
 			}
 		}
 
-		public string FacebookId
-		{
-			get
-			{
-				string id = Ids.Find(i => i.StartsWith(ServerState.FacebookPrefix, StringComparison.Ordinal));
-				return id == null ? null : IdValue(id);
-			}
-		}
-
 		public bool IsInSync(string deviceId)
 		{
 			long revision;
