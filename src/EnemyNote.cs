@@ -44,29 +44,12 @@ public class EnemyNote : Note
                 _enemy = Global.Instance.Character.AllActiveInteractiveObjects.OfType<Enemy>().FirstOrDefault(e => !e.IsDead);
             }
 
-            var timer = Timer(NoteConfig.AppearTime);
-            while (timer.MoveNext())
+            // Then the message step itself.
+            var steps = base.Enumerator;
+            while (steps.MoveNext())
             {
-                yield return timer.Current;
+                yield return steps.Current;
             }
-            if (Break)
-            {
-                yield break;
-            }
-
-            Show();
-
-            var hold = Hold();
-            while (hold.MoveNext())
-            {
-                yield return hold.Current;
-            }
-            if (Break)
-            {
-                yield break;
-            }
-
-            IterateNextNote();
         }
     }
 
