@@ -17,7 +17,7 @@ public class QuestAndLoginUI : MonoBehaviour
     public UIRewardItem[] QuestItems;
 
     /// <summary>
-    /// Shown while today's weekly reward has not been taken.
+    /// Shown while today's weekly reward has not been taken; a click takes it.
     /// </summary>
     public GameObject WeeklyReward;
 
@@ -62,6 +62,17 @@ public class QuestAndLoginUI : MonoBehaviour
         if (QuestSystem.AvailableQuests.TryGetValue(difficulty, out quest) && QuestSystem.TakeReward(difficulty))
         {
             DialogUtility.ShowRecievedPopup(quest.Reward.SpriteName, 1);
+        }
+
+        ShowQuests();
+    }
+
+    public void WeeklyRewardClick()
+    {
+        QuestReward reward = WeeklyRewardSystem.Instance.TakeReward();
+        if (reward != null)
+        {
+            DialogUtility.ShowRecievedPopup(reward.SpriteName, 1);
         }
 
         ShowQuests();

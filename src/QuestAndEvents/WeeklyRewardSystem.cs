@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using ZentaRia.Utility;
+using UniversalLib.Messages;
 using UnityEngine;
 
 
@@ -20,6 +22,13 @@ namespace QuestAndEvents
         private const string RewardDayKey = "weeklyRewardDay";
 
         private const int WeekLength = 7;
+
+        /// <summary>
+        /// The reward of each day of the week, from its first day.
+        /// </summary>
+        public QuestReward[] Rewards;
+
+        private int _currentDay;
 
 
 
@@ -57,8 +66,30 @@ namespace QuestAndEvents
             }
 
             // Day of the week, from 0 to 6.
-            var currentDay = (int)(now - weekStart).TotalDays;
-            RewardAvailable = currentDay > EncryptedPlayerPrefs.GetObject(RewardDayKey, -1);
+            _currentDay = (int)(now - weekStart).TotalDays;
+            RewardAvailable = _currentDay > EncryptedPlayerPrefs.GetObject(RewardDayKey, -1);
+        }
+
+        /// <summary>
+        /// Gives one of today's reward's consumable and stores the day, so it is given once a day.
+        /// Null when today's reward was taken already.
+        /// </summary>
+        public QuestReward TakeReward()
+        {
+            if (!RewardAvailable)
+            {
+                return null;
+            }
+
+            RewardAvailable = false;
+            EncryptedPlayerPrefs.SetObject(RewardDayKey, _currentDay);
+            QuestReward reward = Rewards[_currentDay];
+            DropController.AddConsumables(new List<ProgressMessage.ConsumableData>
+            {
+                new ProgressMessage.ConsumableData { Type = reward.TypeConsumable, AddedAmount = 1 }
+            });
+            InGameData.Instance.SaveProgress();
+            return reward;
         }
 
         private void OnDestroy()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FatalFight.GUI;
 using Host;
 using QuestAndEvents;
 using UniversalLib;
@@ -63,6 +64,33 @@ namespace Game.Tests
 			Assert.Null(Row(QuestDifficulty.Easy));
 			Assert.NotNull(Row(QuestDifficulty.Medium));
 			Assert.False(QuestSystem.RewardAvailable);
+		}
+
+		[Fact]
+		public void J41_TheWeeklyRewardIsTakenInTheDialogOnceADay_TheMarkClearsUntilTheNextDay()
+		{
+			SaveReturningPlayer();
+			OpenMap();
+			Assert.True(MapGuiController.Instance.QuestNotify.activeSelf);
+			int gold = Owned(ConsumableType.Gold);
+
+			Run("click QuestsButton", "wait 0.5", "click WeeklyReward", "wait 0.5");
+			Assert.Equal(gold + 1, Owned(ConsumableType.Gold));
+			Assert.Null(GameHost.FindActive("WeeklyReward"));
+			Run("click CloseButton", "wait 0.5", "click CloseButton", "wait 0.5");
+			Assert.False(MapGuiController.Instance.QuestNotify.activeSelf);
+			// The day taken is stored: the week read again still has it taken.
+			WeeklyRewardSystem.Instance.Start();
+			Assert.Null(WeeklyRewardSystem.Instance.TakeReward());
+
+			// The debug panel's day button.
+			MapGuiController.Instance.IncDayWeeklyReward();
+			Run("click QuestsButton", "wait 0.5", "click CloseButton", "wait 0.5");
+			Assert.True(MapGuiController.Instance.QuestNotify.activeSelf);
+			int slowTime = Owned(ConsumableType.SlowTime);
+			Run("click QuestsButton", "wait 0.5", "click WeeklyReward", "wait 0.5");
+			Assert.Equal(slowTime + 1, Owned(ConsumableType.SlowTime));
+			Assert.Equal(gold + 1, Owned(ConsumableType.Gold));
 		}
 
 		[Fact]
