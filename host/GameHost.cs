@@ -113,15 +113,36 @@ namespace Host
 		}
 
 		// Finds the active object of that name, preferring one that reacts to a click. A name with '/'
-		// ends a path of names ("body_17/Action": an Action right below a body_17).
+		// ends a path of names ("body_17/Action": an Action right below a body_17); "name#n" is the n-th
+		// (from 1) active object of that name, counted in the order show lists them.
 		public static GameObject FindActive(string name)
 		{
-			var candidates = UnityEngine.Object.FindObjectsOfType<Transform>()
+			return FindActive(name, go => go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null);
+		}
+
+		private static GameObject FindActive(string name, Func<GameObject, bool> preferred)
+		{
+			int n = 0;
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
+			{
+				name = name.Substring(0, hash);
+			}
+			var candidates = Roots().SelectMany(root => root.GetComponentsInChildren<Transform>())
 				.Select(t => t.gameObject)
-				.Where(go => (go.name == name || ("/" + PathBelow(null, go.transform)).EndsWith("/" + name)) && go.activeInHierarchy)
+				.Where(go => go.name == name || ("/" + PathBelow(null, go.transform)).EndsWith("/" + name))
 				.ToList();
-			return candidates.FirstOrDefault(go => go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null)
-				?? candidates.FirstOrDefault();
+			if (n > 0)
+			{
+				return candidates.Skip(n - 1).FirstOrDefault();
+			}
+			return candidates.FirstOrDefault(preferred) ?? candidates.FirstOrDefault();
+		}
+
+		// The active root objects, in the order show lists them.
+		private static GameObject[] Roots()
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject).ToArray();
 		}
 
 		private static void Click(string name, TextWriter output)
@@ -142,19 +163,20 @@ namespace Host
 			EngineLoop.RunFrames(2);
 		}
 
-		// An NGUI drag of the first active object of that name that can be dragged, dropped on the target.
+		// An NGUI drag of the first active object of that name that can be dragged (or of the n-th of
+		// that name), dropped on the target.
 		private static void Drag(string names, TextWriter output)
 		{
 			string[] parts = names.Split(' ');
-			var item = UnityEngine.Object.FindObjectsOfType<UIDragDropItem>()
-				.FirstOrDefault(d => d.enabled && d.gameObject.activeInHierarchy && (d.name == parts[0] || ("/" + PathBelow(null, d.transform)).EndsWith("/" + parts[0])));
+			Func<GameObject, bool> draggable = go => go.GetComponent<UIDragDropItem>() != null && go.GetComponent<UIDragDropItem>().enabled;
+			var item = FindActive(parts[0], draggable);
 			var target = parts.Length == 2 ? FindActive(parts[1]) : null;
-			if (item == null || target == null)
+			if (item == null || !draggable(item) || target == null)
 			{
 				output.WriteLine("Nothing to drag: " + names);
 				return;
 			}
-			Drag(item.gameObject, target);
+			Drag(item, target);
 		}
 
 		// The object is pressed, dragged over the target, dropped there and released.
@@ -189,12 +211,8 @@ namespace Host
 		// Prints the active screens (root objects) and the labels shown on them.
 		public static void Show(TextWriter output)
 		{
-			var roots = UnityEngine.Object.FindObjectsOfType<Transform>()
-				.Where(t => t.parent == null)
-				.Select(t => t.gameObject)
-				.ToList();
 			output.WriteLine("Scene: " + SceneManager.activeSceneName);
-			foreach (var root in roots)
+			foreach (var root in Roots())
 			{
 				output.WriteLine("[" + root.name + "]");
 				foreach (var panel in root.GetComponentsInChildren<UIPanel>())

@@ -6,12 +6,17 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class InputTests : CombatTest
+	public class InputTests : MenuTest
 	{
 		private static string[] KeyLabels(int row)
 		{
 			var rows = GameHost.FindActive("Grid").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
 			return new[] { "Name", "Key1/Label", "Key2/Label" }.Select(path => rows[row].Find(path).GetComponent<UILabel>().text).ToArray();
+		}
+
+		private static string Legend()
+		{
+			return GameHost.FindActive("ControlsHelp").GetComponent<UILabel>().text;
 		}
 
 		private void OpenKeyboardMapping()
@@ -60,6 +65,21 @@ namespace Game.Tests
 
 			Run("click CancelKeysButton", "wait 0.5", "click KeyboardButton", "wait 0.5");
 			Assert.Equal(new[] { "Left Hit", "Left Arrow", "" }, KeyLabels(0));
+		}
+
+		// The legend names the open screen's keys on the player's keyboard map. The keyboard dialog
+		// offers only the hits, which no legend names, so its key popup is opened here for Back.
+		[Fact]
+		public void J51_TheLegendShowsTheOpenScreensKeysAsRebound()
+		{
+			SaveReturningPlayer();
+			OpenMap();
+			Assert.Equal("Right Arrow/Left Arrow Scroll    Escape Back", Legend());
+
+			var map = Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, 0, 0);
+			Menu.ShowKeyMappingPopup().GetComponent<FatalFight.GUI.KeyMappingPopup>().Init(map, map.ElementMapsWithAction(RewiredActions.Back).First(), RewiredActions.Back, true, null);
+			Run("wait 0.2", "key Backspace", "click ep1_level_1", "wait 0.5");
+			Assert.Equal("Up Arrow/Down Arrow Scroll    Backspace Back", Legend());
 		}
 
 		[Fact]

@@ -202,27 +202,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J43_PostsScreenshotsAndInvitesGoThroughFacebook()
+		public void J43_TheMapAndShopShareButtonsAndInvitesGoThroughFacebook()
 		{
 			SaveReturningPlayer();
 			FB.AddFriend("2001", "Ann", "", false);
 			FB.AddFriend("2002", "Bob", "", false);
 			OpenMap();
-			bool? failed = null;
 
-			Facebook.PostToWall(null, error => failed = error != null);
-			Run("wait 0.5");
+			Run("click ShareButton", "wait 0.5");
 			Assert.True(Facebook.IsLoggedIn);
-			Assert.False(failed);
 			Assert.Equal(new[] { "market://details?id=fatal.fight" }, FB.Posts);
 
-			Facebook.ShareScreenshot();
-			Run("wait 0.2");
+			Run("click CustomizeShopButton", "wait 1", "click ShareButton", "wait 0.2");
 			UnityEngine.Object.FindObjectOfType<UIInput>().value = "my score";
-			Run("click ShareButton", "wait 0.2");
+			// The dialog's share button, listed after the shop's.
+			Run("click ShareButton#2", "wait 0.2");
 			Assert.Equal("me/photos", FB.Posts.Last());
 
-			Run("click GiftsButton", "wait 1", "click InviteButton", "wait 0.5");
+			Run("click ExitButton", "wait 1", "click GiftsButton", "wait 1", "click InviteButton", "wait 0.5");
 			Assert.Equal(MainMenuController.MainMenuState.FriendsInviteDialog, Menu.MenuState);
 			Run("click InviteButton", "wait 0.5");
 			Assert.Equal(new[] { "2001", "2002" }, FB.RequestedIds);

@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 namespace FatalFight.GUI
 {
     /// <summary>
     /// On-screen legend of the gamepad and keyboard actions the open screen answers to. Each screen
     /// puts its own actions in place of the previous ones when it opens. The legend is drawn on
-    /// Label when the scene has one, and not with touch controls.
+    /// Label when the scene has one (the label this sits on, set when the scene starts), and not
+    /// with touch controls.
     /// </summary>
-    public static class ControlsHelpDisplay
+    public class ControlsHelpDisplay : MonoBehaviour
     {
         private const string KeySeparator = "/";
         private const string EntrySeparator = "    ";
@@ -26,6 +28,12 @@ namespace FatalFight.GUI
         public static IList<ControlsAction> Actions
         {
             get { return _actions.AsReadOnly(); }
+        }
+
+        private void Awake()
+        {
+            Label = GetComponent<UILabel>();
+            Refresh();
         }
 
         public static void ShowActions(params ControlsAction[] actions)
