@@ -65,6 +65,9 @@ namespace UniversalLib
         Booster_Health,
         Booster_Painkiller,
         Booster_Resurrection,
-        Booster_Score
+        Booster_Score,
+
+        // The hat the customization shop's tutorial puts on.
+        Monk_Hat_Peasant_Hat
     }
 }

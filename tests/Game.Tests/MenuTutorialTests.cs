@@ -1,6 +1,8 @@
+using FatalFight.Shop;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UniversalLib;
 using Xunit;
 
 namespace Game.Tests
@@ -56,6 +58,32 @@ namespace Game.Tests
 			Assert.Equal("Tap the next level to fight on.", Object.FindObjectOfType<TutorialGuiNote>().Note.text);
 			Run("wait 2.5");
 			Assert.Null(Object.FindObjectOfType<TutorialGuiNote>());
+		}
+
+		// The debug panel's button shows the map's note on the shop; after it the customization shop
+		// shows its hints one by one, opens the hats, puts the peasant hat on and goes back to the map.
+		[Fact]
+		public void J53_TheItemTutorialFromTheDebugPanelPutsOnThePeasantHat()
+		{
+			SaveReturningPlayer(("ep1_level_1", 250));
+			OpenMap();
+			Run("key Asterisk", "click ItemTutorialButton", "wait 1");
+			Assert.Null(GameHost.FindActive("OpenAllButton"));
+			Assert.NotNull(GameHost.FindActive("ItemTutorialMap(Clone)"));
+
+			Run("click OkButton", "wait 0.5");
+			Assert.Equal(MainMenuController.MainMenuState.CustomizeShop, Menu.MenuState);
+			Assert.NotNull(GameHost.FindActive("Tutorial/Characters"));
+			Assert.Null(EquipItems.GetEquippedItem(ItemType.Hat));
+
+			Run("wait 8");
+			Assert.NotNull(GameHost.FindActive("Tutorial/UnlockOther"));
+			Assert.Equal("item_monk_hat_peasant_hat", EquipItems.GetEquippedItem(ItemType.Hat).NameKey);
+			Assert.Contains(IngameCurrencyPurchase.Monk_Hat_Peasant_Hat, InGameData.Instance.Progress.PlayerProgress.CustomizeationShopItems.PurchasedItems);
+
+			Run("wait 6");
+			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
+			Assert.Equal("item_monk_hat_peasant_hat", EquipItems.GetEquippedItem(ItemType.Hat).NameKey);
 		}
 	}
 }

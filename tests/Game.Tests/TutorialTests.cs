@@ -23,6 +23,15 @@ namespace Game.Tests
 			get { return GameHost.FindActive("TutorialFinger(Clone)"); }
 		}
 
+		private static string BossBubble
+		{
+			get
+			{
+				var bubble = Object.FindObjectOfType<TutorialBubble>();
+				return bubble == null ? null : bubble.MessageLabel.text;
+			}
+		}
+
 		private static GameTuturialController Tutorial
 		{
 			get { return GameTuturialController.Instance; }
@@ -34,9 +43,9 @@ namespace Game.Tests
 		}
 
 		// A new player's Play goes to the tutorial level. Its notes come in the profile's order: the
-		// hero's bubble, the enemy's bubble, the hit (a tap on the wrong side does nothing), the health
-		// bar, the blocker, the projectile, the fight; each holds the game until the right action. The
-		// end saves that the tutorial was done and leads to the map.
+		// hero's bubble, the enemy's bubble, the hit (a tap on the wrong side does nothing), the weapon,
+		// the health bar, the blocker, the projectile, the sub-boss, the fight; each holds the game until
+		// the right action. The end saves that the tutorial was done and leads to the map.
 		[Fact]
 		public void J52_FirstStartPlaysTheTutorial_EachNoteWaitsForTheRightAction_ThenTheMap()
 		{
@@ -82,6 +91,17 @@ namespace Game.Tests
 			Assert.True(enemy.IsDead);
 			Assert.Null(Finger);
 
+			// Its katana lies in reach: the bubble and the finger on its side hold the game until the hero
+			// takes it.
+			Assert.True(FramesUntil(() => Finger != null, 60));
+			var katana = Object.FindObjectOfType<Weapon>();
+			Run("wait 1");
+			Assert.True(Tutorial.IsEnemiesLocked && Tutorial.IsRightTouchLocked && !Tutorial.IsLeftTouchLocked);
+			Assert.Null(Hero.CurrentWeapon);
+			Run("tap left", "wait 0.1");
+			Assert.Same(katana, Hero.CurrentWeapon);
+			Assert.Null(Finger);
+
 			// The health bar shows with its bubble until a tap.
 			Assert.True(FramesUntil(() => Bubble != null, 60));
 			Assert.Equal(1f, health.alpha);
@@ -107,6 +127,19 @@ namespace Game.Tests
 			Assert.True(projectile.IsDead);
 			Assert.Null(Finger);
 			Assert.True(Tutorial.IsRunning);
+
+			// The sub-boss: the hero's first strike starts its fight, whose note holds the game; then the
+			// first hint of each side waits for a tap on that side.
+			PlayUntil(() => BossGUI.Instance != null);
+			Assert.Equal("SubBoss", Global.CurrentBoss.Profile.name);
+			Assert.True(Locked);
+			Assert.True(FramesUntil(() => BossBubble == "Tap left!", 200));
+			Run("wait 1");
+			Assert.True(Tutorial.IsEnemiesLocked && Tutorial.IsRightTouchLocked && !Tutorial.IsLeftTouchLocked);
+			Run("tap left");
+			Assert.False(Tutorial.IsEnemiesLocked);
+			PlayUntil(() => BossBubble == "Tap right!");
+			Assert.True(Tutorial.IsEnemiesLocked && Tutorial.IsLeftTouchLocked && !Tutorial.IsRightTouchLocked);
 
 			// The last note sends the player to fight; the tutorial ends with the level.
 			PlayUntil(() => Global.IsLevelComplete);
