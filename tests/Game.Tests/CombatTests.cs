@@ -289,5 +289,14 @@ namespace Game.Tests
 			Assert.Empty(Enemies);
 			Assert.True(Global.IsLevelObjectivesComplete);
 		}
+
+		[Fact]
+		public void AFightTakesTheShooterThatThePoolCreatedUpFront()
+		{
+			StartLevel("ep1_level_1");
+			var waiting = Global.BloodContainer.Cast<Transform>().Where(t => t.GetComponent<Shooter>() != null).Select(t => t.gameObject).ToList();
+			PlayUntil(() => Object.FindObjectOfType<Shooter>() != null);
+			Assert.Contains(Object.FindObjectOfType<Shooter>().gameObject, waiting);
+		}
 	}
 }
