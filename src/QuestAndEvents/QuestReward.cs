@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using UniversalLib.Messages;
 using UniversalLib;
 
 namespace QuestAndEvents
@@ -19,5 +21,17 @@ namespace QuestAndEvents
         public string SpriteName;
 
         public ConsumableType TypeConsumable;
+
+        /// <summary>
+        /// Gives one of TypeConsumable and saves the progress.
+        /// </summary>
+        public void Give()
+        {
+            DropController.AddConsumables(new List<ProgressMessage.ConsumableData>
+            {
+                new ProgressMessage.ConsumableData { Type = TypeConsumable, AddedAmount = 1 }
+            });
+            InGameData.Instance.SaveProgress();
+        }
     }
 }

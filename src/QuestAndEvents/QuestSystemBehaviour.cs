@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZentaRia.Utility;
-using UniversalLib.Messages;
 using UnityEngine;
 
 
@@ -137,11 +136,7 @@ namespace QuestAndEvents
 
             _availableQuests.Remove(difficulty);
             SaveProgress();
-            DropController.AddConsumables(new List<ProgressMessage.ConsumableData>
-            {
-                new ProgressMessage.ConsumableData { Type = quest.Reward.TypeConsumable, AddedAmount = 1 }
-            });
-            InGameData.Instance.SaveProgress();
+            quest.Reward.Give();
             return true;
         }
 

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using ZentaRia.Utility;
-using UniversalLib.Messages;
 using UnityEngine;
 
 
@@ -84,11 +82,7 @@ namespace QuestAndEvents
             RewardAvailable = false;
             EncryptedPlayerPrefs.SetObject(RewardDayKey, _currentDay);
             QuestReward reward = Rewards[_currentDay];
-            DropController.AddConsumables(new List<ProgressMessage.ConsumableData>
-            {
-                new ProgressMessage.ConsumableData { Type = reward.TypeConsumable, AddedAmount = 1 }
-            });
-            InGameData.Instance.SaveProgress();
+            reward.Give();
             return reward;
         }
 
