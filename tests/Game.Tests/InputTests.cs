@@ -11,7 +11,7 @@ namespace Game.Tests
 		private static string[] KeyLabels(int row)
 		{
 			var rows = GameHost.FindActive("Grid").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
-			return new[] { "Name", "Key1/Label", "Key2/Label" }.Select(path => rows[row].Find(path).GetComponent<UILabel>().text).ToArray();
+			return new[] { "Name", "Key1/Label", "Key2/Label", "Key3/Label" }.Select(path => rows[row].Find(path).GetComponent<UILabel>().text).ToArray();
 		}
 
 		private static string Legend()
@@ -30,13 +30,14 @@ namespace Game.Tests
 			StartLevel("ep1_level_1", () =>
 			{
 				OpenKeyboardMapping();
-				Assert.Equal(new[] { "Left Hit", "Left Arrow", "" }, KeyLabels(0));
-				Assert.Equal(new[] { "Right Hit", "Right Arrow", "" }, KeyLabels(1));
-				Run("click Key2", "wait 0.2", "key A");
-				Assert.Equal(new[] { "Left Hit", "Left Arrow", "A" }, KeyLabels(0));
+				Assert.Equal(new[] { "Left Hit", "Left Arrow", "", "" }, KeyLabels(0));
+				Assert.Equal(new[] { "Right Hit", "Right Arrow", "", "" }, KeyLabels(1));
+				Run("click Key2", "wait 0.2", "key A", "click Key3", "wait 0.2", "key D");
+				Assert.Equal(new[] { "Left Hit", "Left Arrow", "A", "D" }, KeyLabels(0));
 				Run("click ApplyKeysButton", "wait 0.5");
 				Assert.Null(GameHost.FindActive("InputMappingDialog(Clone)"));
 				Assert.Contains(((int)KeyCode.A).ToString(), PlayerPrefs.GetString("Rewired.Player0.KeyboardMap"));
+				Assert.Contains(((int)KeyCode.D).ToString(), PlayerPrefs.GetString("Rewired.Player0.KeyboardMap"));
 			});
 
 			foreach (var key in new[] { "LeftArrow", "RightArrow", "A" })
@@ -59,12 +60,12 @@ namespace Game.Tests
 			GameHost.Start();
 			OpenKeyboardMapping();
 			Run("click Key1", "wait 0.2", "key Escape", "wait 0.2");
-			Assert.Equal(new[] { "Left Hit", "", "" }, KeyLabels(0));
+			Assert.Equal(new[] { "Left Hit", "", "", "" }, KeyLabels(0));
 			Assert.NotNull(GameHost.FindActive("InputMappingDialog(Clone)"));
 			Assert.Null(GameHost.FindActive("KeyMappingPopup(Clone)"));
 
 			Run("click CancelKeysButton", "wait 0.5", "click KeyboardButton", "wait 0.5");
-			Assert.Equal(new[] { "Left Hit", "Left Arrow", "" }, KeyLabels(0));
+			Assert.Equal(new[] { "Left Hit", "Left Arrow", "", "" }, KeyLabels(0));
 		}
 
 		// The legend names the open screen's keys on the player's keyboard map. The keyboard dialog

@@ -91,9 +91,13 @@ namespace Game.Tests
 		[Fact]
 		public void J37_GateKeyAndGoldPackGoToTheStoreWhichDeclines_LivesForGoldAreTakenGrantedAndSent()
 		{
-			SavePlayer(100, 0, null, ("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100),
+			SavePlayer(100, 40, null, ("ep1_level_1", 300), ("ep1_level_2", 300), ("ep1_level_3", 200), ("ep1_level_4", 200), ("ep1_level_5", 200), ("ep1_level_6", 100),
 				("ep1_level_7", 0), ("ep1_level_8", 0), ("ep1_level_9", 0), ("ep1_level_10", 0));
 			OpenMap();
+			Assert.Equal("40", GameHost.FindActive("MapGui(Clone)/Silver/Count").GetComponent<UILabel>().text);
+			Run("click Silver", "wait 0.5");
+			Assert.Equal(Localization.Get("main_shop_silver"), GameHost.FindActive("MainShopDialog(Clone)/Title").GetComponent<UILabel>().text);
+			Run("click CloseButton", "wait 0.5");
 
 			Run("click ep1_gate", "wait 0.5", "click shop_gate_key", "wait 0.5");
 			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
@@ -106,7 +110,7 @@ namespace Game.Tests
 			Assert.Equal(90, ServerProgress.GoldAmount);
 			Assert.Equal(10, ServerProgress.LivesCount);
 
-			Run("click ItemReceivedPopup(Clone)", "wait 1", "click GoldTab", "click shop_gold_pack", "wait 0.5");
+			Run("click ItemReceivedPopup(Clone)", "wait 1", "click CloseButton", "wait 0.5", "click Gold", "wait 0.5", "click shop_gold_pack", "wait 0.5");
 			Assert.Equal(Localization.Get("purchase_rejected"), PopupText);
 			Assert.Equal(90, Progress.GoldAmount);
 			Assert.Equal(0, Calls("RegisterRealPurchase"));
@@ -131,6 +135,10 @@ namespace Game.Tests
 			Assert.Equal(0, Progress.GoldAmount);
 			Assert.DoesNotContain(IngameCurrencyPurchase.WalletOfferPurchased, Progress.CustomizeationShopItems.PurchasedItems);
 			Assert.Equal(0, Calls("RegisterRealPackPurchase") + Calls("RegisterRealPurchase"));
+
+			var pack = offer.GetComponentInChildren<UILabel>().text;
+			Run("click YesButton", "click CloseButton", "wait 0.5", "click PlayButton", "wait 1", "click Stamina", "wait 0.5");
+			Assert.Equal(pack, SpecialOffersDialog.Instance.GetComponentInChildren<UILabel>().text);
 		}
 
 		[Fact]

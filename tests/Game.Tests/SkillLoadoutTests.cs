@@ -46,6 +46,9 @@ namespace Game.Tests
 			Assert.Equal(new[] { "heavenly_swords", "tornado" }, Progress.SelectedSkillsModifiable);
 			Assert.Equal(40, ServerProgress.GoldAmount);
 
+			Run("click ep1_level_6", "wait 0.5");
+			var shown = GameHost.FindActive("ActiveSkills").GetComponent<UIGrid>().GetChildList().Select(c => c.GetComponent<UI2DSprite>().sprite2D);
+			Assert.Equal(new[] { "heavenly_swords", "tornado" }.Select(s => Menu.SkillMap[s].IconSprite), shown);
 			StartFromMap("ep1_level_6");
 			Assert.Equal(new[] { "heavenly_swords", "tornado" }, SkillsController.Instance.CurrentSkills.Select(s => s.SkillName));
 		}
