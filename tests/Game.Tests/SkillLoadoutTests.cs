@@ -47,10 +47,51 @@ namespace Game.Tests
 			Assert.Equal(40, ServerProgress.GoldAmount);
 
 			Run("click ep1_level_6", "wait 0.5");
-			var shown = GameHost.FindActive("ActiveSkills").GetComponent<UIGrid>().GetChildList().Select(c => c.GetComponent<UI2DSprite>().sprite2D);
-			Assert.Equal(new[] { "heavenly_swords", "tornado" }.Select(s => Menu.SkillMap[s].IconSprite), shown);
+			// Four slots with two selected: the two icons in order, then two empty cells.
+			var shown = ActiveSkillsCells();
+			Assert.Equal(new[] { "heavenly_swords", "tornado" }.Select(s => Menu.SkillMap[s].IconSprite), shown.Take(2).Select(c => c.GetComponent<UI2DSprite>().sprite2D));
+			Assert.Equal(new[] { "Skill_Cell", "Skill_Cell" }, shown.Skip(2).Select(c => c.GetComponent<UISprite>().spriteName));
 			StartFromMap("ep1_level_6");
 			Assert.Equal(new[] { "heavenly_swords", "tornado" }, SkillsController.Instance.CurrentSkills.Select(s => s.SkillName));
+		}
+
+		private static Transform[] ActiveSkillsCells()
+		{
+			return GameHost.FindActive("ActiveSkills").GetComponent<UIGrid>().GetChildList().ToArray();
+		}
+
+		private static bool Shown(Transform cell, string child)
+		{
+			var found = cell.Find(child);
+			return found != null && found.gameObject.activeSelf;
+		}
+
+		[Fact]
+		public void EmptyCellsAreHighlightedWhileAnOpenedSkillWaits_LockedWhereTheLevelAllowsNoSkills()
+		{
+			SavePlayer(0, 0, null, FiveLevelsWon.Concat(new[] { ("ep1_level_6", 250), ("ep1_level_7", 250) }).ToArray());
+			OpenMap();
+			// Opening the skills opens those that the won levels give: heavenly_swords and tornado.
+			Run("click SkillsButton", "wait 0.5", "click CloseButton", "wait 0.5");
+			Run("click ep1_level_5", "wait 0.5");
+			Assert.Equal(3, ActiveSkillsCells().Length);
+			Assert.All(ActiveSkillsCells(), c => Assert.True(Shown(c, "EmptySlotHighlight(Clone)")));
+			Assert.All(ActiveSkillsCells(), c => Assert.False(Shown(c, "Lock")));
+
+			Run("click CloseButton", "wait 0.5", "click SkillsButton", "wait 0.5");
+			// Both opened skills selected: two icons and one empty cell, none highlighted.
+			GameHost.Drag(Icon("heavenly_swords").gameObject, Slot(1));
+			GameHost.Drag(Icon("tornado").gameObject, Slot(2));
+			Run("click CloseButton", "wait 0.5", "click ep1_level_5", "wait 0.5");
+			var cells = ActiveSkillsCells();
+			Assert.Equal(new[] { "heavenly_swords", "tornado" }.Select(s => Menu.SkillMap[s].IconSprite), cells.Select(c => c.GetComponent<UI2DSprite>()).Where(i => i != null).Select(i => i.sprite2D));
+			Assert.Equal(3, cells.Length);
+			Assert.DoesNotContain(cells, c => Shown(c, "EmptySlotHighlight(Clone)"));
+
+			// The defender level allows no skills: no icon, three locked cells.
+			Run("click CloseButton", "wait 0.5", "click ep1_level_8", "wait 0.5");
+			Assert.Equal(new[] { "Skill_Cell", "Skill_Cell", "Skill_Cell" }, ActiveSkillsCells().Select(c => c.GetComponent<UISprite>().spriteName));
+			Assert.All(ActiveSkillsCells(), c => Assert.True(Shown(c, "Lock")));
 		}
 
 		[Fact]
