@@ -74,24 +74,26 @@ namespace Game.Tests
 			// Opening the skills opens those that the won levels give: heavenly_swords and tornado.
 			Run("click SkillsButton", "wait 0.5", "click CloseButton", "wait 0.5");
 			Run("click ep1_level_5", "wait 0.5");
-			Assert.Equal(3, ActiveSkillsCells().Length);
-			Assert.All(ActiveSkillsCells(), c => Assert.True(Shown(c, "EmptySlotHighlight(Clone)")));
-			Assert.All(ActiveSkillsCells(), c => Assert.False(Shown(c, "Lock")));
+			var cells = ActiveSkillsCells();
+			Assert.Equal(3, cells.Length);
+			Assert.All(cells, c => Assert.True(Shown(c, "EmptySlotHighlight(Clone)")));
+			Assert.All(cells, c => Assert.False(Shown(c, "Lock")));
 
 			Run("click CloseButton", "wait 0.5", "click SkillsButton", "wait 0.5");
 			// Both opened skills selected: two icons and one empty cell, none highlighted.
 			GameHost.Drag(Icon("heavenly_swords").gameObject, Slot(1));
 			GameHost.Drag(Icon("tornado").gameObject, Slot(2));
 			Run("click CloseButton", "wait 0.5", "click ep1_level_5", "wait 0.5");
-			var cells = ActiveSkillsCells();
+			cells = ActiveSkillsCells();
 			Assert.Equal(new[] { "heavenly_swords", "tornado" }.Select(s => Menu.SkillMap[s].IconSprite), cells.Select(c => c.GetComponent<UI2DSprite>()).Where(i => i != null).Select(i => i.sprite2D));
 			Assert.Equal(3, cells.Length);
 			Assert.DoesNotContain(cells, c => Shown(c, "EmptySlotHighlight(Clone)"));
 
 			// The defender level allows no skills: no icon, three locked cells.
 			Run("click CloseButton", "wait 0.5", "click ep1_level_8", "wait 0.5");
-			Assert.Equal(new[] { "Skill_Cell", "Skill_Cell", "Skill_Cell" }, ActiveSkillsCells().Select(c => c.GetComponent<UISprite>().spriteName));
-			Assert.All(ActiveSkillsCells(), c => Assert.True(Shown(c, "Lock")));
+			cells = ActiveSkillsCells();
+			Assert.Equal(new[] { "Skill_Cell", "Skill_Cell", "Skill_Cell" }, cells.Select(c => c.GetComponent<UISprite>().spriteName));
+			Assert.All(cells, c => Assert.True(Shown(c, "Lock")));
 		}
 
 		[Fact]
