@@ -236,6 +236,12 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
             profile = request.asset as LevelBackgroundProfile;
         }
 
+        if (profile == null)
+        {
+            callback.SafeInvoke(false);
+            yield break;
+        }
+
         BuildBackground(profile, rootGameObject, instant, callback);
     }
 
@@ -287,7 +293,7 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
 
         // Each background is a further LevelBackground component on this same GameObject.
         var nextBackgroundGo = gameObject.AddComponent<LevelBackground>();
-        nextBackgroundGo.BgAssetName = nextBackgroundGo.name;
+        nextBackgroundGo.BgAssetName = layer.name;
         nextBackgroundGo.SetCameraBackgroundColor(layer.BackgroundColor);
         // The last argument tells layer creation whether another background is already visible.
         nextBackgroundGo.CreateLayers(layer.Layers, rootGameObject, CurrentBackground != null);
@@ -327,11 +333,11 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
 
     private IEnumerator SwitchBackgroundCoroutine(float normalSwitchTime, Action<bool> callback = null)
     {
-        // The first background loaded has no NextBackground, so this path runs and reports false
-        // even though it is shown.
+        // The first background loaded has no NextBackground, so this path runs and reports success
+        // as it is already shown.
         if (NextBackground == null || BackgroundPathsProfile == null)
         {
-            callback.SafeInvoke(false);
+            callback.SafeInvoke(NextBackground == null && CurrentBackground != null);
 
             if (BackgroundPathsProfile != null)
                 BackgroundPathsProfile.SwitchDuration = normalSwitchTime;
@@ -339,6 +345,7 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
             yield break;
         }
 
+        var switchTarget = NextBackground;
         var backSwitch = NextBackground as LevelBackground;
         if (backSwitch != null)
             MaterialController.Instance.ChangeDefaultBackType(backSwitch.DefaultEventType, BackgroundPathsProfile.SwitchDuration);
@@ -377,6 +384,13 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
             // may overshoot 1 on the last step.
             BurnValue = (BackgroundPathsProfile.SwitchDuration - timer) / BackgroundPathsProfile.SwitchDuration;
             yield return new WaitForSeconds(TimeWarpContoller.Instance.CharacterDeltaTime);
+        }
+
+        // A later switch replaced the incoming background; that switch completes the transition.
+        if (NextBackground != switchTarget)
+        {
+            callback.SafeInvoke(false);
+            yield break;
         }
 
         // The old background is destroyed only after the burn ends, so both stay visible during

@@ -133,6 +133,7 @@ namespace Game.Tests
 			Fight();
 			Assert.Equal(5, Hero.MaxHealth);
 			Assert.Equal((6, 3), (EventController.ProcessTotalSilver(3), EventController.ProcessTotalGold(3)));
+			var background = CombatCamera.Instance.BackgroundSwitchController.CurrentBackground;
 
 			var speeds = new List<(float Speed, bool HintsHidden)>();
 			PlayUntil(() => SurvivalController.Instance.TotalStagesPlayed == 2, 6000, () =>
@@ -145,6 +146,8 @@ namespace Game.Tests
 			});
 			speeds.Add((TimeWarpContoller.Instance.EnemySpeedFactor, Global.HideHitHints));
 			Assert.Equal(new[] { (1f, false), (1.25f, false), (1.5f, true) }, speeds);
+			// Every stage asks for the Dojo, which is already shown.
+			Assert.Same(background, CombatCamera.Instance.BackgroundSwitchController.CurrentBackground);
 			int score = Score;
 
 			var rows = DieAndSeeResults();
