@@ -472,7 +472,8 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 
 		_spawningBossData = null;
 
-		enemyForce.DisableBoss = true;
+		if (enemyForce != null)
+			enemyForce.DisableBoss = true;
 		// ThrowBossCounter counts down once per respawn. When it reaches zero it goes back to the
 		// profile value, and the next respawn waits for the body to be destroyed instead of for
 		// the kill.
