@@ -238,6 +238,7 @@ public class CombatSceneGuiMap : MonoBehaviour
 	                if (OnPreloaderClosed != null)
 	                {
 	                    OnPreloaderClosed();
+	                    OnPreloaderClosed = null;
 	                }
 
 	                ShadeUI();
