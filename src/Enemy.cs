@@ -1557,7 +1557,7 @@ public class Enemy : Unit, IInteractiveObject
         Destroy(go);
 
         InitProfile(newProfile);
-        Destroy(FxEventMap);
+        DestroyImmediate(FxEventMap);
         FxEventMap = GetComponent<FxMap>();
         if (FxEventMap == null)
             FxEventMap = gameObject.AddComponent<FxMap>();
