@@ -488,6 +488,7 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 
 	public void OnInteractiveObjectHurt(IInteractiveObject interactiveObject)
 	{
+		if ((object)interactiveObject != Parent) return;
 		HitTweener.PlayForward();
 	}
 
