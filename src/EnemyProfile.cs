@@ -47,7 +47,9 @@ public class EnemyProfile : ScriptableObject, IObjectProfile
         GameObject enemy = GameObject.Instantiate(EnemyPrefab, pos, rotation) as GameObject;
         if(enemy == null)
             return null;
-        Enemy script = enemy.GetComponent<Enemy>() ?? enemy.AddComponent<Enemy>();
+        Enemy script = enemy.GetComponent<Enemy>();
+        if(script == null)
+            script = enemy.AddComponent<Enemy>();
         script.InitProfile(this);
         return enemy;
     }
