@@ -292,6 +292,10 @@ public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener
                     SetAccel(accEvent.SpeedFactor, accEvent.WarpFactor);
                     _spawnedItemsCount++;
                 }
+                else
+                {
+                    _spawnedItemsCount++;
+                }
             }
         }
         CurrentTime += dt;
