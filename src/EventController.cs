@@ -50,6 +50,7 @@ public class EventController : MonoBehaviour
 		CharacterHurtProcessors.Clear ();
 		ItemsResetProcessors.Clear ();
 		TotalCurrencyProcessors.Clear ();
+		EnemyActionIterationProcessors.Clear ();
 
 		// Snapshots the reset callbacks before clearing, because a callback may register
 		// processors again; running them after the clear means anything re-added survives this
