@@ -60,6 +60,7 @@ public class FXBloodSpawner : MonoBehaviour
         if (SpawnProbability < Random.value || AbstractBuff.AllBuffs.Exists(b=>b is CriticalDeathBuff))
         {
             _stop = true;
+            _isAwaitingReset = false;
             return;
         }
         _isAwaitingReset = true;
