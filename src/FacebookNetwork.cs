@@ -907,7 +907,7 @@ public class FacebookNetwork : ISocialNetwork
 				LoginAfterInit = true;
 				var item = new PostLoginActionInfo
 				{
-					PostloginAction = x => action()
+					PostloginAction = x => { action(); x(null); }
 				};
 				_postLoginActions.AddLast(item);
 			}
