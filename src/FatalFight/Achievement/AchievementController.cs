@@ -875,8 +875,8 @@ namespace FatalFight.Achievement
         }
 
         /// <summary>
-        /// Keeps the larger of local and server counts; stays synchronized only when local was
-        /// ahead, e.g. local 5 vs server 8 gives 8 and unsynchronized. Unparsable server data
+        /// Keeps the larger of local and server counts; stays synchronized only when server was
+        /// ahead, e.g. local 5 vs server 8 gives 8 and synchronized. Unparsable server data
         /// leaves everything unchanged.
         /// </summary>
         protected void MergeCounter(string mergeData, ref int counter)
@@ -889,7 +889,7 @@ namespace FatalFight.Achievement
 
             if (counter != serverCounter)
             {
-                IsServerSynchronized = counter > serverCounter;
+                IsServerSynchronized = counter < serverCounter;
                 counter = Mathf.Max(counter, serverCounter);
                 CheckArrive();
             }
