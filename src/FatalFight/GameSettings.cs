@@ -143,7 +143,10 @@ namespace FatalFight
 
         void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+            {
+                _instance = null;
+            }
         }
 
         private IEnumerator ConfirmationCoroutine(Action<bool> callback)
