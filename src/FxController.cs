@@ -477,7 +477,10 @@ public class FxController : MonoBehaviour
         }
         // The container leaves the used set at once, even while it fades, so it is no longer
         // counted or updated.
-        availablePool.Remove(particleSystemContainer);
+        if (!availablePool.Remove(particleSystemContainer))
+        {
+            return;
+        }
 
         if (allowSoftRemove && particleSystemContainer.SoftRemoveTimer > 0.001f)
         {

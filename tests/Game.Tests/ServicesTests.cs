@@ -103,5 +103,20 @@ namespace Game.Tests
 			var next = fx.StartEffect(prefab, null);
 			Assert.Contains(next.Effect, effects.Take(5).Select(e => e.Effect));
 		}
+
+		// An effect removed twice, as a mode's reset does after a restart freed it, is pooled once.
+		[Fact]
+		public void AnEffectRemovedTwiceIsHandedOutOnce()
+		{
+			StartLevel("ep1_level_1");
+			var prefab = new GameObject("TestEffect");
+			prefab.SetActive(false);
+			var fx = FxController.Instance;
+			var effect = fx.StartEffect(prefab, null);
+			fx.RemoveFx(effect, false);
+			fx.RemoveFx(effect, false);
+
+			Assert.NotSame(fx.StartEffect(prefab, null).Effect, fx.StartEffect(prefab, null).Effect);
+		}
 	}
 }
