@@ -266,10 +266,12 @@ public class GameCenterNetwork : ISocialNetwork {
 	public void PublishScores(int score, int lastLevelId, int lives, Action<SocilaNetworkCallbackParams> callback) {
 		if (!IsLoggedIn) {
 			// If not signed in, this signs in and retries on success. On failure the caller's
-			// callback is never invoked.
+			// callback receives the sign-in error.
 			Login(res => {
 				if (res == null) {
 					PublishScores(score, lastLevelId, lives, callback);
+				} else {
+					GameObjectUtility.SafeInvoke(callback, res);
 				}
 			});
 			return;
@@ -346,6 +348,8 @@ public class GameCenterNetwork : ISocialNetwork {
 			Login(res => {
 				if (res == null) {
 					ReportProgress(achievementId, callback);
+				} else {
+					GameObjectUtility.SafeInvoke(callback, res);
 				}
 			});
 			return;
