@@ -55,8 +55,10 @@ public class GameModeController : MonoBehaviour
         RemoveGameMode();
 
         if (modeProfile != null)
-        {
             CurrentGameMode = modeProfile.CreateAndAttachMode(gameObject);
+
+        if (CurrentGameMode != null)
+        {
             CurrentGameMode.IsStartGameMode = startGameMode;
             CurrentGameMode.SetLevel(Global.Instance.CurrentLevel);
         }
@@ -70,7 +72,7 @@ public class GameModeController : MonoBehaviour
         }
 
         // Only started modes are remembered for Reset.
-        if (startGameMode)
+        if (startGameMode && CurrentGameMode != null)
             _lastProfile = modeProfile;
 
         SetSceneMode(CurrentGameMode == null ? CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.Basic : CurrentGameMode.SceneMode, startGameMode);
@@ -94,13 +96,13 @@ public class GameModeController : MonoBehaviour
 
     private void SetSceneMode(CommonMaterialPropertiesMap.SceneTypeMap.SceneMode sceneMode, bool forced = false)
     {
-        if (_resetMaterialsCoroutine != null)
-            StopCoroutine(_resetMaterialsCoroutine);
-
         // A repeat of the same mode is skipped unless forced; the first call always runs because
         // _oldSceneMode starts null.
         if (_oldSceneMode == sceneMode && _oldSceneMode != null && !forced)
             return;
+
+        if (_resetMaterialsCoroutine != null)
+            StopCoroutine(_resetMaterialsCoroutine);
 
         _oldSceneMode = sceneMode;
 
