@@ -42,7 +42,9 @@ public class GameProgress
 		{
 			return Resources.LoadAll<LevelInfo>("DesignData/LevelInfos/")
 				.Where(li => PlayerProgress.Progress.ContainsKey(li.LevelName))
-				.Max(li => li.LevelIndex);
+				.Select(li => li.LevelIndex)
+				.DefaultIfEmpty(0)
+				.Max();
 		}
 	}
 	
@@ -160,7 +162,7 @@ public class GameProgress
 	{
 		foreach (LevelProgressData data in PlayerProgress.Progress.Values)
 		{
-			if (data.FirstTimeRewardGiven)
+			if (data.FirstTimeRewardGiven && data.MasteryRewardGiven)
 			{
 				continue;
 			}
@@ -181,10 +183,13 @@ public class GameProgress
 				return;
 			}
 			
-			DropController.AddConsumables(level.FirstTimeRewards.ToList());
-			// The first-time reward flag is set before the mastery check, so mastery can also be
-			// granted on a later load once the score reaches gold.
-			data.FirstTimeRewardGiven = true;
+			if (!data.FirstTimeRewardGiven)
+			{
+				DropController.AddConsumables(level.FirstTimeRewards.ToList());
+				// Mastery is checked on its own, so it can also be granted on a later load once the
+				// score reaches gold.
+				data.FirstTimeRewardGiven = true;
+			}
 			
 			if (!data.MasteryRewardGiven && data.Score >= level.GoldStarScore)
 			{

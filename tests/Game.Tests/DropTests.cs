@@ -83,5 +83,21 @@ namespace Game.Tests
 			PlayLevel("ep1_level_1");
 			Assert.DoesNotContain("Silver +50", RewardItems());
 		}
+
+		// A gold score saved without its mastery reward, as another device may leave it, is paid at
+		// the next start.
+		[Fact]
+		public void AGoldScoreSavedWithoutItsMasteryRewardIsPaidAtTheNextStart()
+		{
+			SaveReturningPlayer();
+			var saved = new GameProgress();
+			saved.LoadProgress();
+			saved.AddProgress(new LevelProgressData("ep1_level_1", 300, true, false));
+			saved.SaveProgress();
+			OpenMap();
+
+			Assert.True(Progress.Progress["ep1_level_1"].MasteryRewardGiven);
+			Assert.Equal(50, Progress.SilverAmount);
+		}
 	}
 }
