@@ -645,6 +645,13 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
 		StopCoroutine("FinishKillingCharacterCoroutine");
 		StopCoroutine("CompleteLevelCoroutine");
+		if (_completeLevelCoroutine != null) {
+			StopCoroutine(_completeLevelCoroutine);
+			_completeLevelCoroutine = null;
+			LevelCompleting = false;
+			IsCompleteLevelCalled = false;
+			LockInput = false;
+		}
 
 		var cCamera = FindObjectOfType<CombatCamera>();
 		if (cCamera != null) {
@@ -962,9 +969,10 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
 	/// <summary>
 	/// Guards against several CompleteLevel calls starting more than one victory sequence. It is
-	/// cleared only when the sequence reaches EndLevel.
+	/// cleared when the sequence reaches EndLevel or when the level restarts.
 	/// </summary>
 	private bool LevelCompleting = false;
+	private Coroutine _completeLevelCoroutine;
 	public void CompleteLevel() {
 		if (LevelCompleting) {
 			return;
@@ -972,7 +980,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
 		LevelCompleting = true;
 		Debug.Log(MethodBase.GetCurrentMethod().Name); 
-		StartCoroutine(CompleteLevelCoroutine(3.0f));
+		_completeLevelCoroutine = StartCoroutine(CompleteLevelCoroutine(3.0f));
 	}
 
 	private IEnumerator CompleteLevelCoroutine(float waitTime) {
@@ -1032,6 +1040,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		yield return new WaitForEndOfFrame();
 
 		LevelCompleting = false;
+		_completeLevelCoroutine = null;
 		EndLevel();
 	}
 

@@ -193,6 +193,23 @@ namespace Game.Tests
 			Assert.Equal(3, LiveController.Instance.Lives);
 		}
 
+		// A restart from the pause screen during the victory pose cancels the win: the new attempt
+		// plays on and is won on its own.
+		[Fact]
+		public void J21_RestartDuringTheVictoryPoseStartsAFreshAttempt()
+		{
+			StartLevel("ep1_level_1");
+			PlayUntil(() => Global.IsCompleteLevelCalled);
+			Run("click PauseButton", "wait 0.5", "click RestartButton", "click YesButton", "wait 2", "click PlayButton", "wait 5");
+
+			Assert.False(Global.IsLevelComplete);
+			Assert.False(Global.IsCompleteLevelCalled);
+			Assert.NotEmpty(Enemies);
+
+			PlayUntil(() => Global.IsLevelComplete);
+			Assert.True(Global.IsLevelComplete);
+		}
+
 		[Fact]
 		public void J22_HudShowsHealthScoreAndHitZonesAsTheyChange()
 		{
