@@ -242,6 +242,9 @@ public class InGameData : MonoBehaviour
 				serverProgress.OnDeserialized();
 				MainMenuController.Instance.ShowSynchronizationDialog(serverProgress, syncCallback);
 			}
+			else {
+				syncCallback(false);
+			}
 		});
 	}
 	
