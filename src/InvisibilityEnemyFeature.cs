@@ -23,7 +23,7 @@ public class InvisibilityEnemyFeature : EnemyFeatureBase<InvisibilityEnemyFeatur
             _currentCurveTime += TimeWarpContoller.Instance.EnemyDeltaTime;
             // val is the visibility; the hit hint alpha follows it while dissolve gets the
             // complement.
-            float val = 1f - Profile.VisibilityCurve.Evaluate(_currentCurveTime);
+            float val = Profile.VisibilityCurve.Evaluate(_currentCurveTime);
             _materialHandler.DissolvePower = 1f - val;
             if (Enemy.HitHint != null)
                 Enemy.HitHint.Alpha = val;
