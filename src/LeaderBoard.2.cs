@@ -1,3 +1,5 @@
+using System.Collections;
+
 using GooglePlayGames;
 
 using UnityEngine;
@@ -51,11 +53,8 @@ public class LeaderBoard : MonoBehaviour
         }
         if(GetAvatar)
         {
-            // The avatar texture is read right after the request is created, without waiting for
-            // the download.
-            WWW req = new WWW(platform.GetUserImageUrl());
-
-            Ava = req.texture;
+            // The avatar texture is read once the download has finished.
+            StartCoroutine(LoadAvatar(platform.GetUserImageUrl()));
 
             GetAvatar = false;
             
@@ -66,5 +65,12 @@ public class LeaderBoard : MonoBehaviour
     void AuthEnd(bool result)
     {
         AuthResult = result;
+    }
+
+    private IEnumerator LoadAvatar(string url)
+    {
+        WWW req = new WWW(url);
+        yield return req;
+        Ava = req.texture;
     }
 }
