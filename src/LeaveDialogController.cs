@@ -178,7 +178,8 @@ public class LeaveDialogController : MonoBehaviour
 
     public void OnYes()
     {
-        OnYesEvent();
+        if (Click())
+            OnYesEvent();
     }
 
     public void OnNo()
@@ -188,7 +189,7 @@ public class LeaveDialogController : MonoBehaviour
     }
 
     /// <summary>
-    /// Lets No act only once and only while the combat GUI exists. Both buttons are disabled until
+    /// Lets Yes or No act only once and only while the combat GUI exists. Both buttons are disabled until
     /// then.
     /// </summary>
     private bool Click()
