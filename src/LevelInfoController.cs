@@ -211,10 +211,11 @@ public class LevelInfoController : MonoBehaviour
          // Trims slots from the end of the grid so that SkillSlots minus selected skills slots
          // stay, e.g. 4 slots and 1 selected leaves children 0..2 and destroys the rest; a
          // negative start skips the loop.
-         for (int i = progress.SkillSlots - selectedSkillIconSprites.Count; i < childList.Count && i >= 0; ++i) NGUITools.Destroy(childList[i].gameObject);
+         if (progress != null)
+            for (int i = progress.SkillSlots - selectedSkillIconSprites.Count; i < childList.Count && i >= 0; ++i) NGUITools.Destroy(childList[i].gameObject);
 
-         var selectedSkills = progress.SelectedSkillsModifiable;
-         bool anyIsOpenedAndNotSelected = progress.OpenedSkills.Any(x => !selectedSkills.Contains(x));
+         var selectedSkills = progress != null ? progress.SelectedSkillsModifiable : null;
+         bool anyIsOpenedAndNotSelected = progress != null && progress.OpenedSkills.Any(x => !selectedSkills.Contains(x));
          if (IsSkillsAllowed && anyIsOpenedAndNotSelected)
          {
             // Empty slots get a highlight only while some opened skill is not yet selected, so the
