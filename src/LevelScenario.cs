@@ -130,6 +130,7 @@ public class LevelScenario : ScriptableObject
 		{
 			AccelerationEvents.Add(accelerationEvent);
 		}
+		UpdateAllEvents();
 	}
 	
 	public void Resort()
