@@ -152,7 +152,7 @@ public class LevelSelector : MonoBehaviour
         int prevScore;
         var opened = InGameData.Instance.GetCurrentPlayerProgress(LevelInfo.LevelName, out Score);
 
-        IsAvaliable = PrevSelector == null || InGameData.Instance.GetCurrentPlayerProgress(PrevSelector.LevelInfo.name, out prevScore);
+        IsAvaliable = PrevSelector == null || (PrevSelector.LevelInfo != null && InGameData.Instance.GetCurrentPlayerProgress(PrevSelector.LevelInfo.name, out prevScore));
 
         // While the dot animation runs, the coroutine owns the dot colours.
         if (!_isDotsChangedSequentally)
