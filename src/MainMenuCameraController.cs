@@ -300,9 +300,9 @@ public class MainMenuCameraController : MonoBehaviour
         var left = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(0.0f, 0.5f)), out leftInfo, 10000.0f, 1 << 14);
         var right = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(1.0f, 0.5f)), out rightInfo, 10000.0f, 1 << 14);
 
-        if (!left && !right)
+        if (!left || !right)
         {
-            // Used when neither screen edge hits the map.
+            // Used when either screen edge misses the map.
             return 50.0f;
         }
 
