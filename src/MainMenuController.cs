@@ -1179,7 +1179,7 @@ public class MainMenuController : MonoBehaviour
 
         var completedLevel = InGameData.Instance.Progress.PlayerProgress.Progress.Values
                                 .Where(l => l.Score != 0)
-                                .OrderBy(l => l.LevelName)
+                                .OrderBy(l => InGameData.Instance.Progress.GetLevelIdxByName(l.LevelName))
                                 .LastOrDefault();
 
         if (completedLevel == null)
@@ -1224,7 +1224,7 @@ public class MainMenuController : MonoBehaviour
         // HideDialog instead of opening over it.
         foreach (var dd in Dialogs)
         {
-            if (dd.Dialog.GetComponent<SkillSelectorDialogController>() != null)
+            if (dd.Dialog != null && dd.Dialog.GetComponent<SkillSelectorDialogController>() != null)
             {
                 _rateMeScheduled = true;
                 yield break;

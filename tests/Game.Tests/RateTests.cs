@@ -76,6 +76,18 @@ namespace Game.Tests
 			Assert.Equal(MainMenuController.MainMenuState.CampaignMap, Menu.MenuState);
 		}
 
+		// The tenth level is the last won though its name sorts before the ninth's.
+		[Fact]
+		public void J06_PromptAlsoFollowsTheTenthLevel()
+		{
+			SaveReturningPlayer(Enumerable.Range(1, 10).Select(i => ("ep1_level_" + i, 100)).ToArray());
+			OpenMap();
+
+			ReturnFromWonLevel();
+
+			Assert.NotNull(Object.FindObjectOfType<DoYouLikeGameDialog>());
+		}
+
 		[Fact]
 		public void J06_NoPromptAfterALevelThatIsNotOneOfItsLevels()
 		{
