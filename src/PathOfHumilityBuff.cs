@@ -78,6 +78,8 @@ public class PathOfHumilityBuff : BuffBase<PathOfHumilityBuffProfile>
     public override void Stop()
     {
         base.Stop();
+        EventController.MaxHealthProcessors.Remove(MaxHealthProcessor);
+        EventController.ScoreMultiplierResetProcessors.Remove(ScoreMultiplierResetProcessor);
         Character.MaxHealth -= HealthAdd;
     }
 
