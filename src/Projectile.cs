@@ -469,8 +469,8 @@ public class Projectile : WeaponBase<ProjectileProfile>
 
             if (Global.Instance.IsEnemiesInBossFightField)
             {
-                // Moves the stored offset back toward the character at twice the projectile's
-                // speed, so inside the boss field it closes in faster than its own velocity alone.
+                // Pushes the stored offset away from the character, against the flight, at twice the
+                // projectile's speed, as enemies slide back, so the boss field clears.
                 Vector3 characterOffset = -2f * Velocity;
                 _distanceToCharacterInSubBossFight += characterOffset * DeltaTime;
             }
@@ -856,6 +856,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
         _isMissed = false;
         _isBouncingAway = false;
         _isLeaving = false;
+        _distanceToCharacterInSubBossFight = Vector3.zero;
         // Restores pooled state so the next throw starts like a fresh projectile.
         _skipCollisionUpdates = SkipCollisionsCount;
 
