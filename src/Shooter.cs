@@ -263,6 +263,8 @@ public class Shooter: UnitBase, IInteractiveObject, ISceneObject
     {
         base.Update();
 
+        DeltaTime = TimeFactor * Time.deltaTime;
+
         UpdateAnimatorSpeed();
 
         UpdatePosition();
