@@ -91,6 +91,10 @@ public class SpawnEvent : TimelineEvent
 		BackWeaponVariation = src.BackWeaponVariation;
 		WeaponType = src.WeaponType;
 		SubbossFastMoveMultiplier = src.SubbossFastMoveMultiplier;
+		SpeedFactor = src.SpeedFactor;
+		WarpFactor = src.WarpFactor;
+		AllEnemiesRunning = src.AllEnemiesRunning;
+		UseRandomFeature = src.UseRandomFeature;
 		BackWeaponType = src.BackWeaponType;
 		EventStateType = src.EventStateType;
 		EventNumber = src.EventNumber;
