@@ -311,6 +311,11 @@ public class SurvivalController : MonoBehaviour
                 Debug.LogError("SurvivalController.NextStage(): pattern.AllEvents == null at stage " + _stageInCycleIndex);
             }
 
+            if (patternTime <= 0)
+            {
+                break;
+            }
+
             currentTime += patternTime;
         }
 
@@ -346,12 +351,13 @@ public class SurvivalController : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks the first tier whose probability is at least a fresh random value, so probabilities
+    /// Picks the first tier whose probability is at least one random roll, so probabilities
     /// act as ascending thresholds. When none qualifies, the last tier is used.
     /// </summary>
     private LevelScenario GetRandomPattern(SurvivalProfile.Stage stage)
     {
-        var tier = stage.Tiers.FirstOrDefault(t => t.Probability >= Random.value);
+        var roll = Random.value;
+        var tier = stage.Tiers.FirstOrDefault(t => t.Probability >= roll);
         if (tier == null)
         {
             tier = stage.Tiers[stage.Tiers.Count - 1];
