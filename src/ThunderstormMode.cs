@@ -184,6 +184,12 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
         // flash.
         InitTimers();
 
+        // The effects of an earlier reset are freed before new ones are taken from the pool.
+        foreach (var rainEffect in _rainEffects)
+            FxController.Instance.RemoveFx(rainEffect, true);
+        foreach (var lightingEffectsContainer in _lightingEffectsContainers)
+            FxController.Instance.RemoveFx(lightingEffectsContainer, true);
+
         // The lists are filled asynchronously by callback; until then EmitThunder finds no
         // particles.
         CombatCamera.Instance.CreateBackgroundEffect(FxEventMapProfile.FxEvent.ThunderstormRain,
