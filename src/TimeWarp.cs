@@ -57,7 +57,7 @@ public class TimeWarp
     {
         // Input is locked while the character is slowed below the threshold, unless a touch ends
         // this warp.
-        get { return Profile.MaxFactorToLockInput > CharacterWarpFactor && !Profile.StopOnTouch; }
+        get { return Profile != null && Profile.MaxFactorToLockInput > CharacterWarpFactor && !Profile.StopOnTouch; }
     }
 
     private void InitProfile()
