@@ -96,6 +96,7 @@ public class TimeWarpContoller : MonoBehaviour
 
         if (CurrentTimeWarps.Count == 0)
         {
+            LockInput = false;
             characterFactor = 1f;
             enemyFactor = 1f;
             particleFactor = 1f;
@@ -232,7 +233,7 @@ public class TimeWarpContoller : MonoBehaviour
         // Iterating backward keeps RemoveAt from skipping the next entry.
         for (int i = CurrentTimeWarps.Count - 1; i >= 0; i--)
         {
-            if (CurrentTimeWarps[i].Profile.StopOnTouch)
+            if (CurrentTimeWarps[i].Profile != null && CurrentTimeWarps[i].Profile.StopOnTouch)
             {
                 CurrentTimeWarps.RemoveAt(i);
             }
@@ -243,7 +244,7 @@ public class TimeWarpContoller : MonoBehaviour
     {
         for (int i = CurrentTimeWarps.Count - 1; i >= 0; i--)
         {
-            if (CurrentTimeWarps[i].Profile.StopOnCharacterHurt)
+            if (CurrentTimeWarps[i].Profile != null && CurrentTimeWarps[i].Profile.StopOnCharacterHurt)
             {
                 CurrentTimeWarps.RemoveAt(i);
             }
