@@ -27,7 +27,7 @@ public class TweenPositionUGUI : UITweener
     {
         get
         {
-            return worldSpace ? cachedTransform.position : cachedTransform.localPosition;
+            return worldSpace ? cachedTransform.position : (Vector3)cachedTransform.anchoredPosition;
         }
         set
         {
