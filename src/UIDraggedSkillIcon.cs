@@ -49,7 +49,7 @@ public class UIDraggedSkillIcon : MonoBehaviour
         set
         {
             _isOpened = value;
-            _dragDropItem.enabled = value;
+            _dragDropItem.enabled = value && _isDragDropEnabled;
             // A locked icon always uses DisabledColor. Otherwise a draggable icon uses NormalColor
             // and a non-draggable one uses SelectedColor.
             SetSpriteColor(value ? IsDragDropEnabled ? NormalColor : SelectedColor : DisabledColor);
