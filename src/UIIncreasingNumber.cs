@@ -80,6 +80,14 @@ public class UIIncreasingNumber : MonoBehaviour
 	{
 		this._label = base.GetComponent<UILabel>();
 		this._label.text = "0";
+		this._slowNumbersStarted = false;
+		this._soundsPlayed = 0;
+		this._particleCoroutineStarted = false;
+		if (this._sound != null)
+		{
+			this._sound.stop(STOP_MODE.ALLOWFADEOUT);
+			this._sound = null;
+		}
 		this._countingStartTime = Time.time + this.CountingDelay;
 		// Duration grows with the number of digits: a score of 1000 with a multiplier of 1 counts
 		// for 3 seconds. A zero score gets a tiny non-zero time so the division in LinearAmount
