@@ -32,6 +32,10 @@ namespace ZentaRia.Utility
 
                 Application.logMessageReceived += HandleLog;
             }
+            else if (_googleAnalytics == null)
+            {
+                _googleAnalytics = GoogleAnalyticsV4.instance;
+            }
 
 
             bool debugMode = !(BuildSettings.AppVersionProfile.Profile.ServerType == ServerController.ServerType.Production);
