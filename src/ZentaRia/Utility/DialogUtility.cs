@@ -73,18 +73,25 @@ namespace ZentaRia.Utility
             string textKey)
         {
             // Only one error popup at a time; further requests return null until its ok button
-            // resets the flag.
-            if (error)
+            // resets the flag or the popup is gone.
+            if (error && _errorPopup != null)
             {
                 return null;
             }
 
             error = true;
             System.Action yesButtonCallback= () => error = false;
-            return ShowPopup(textKey, yesButtonCallback, null, PopupController.PopupType.Error, false);
+            _errorPopup = ShowPopup(textKey, yesButtonCallback, null, PopupController.PopupType.Error, false);
+            if (_errorPopup == null)
+            {
+                error = false;
+            }
+            return _errorPopup;
         }
 
         private static bool error = false;
+
+        private static GameObject _errorPopup;
 
         /// <summary>
         /// Показывает диалог приемки награды.
