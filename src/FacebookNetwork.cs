@@ -795,11 +795,15 @@ public class FacebookNetwork : ISocialNetwork
 				return;
 			}
 
-			// A failed login is not reported back. The callback is dropped.
 			Login(cbParams =>
 			{
 				if (cbParams != null)
 				{
+					if (callback != null)
+					{
+						callback(cbParams);
+					}
+
 					return;
 				}
 
