@@ -602,7 +602,7 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 			if (null != tween2DTranslate)
 			{
 				tween2DTranslate.SetStartToCurrentValue();
-				tween2DTranslate.to.y = tween2DTranslate.from.y = go.transform.localPosition.y;
+				tween2DTranslate.to.y = tween2DTranslate.from.y;
 			}
 			uiTw.PlayForward();
 		}
