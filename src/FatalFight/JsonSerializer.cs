@@ -4,18 +4,18 @@ using UnityEngine;
 using System.Text;
 using System.Linq;
 using System.Reflection;
-using Newtonsoft2.Json;
+using Newtonsoft.Json;
 using System.Xml.Serialization;
-using Newtonsoft2.Json.Serialization;
-using Newtonsoft2.Json.Converters;
+using Newtonsoft.Json.Serialization;
+using Newtonsoft.Json.Converters;
 
 namespace FatalFight
 {
     public class JsonSerializer : ISerializer
     {
-        private static Newtonsoft2.Json.JsonSerializerSettings _settings = new Newtonsoft2.Json.JsonSerializerSettings
+        private static Newtonsoft.Json.JsonSerializerSettings _settings = new Newtonsoft.Json.JsonSerializerSettings
         {
-            TypeNameHandling = Newtonsoft2.Json.TypeNameHandling.All,
+            TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All,
             Error = JsonErrorHandler,
             Converters = new JsonConverter[] { new UniversalDateTimeConverter() },
             ContractResolver = new FieldsOnlyResolver()
@@ -64,14 +64,14 @@ namespace FatalFight
             private readonly DateTimeConverterBase _jsConverter = new JavaScriptDateTimeConverter();
             private readonly DateTimeConverterBase _isoConverter = new IsoDateTimeConverter { Culture = System.Globalization.CultureInfo.InvariantCulture, DateTimeFormat = "o" };
 
-            public override void WriteJson(JsonWriter writer, object value, Newtonsoft2.Json.JsonSerializer serializer)
+            public override void WriteJson(JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
             {
                 _isoConverter.WriteJson(writer, value, serializer);
             }
 
-            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, Newtonsoft2.Json.JsonSerializer serializer)
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
             {
-                var converter = reader.TokenType == Newtonsoft2.Json.JsonToken.StartConstructor && string.Compare(reader.Value.ToString(), "Date", StringComparison.Ordinal) == 0
+                var converter = reader.TokenType == Newtonsoft.Json.JsonToken.StartConstructor && string.Compare(reader.Value.ToString(), "Date", StringComparison.Ordinal) == 0
                     ? _jsConverter
                     : _isoConverter;
                 return converter.ReadJson(reader, objectType, existingValue, serializer);
