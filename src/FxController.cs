@@ -469,15 +469,15 @@ public class FxController : MonoBehaviour
             return;
         }
 
-        HashSet<ParticleSystemContainer> availablePool;
-        if (!_pscUsedPool.TryGetValue(particleSystemContainer.EffectPrefab.GetInstanceID(), out availablePool))
+        HashSet<ParticleSystemContainer> usedPool;
+        if (!_pscUsedPool.TryGetValue(particleSystemContainer.EffectPrefab.GetInstanceID(), out usedPool))
         {
             Debug.LogError("fx pool element not found for effect " + particleSystemContainer.Effect);
             return;
         }
         // The container leaves the used set at once, even while it fades, so it is no longer
         // counted or updated.
-        if (!availablePool.Remove(particleSystemContainer))
+        if (!usedPool.Remove(particleSystemContainer))
         {
             return;
         }
