@@ -498,9 +498,9 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             UseComboController(null);
             if (CurrentState != UnitState.Death)
             {
-                // A miss slide is skipped in boss fights. With nothing within the long miss
-                // distance in front, the default slide distance is used; otherwise the shorter
-                // profile slide.
+                // A miss slide is skipped in boss fights. With an object within the long miss
+                // distance in front, the default slide distance is used; otherwise the profile's
+                // ShortMissSlideDistance.
                 if (Global.Instance.CurrentBoss == null)
                     SlideAndAttack(null, true, IsAnyInteractiveObjectInLongMissDistance ? null : (float?)Profile.ShortMissSlideDistance);
             }
