@@ -267,8 +267,8 @@ public class Body : MonoBehaviour, IObjectPoolElement
         DestructibleObject dObj = DestructibleObject.CheckPoint(_assTransform.position);
         if (dObj == null || !dObj.IsOnScreen)
             return;
-        // Side is taken from the horizontal direction of movement: right gives 1, otherwise 0.
-        dObj.Crash((UnitBase.Side)(movement.x > 0 ? 1 : 0));
+        // Side is taken from the horizontal direction of movement.
+        dObj.Crash(movement.x > 0 ? UnitBase.Side.Right : UnitBase.Side.Left);
     }
 
     void CreateDust()

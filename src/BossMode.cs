@@ -283,9 +283,9 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 					: Global.Instance.Character.GetOrientationTo(enemyForce);
 				var waveFallDist = GetWaveFallDist(bossData, generatingWaveSide);
 				var wavePosition = Global.Instance.Character.Pos +
-								   new Vector3((int)generatingWaveSide == (int)UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
+								   new Vector3(generatingWaveSide == UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
 				var bossPosition = enemyForce.Pos +
-								   new Vector3(1.3f * ((int)enemyForce.MainOrientation == (int)UnitBase.Side.Left ? 1 : -1), 0f, 0f);
+								   new Vector3(1.3f * (enemyForce.MainOrientation == UnitBase.Side.Left ? 1 : -1), 0f, 0f);
 				enemyForce.StartCoroutine(PlannedSmoke(enemyForce, bossPosition, planTime));
 				enemyForce.StartCoroutine(PlannedSmoke(enemyForce, wavePosition, planTime));
 			}
@@ -385,7 +385,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 		}
 		var respawnPos = interactiveObject.Pos;
 		var side = Global.Instance.Character.GetOrientationTo(interactiveObject);
-		respawnPos += new Vector3((int)side == (int)UnitBase.Side.Left ? -Profile.RespawnDistance : Profile.RespawnDistance, 0f, 0f);
+		respawnPos += new Vector3(side == UnitBase.Side.Left ? -Profile.RespawnDistance : Profile.RespawnDistance, 0f, 0f);
 		var eventIndex = SpawnEvent.EventIndex.None;
 		var eventType = SpawnEvent.EventType.None;
 
@@ -411,7 +411,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 					SpawnWave(eventIndex);
 					var waveFallDist = GetWaveFallDist(bossData, side);
 					respawnPos = Global.Instance.Character.Pos +
-								 new Vector3((int)side == (int)UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
+								 new Vector3(side == UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
 				}
 			}
 
@@ -572,7 +572,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 		}
 
 		var waveFallDist = GetWaveFallDist(bossData, throwingEvents[0].SpawnSide);
-		enemy.transform.position = Global.Instance.Character.Pos + new Vector3((int)throwingEvents[0].SpawnSide == (int)UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
+		enemy.transform.position = Global.Instance.Character.Pos + new Vector3(throwingEvents[0].SpawnSide == UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
 		yield return null;
 
 		if (enemy == null || Global.Instance.Character == null)
@@ -609,7 +609,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 				weapon.HitCount = 100;
 			}
 
-			characterRelativePos = new Vector3((int)throwEvent.SpawnSide == (int)UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f,
+			characterRelativePos = new Vector3(throwEvent.SpawnSide == UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f,
 				0f);
 			enemy.Pos = Global.Instance.Character.Pos + characterRelativePos;
 			enemy.MainOrientation = enemy.GetOrientationTo(Global.Instance.Character);
@@ -618,7 +618,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 
 			if (i != throwingEvents.Count - 1 && throwingEvents[i + 1].SpawnSide != throwEvent.SpawnSide)
 			{
-				var offset = new Vector3((int)throwingEvents[i + 1].SpawnSide == (int)UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
+				var offset = new Vector3(throwingEvents[i + 1].SpawnSide == UnitBase.Side.Left ? -waveFallDist : waveFallDist, 0f, 0f);
 				// The side swap is covered by smoke on both sides, started
 				// SmokeSwapSidePredictionTime before this throw's planned time.
 				var smokeTime = startTime + throwingEvents[i].SpawnTime - SmokeSwapSidePredictionTime;

@@ -243,9 +243,7 @@ public class CorpseThrowBuff : BuffBase<CorpseThrowBuffProfile>, IInteractiveObj
             DestructibleObject destrObj = DestructibleObject.CheckPoint(proj.Pos);
             if (destrObj != null)
             {
-                // The flight side maps to 1 for Right and 0 otherwise before the cast to
-                // Unit.Side.
-                destrObj.Crash((Unit.Side)(proj.FlightSide == UnitBase.Side.Right ? 1 : 0));
+                destrObj.Crash(proj.FlightSide);
             }
         }
     }

@@ -40,7 +40,7 @@ class EffectUVAnimator : MonoBehaviour
         {
             // A copy of the mesh is edited so changing its UVs leaves the shared mesh asset
             // untouched.
-            _meshFilter.mesh = _mesh = Instantiate(_meshFilter.sharedMesh) as Mesh;
+            _meshFilter.mesh = _mesh = Instantiate(_meshFilter.sharedMesh);
             _mesh.MarkDynamic();
         }
         else

@@ -1534,7 +1534,7 @@ public class Enemy : Unit, IInteractiveObject
 
         CurrentWeapon = BackWeapon = null;
 
-        var go = Instantiate(newProfile.EnemyPrefab, transform.position, transform.rotation) as GameObject;
+        var go = Instantiate(newProfile.EnemyPrefab, transform.position, transform.rotation);
 
         foreach (var o in transform.Cast<Transform>().ToArray())
         {

@@ -44,7 +44,7 @@ public class EnemyProfile : ScriptableObject, IObjectProfile
     {
         if(EnemyPrefab == null)
             return null;
-        GameObject enemy = GameObject.Instantiate(EnemyPrefab, pos, rotation) as GameObject;
+        GameObject enemy = GameObject.Instantiate(EnemyPrefab, pos, rotation);
         if(enemy == null)
             return null;
         Enemy script = enemy.GetComponent<Enemy>();

@@ -270,7 +270,7 @@ public class FXBloodSpawner : MonoBehaviour
 
     private static ParticleContainer AllocParticle(Vector3 position, Quaternion rotation, GameObject prefab)
     {
-        GameObject particle = (GameObject)Instantiate(prefab, position, rotation);
+        GameObject particle = Instantiate(prefab, position, rotation);
         particle.transform.parent = Global.Instance.BloodContainer;
         var particleSys = particle.transform.GetComponent<ParticleSystem>();
         ParticleContainer newContainer = new ParticleContainer

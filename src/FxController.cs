@@ -527,7 +527,7 @@ public class FxController : MonoBehaviour
         if (result == null)
         {
             // A missing position spawns at height ten, matching the pooled branch above.
-            GameObject effect = (GameObject) Instantiate(prefab, !position.HasValue ? new Vector3(0, 10, 0) : position.Value, !rotation.HasValue ? prefab.transform.rotation : rotation.Value);
+            GameObject effect = Instantiate(prefab, !position.HasValue ? new Vector3(0, 10, 0) : position.Value, !rotation.HasValue ? prefab.transform.rotation : rotation.Value);
             effect.SetRendererLayerRecursive(LayerMask.NameToLayer("Dynamics"));
             result = new ParticleSystemContainer();
             result.Effect = effect;

@@ -724,7 +724,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		// The new hero spawns where the current Character is. When Character is null here, this
 		// line throws.
 		var position = Character.Pos;
-		var cGo = Instantiate(_characterProfile.Prefab, position, Quaternion.identity) as GameObject;
+		var cGo = Instantiate(_characterProfile.Prefab, position, Quaternion.identity);
 		if (cGo == null) {
 			return null;
 		}
@@ -860,7 +860,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		}
 
 		var levelName = levelScenario.name;
-		levelScenario = Instantiate(levelScenario) as LevelScenario;
+		levelScenario = Instantiate(levelScenario);
 		(levelScenario).name = levelName;
 
 		var es = GetComponent<EnemySpawner>();

@@ -598,7 +598,7 @@ public partial class LevelBackground : MonoBehaviour, IBackground, IBurnBackgrou
 				// Example: tile width 10, camera x 23, no shift, ShiftX 0 gives round(2.3)*10 =
 				// 20, so the centre tile stays within half a tile of the camera and the odd tile
 				// count keeps both edges covered.
-				position.x = Mathf.Round((CombatCamera.Instance.Pos.x - this._deltaSum * -layerMesh.ShiftScale / 2f) / layerMesh.BillboardSize.x - (float)layerMesh.ShiftX) * layerMesh.BillboardSize.x + layerMesh.BillboardSize.x * (float)layerMesh.ShiftX + this._deltaSum * -layerMesh.ShiftScale / 2f;
+				position.x = Mathf.Round((CombatCamera.Instance.Pos.x - this._deltaSum * -layerMesh.ShiftScale / 2f) / layerMesh.BillboardSize.x - layerMesh.ShiftX) * layerMesh.BillboardSize.x + layerMesh.BillboardSize.x * layerMesh.ShiftX + this._deltaSum * -layerMesh.ShiftScale / 2f;
 				transform.position = position;
 			}
 		}

@@ -269,7 +269,7 @@ public class LevelSelector : MonoBehaviour
 
         if (Profile.OpenLevelEffectPrefab != null && NextLevel != null)
         {
-            var effect = (GameObject) Instantiate(Profile.OpenLevelEffectPrefab, NextLevel.transform.position, Profile.OpenLevelEffectPrefab.transform.rotation);
+            var effect = Instantiate(Profile.OpenLevelEffectPrefab, NextLevel.transform.position, Profile.OpenLevelEffectPrefab.transform.rotation);
             Destroy(effect, 5.0f);
         }
 

@@ -140,7 +140,7 @@ public class ObjectPool : MonoBehaviour
             for (int usages = 0; usages <= stat.AverageUsages - 0.01f && usages < 15; usages++)
             {
                 // Creating uninitialized object.
-                GameObject go = (GameObject)Instantiate(prefab, prefab.transform.localPosition, prefab.transform.localRotation);
+                GameObject go = Instantiate(prefab, prefab.transform.localPosition, prefab.transform.localRotation);
                 // Drops the "(Clone)" suffix and appends the instance ID so every copy gets a
                 // distinct name.
                 go.name = go.name.Replace("(Clone)", " ") + go.GetInstanceID();
@@ -364,7 +364,7 @@ public class ObjectPool : MonoBehaviour
         }
         else
         {
-            o = (GameObject)Instantiate(prefab, position, rotation);
+            o = Instantiate(prefab, position, rotation);
             o.name = o.name.Replace("(Clone)", " ") + o.GetInstanceID();
         }
 

@@ -271,7 +271,7 @@ public class SnappedBackground : MonoBehaviour, IBurnBackground
             {
                 // Cloning copies Parent and links, so the new piece is given Parent again and its
                 // back link set to this piece.
-                _leftSnappedBackground = (SnappedBackground)Instantiate(this, transform.position - new Vector3(_width, 0, 0), Quaternion.identity);
+                _leftSnappedBackground = Instantiate(this, transform.position - new Vector3(_width, 0, 0), Quaternion.identity);
                 RemoveCloneTextInObjectName(_leftSnappedBackground.gameObject);
                 _leftSnappedBackground.Parent = Parent;
                 _leftSnappedBackground.InitBillboard();
@@ -284,7 +284,7 @@ public class SnappedBackground : MonoBehaviour, IBurnBackground
         {
             if (transform.position.x + _width < cameraPos + _sceneWidth / 2.0f + 0.5f)
             {
-                _rightSnappedBackground = (SnappedBackground)Instantiate(this, transform.position + new Vector3(_width, 0, 0), Quaternion.identity);
+                _rightSnappedBackground = Instantiate(this, transform.position + new Vector3(_width, 0, 0), Quaternion.identity);
                 RemoveCloneTextInObjectName(_rightSnappedBackground.gameObject);
                 _rightSnappedBackground.Parent = Parent;
                 _rightSnappedBackground.InitBillboard();

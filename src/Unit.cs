@@ -804,7 +804,7 @@ public abstract class Unit : UnitBase, ISceneObject
                 break;
 
             case UnitState.WalkToCharacter:
-                Velocity = new Vector3((int)Orientation == 0 ? -WalkVelocity : WalkVelocity, 0, 0);
+                Velocity = new Vector3(Orientation == Side.Left ? -WalkVelocity : WalkVelocity, 0, 0);
                 Velocity *= WalkAnimationSpeed;
                 break;
 
@@ -815,7 +815,7 @@ public abstract class Unit : UnitBase, ISceneObject
             case UnitState.StepBack:
                 Velocity = UseFastStepBackVelocity
                     ? FastStepBackVelocity
-                    : new Vector3((int)Orientation == 0 ? WalkVelocity : -WalkVelocity, 0, 0);
+                    : new Vector3(Orientation == Side.Left ? WalkVelocity : -WalkVelocity, 0, 0);
                 Velocity *= WalkAnimationSpeed;
                 break;
 
@@ -841,7 +841,7 @@ public abstract class Unit : UnitBase, ISceneObject
         Orientation = orientation;
         // Orientation 0 mirrors the model through a negative z scale, and it is also the side that
         // moves toward -x in UpdateVelocity.
-        transform.localScale = new Vector3(1f, 1f, (int)orientation == 0 ? -1f : 1f);
+        transform.localScale = new Vector3(1f, 1f, orientation == Side.Left ? -1f : 1f);
     }
 
     public virtual void OrientTo(ISceneObject sceneObject)
@@ -1009,7 +1009,7 @@ public abstract class Unit : UnitBase, ISceneObject
 
     protected void SetRandomHitAnimation(out bool useWeapon, out bool attackingFlipper)
     {
-        var hitState = (int)CurStateType;
+        var hitState = CurStateType;
         useWeapon = true;
         var opponentSceneObject = Opponent as Unit;
         var opponenrProjectile = Opponent as Projectile;
@@ -1102,7 +1102,7 @@ public abstract class Unit : UnitBase, ISceneObject
         // The exchanged type keeps its weapon block (e.g. 103), while LastHitType strips it (3).
         // Block looks up the exchanged type first and falls back to the stripped one.
         LastExchangedHitType = (HitType)hitState;
-        LastHitType = (HitType)((int)hitState % 100);
+        LastHitType = (HitType)(hitState % 100);
 
         if (!wasExchanged)
         {
@@ -2020,7 +2020,7 @@ public abstract class Unit : UnitBase, ISceneObject
         }
         else
         {
-            distance = (int)this.Orientation == 0 ? -MissSlideDistance : MissSlideDistance;
+            distance = this.Orientation == Side.Left ? -MissSlideDistance : MissSlideDistance;
         }
 
         this.RandomHit();

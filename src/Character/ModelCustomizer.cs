@@ -219,7 +219,7 @@ namespace Character
         /// </summary>
         GameObject CreateNewModel(GameObject prefab, Material mat, Texture text)
         {
-            var go = (GameObject)Instantiate(prefab);
+            var go = Instantiate(prefab);
             var smr = go.GetComponentInChildren<SkinnedMeshRenderer>();
             smr.transform.SetParent(transform);
             smr.transform.gameObject.layer = gameObject.layer;

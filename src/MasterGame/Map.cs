@@ -248,7 +248,7 @@ namespace MasterGame
                 for (int i = 0; i < dotCount; i++)
                 {
                     var pos = curve.GetValue(step * (i + 1));
-                    var dot = Instantiate(this.DotPrefab, pos, Quaternion.identity) as GameObject;
+                    var dot = Instantiate(this.DotPrefab, pos, Quaternion.identity);
                     dot.transform.parent = this.DotContainer;
                     ls.Dots.Add(dot);                    
                 }

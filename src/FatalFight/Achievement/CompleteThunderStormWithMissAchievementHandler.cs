@@ -36,7 +36,7 @@ namespace FatalFight.Achievement
 
         public override void CheckArrive()
         {
-            if ((object)GameModeController.Instance.CurrentGameMode is ThunderstormMode)
+            if (GameModeController.Instance.CurrentGameMode is ThunderstormMode)
             {
                 AchievementController.SetSteamStat(StatType.CompleteThunderStormWithMiss, _missCount);
                 IsArrived = (_missCount >= Profile.MissCount);

@@ -18,7 +18,7 @@ namespace FatalFight.Achievement
         public override void OnLevelComplete()
         {
             base.OnLevelComplete();
-            if ((object)GameModeController.Instance.CurrentGameMode is DefenderMode)
+            if (GameModeController.Instance.CurrentGameMode is DefenderMode)
             {
                 IsArrived = true;
             }

@@ -131,7 +131,7 @@ namespace FatalFight.GUI
 				// be laid out yet.
 				this._grid.repositionNow = true;
 				List<GameObject> childs =
-					((Component)this.transform.parent).GetComponentsInChildren<Transform>(false).Select(t => t.gameObject).ToList();
+					this.transform.parent.GetComponentsInChildren<Transform>(false).Select(t => t.gameObject).ToList();
 				this._childs = new HashSet<GameObject>(childs);
 				StartCoroutine(ResetScrollPosCoroutine());
 			}
