@@ -503,7 +503,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 	{
 		boss.CurrentState = Unit.UnitState.StandUp;
 		boss.LockState = true;
-		boss.UnitAnimator.SetInteger("MainState", 19);
+		boss.UnitAnimator.SetInteger("MainState", (int)Unit.MainAnimationState.StandUp);
 		boss.UnitAnimator.SetInteger("StateType", 0);
 		boss.UnitAnimator.Play("boss_get_up", -1, 0.1f);
 		yield return new WaitForSeconds(1f);

@@ -1321,7 +1321,7 @@ public class Enemy : Unit, IInteractiveObject
         CurrentState = UnitState.Disappear;
         _disappearTimer = Profile.CommonProfile.DisappearDuration;
         DestroyWeaponIcon();
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 4);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.SmokeCandle);
     }
 
     protected override void ResetAnimator()

@@ -120,7 +120,7 @@ public class Gate : MonoBehaviour
         // save twice.
         if (!IsOpened)
         {
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, 9);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.GateOpen);
             InGameData.Instance.SetCurrentPlayerProgress(LevelSelector.LevelName, 0);
             LevelSelector.ChangeDotsSequentally();
             if (LevelSelector.NextLevel != null)

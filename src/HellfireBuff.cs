@@ -64,7 +64,7 @@ public class HellfireBuff : BuffBase<HellfireBuffProfile>, IInputListener
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.WingsOfThePhoenix, this,
             Character.GetComponent<MaterialHandler>());
 
-        _activationSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 26);
+        _activationSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.WingsOfThePhoenixActivation);
 
         _characterFlame = Character.OnFxEvent(FxEventMapProfile.FxEvent.WingsOfThePhoenixCharacterFlame, true);
         Global.Instance.AddInputListener(this);
@@ -122,7 +122,7 @@ public class HellfireBuff : BuffBase<HellfireBuffProfile>, IInputListener
 
         Character.IsWeaponHidden = true;
         Character.CurrentState = Unit.UnitState.Buff;
-        Character.SetAnimation(Unit.MainAnimationState.Buff, 10, false);
+        Character.SetAnimation(Unit.MainAnimationState.Buff, (int)Unit.BuffState.Hellfire, false);
         // The character always faces right, so the chosen side shows only through the ground flame
         // rotation below.
         Character.RotateToSide(UnitBase.Side.Right);
@@ -142,7 +142,7 @@ public class HellfireBuff : BuffBase<HellfireBuffProfile>, IInputListener
 
         if (_activationSound != null)
             _activationSound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 15);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.WingsOfThePhoenix);
     }
 
     /// <summary>

@@ -7,47 +7,47 @@ public class InputHelper : MonoBehaviour
 	public static bool LeftTabButtonDown
 	{
 	    // Button and axis numbers are Rewired action ids for player 0.
-	    get { return _player.GetButtonDown(13); }
+	    get { return _player.GetButtonDown(RewiredActions.LeftTab); }
 	}
 
 	public static bool RightTabButtonDown
 	{
-	    get { return _player.GetButtonDown(14); }
+	    get { return _player.GetButtonDown(RewiredActions.RightTab); }
 	}
 
 	public static bool LeftHitDown
 	{
-	    get { return _player.GetButtonDown(0);}
+	    get { return _player.GetButtonDown(RewiredActions.LeftHit);}
 	}
 
 	public static bool RightHitDown
 	{
-	    get { return _player.GetButtonDown(1);}
+	    get { return _player.GetButtonDown(RewiredActions.RightHit);}
 	}
 
 	public static Vector2 MovementAxis
 	{
-	    get { return _player.GetAxis2D(10, 9);}
+	    get { return _player.GetAxis2D(RewiredActions.MoveHorizontal, RewiredActions.MoveVertical);}
 	}
 
 	public static Vector2 GamepadScroll
 	{
-	    get { return _player.GetAxis2D(8, 7);}
+	    get { return _player.GetAxis2D(RewiredActions.GamepadScrollHorizontal, RewiredActions.GamepadScrollVertical);}
 	}
 
 	public static Vector2 MouseScroll
 	{
-	    get { return _player.GetAxis2D(16, 15); }
+	    get { return _player.GetAxis2D(RewiredActions.MouseScrollHorizontal, RewiredActions.MouseScrollVertical); }
 	}
 
 	public static bool BackButtonDown
 	{
-	    get { return _player.GetButtonDown(12);}
+	    get { return _player.GetButtonDown(RewiredActions.Back);}
 	}
 
 	public static bool MenuButtonDown
 	{
-	    get { return _player.GetButtonDown(11);}
+	    get { return _player.GetButtonDown(RewiredActions.Pause);}
 	}
 
 	private static Rewired.Player _player;

@@ -28,7 +28,7 @@ public class InternalReservesBuff : BuffBase<InternalReservesBuffProfile>
         _effects = character.OnFxEvent(FxEventMapProfile.FxEvent.InternalReserves, true);
         Timer = Profile.EffectTimer;
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.InternalReverses, this);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 6);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.InternalReserves);
     }
 
     public override void Stop()

@@ -23,7 +23,7 @@ public class KiStrikesBuff : BuffBase<KiStrikesBuffProfile>
         Timer = EventController.ProcessSkillDuration(Profile.Duration, skill != null ? skill.SkillProfile : null);
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.KiStrikes, this);
         _effects = Global.Instance.Character.OnFxEvent(FxEventMapProfile.FxEvent.KiStrikesCharacter, true);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 7);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.KiStrikesActivation);
     }
 
     public override void Stop()

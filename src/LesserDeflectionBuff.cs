@@ -35,7 +35,7 @@ public class LesserDeflectionBuff : BuffBase<LesserDeflectionBuffProfile>
         }
 
         MaterialController.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.LesserDeflection, this);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 8);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.LesserDeflectionActivation);
 
         _effects = Character.FxEventMap.OnEvent(FxEventMapProfile.FxEvent.LesserDeflection);
     }
@@ -85,7 +85,7 @@ public class LesserDeflectionBuff : BuffBase<LesserDeflectionBuffProfile>
         if (enemy != null)
             enemy.StartCoroutine(EnemyMaterialCoroutine(enemy));
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 19);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.LesserDeflectionDeflect);
 
         if (OnReflect != null)
             OnReflect();

@@ -69,7 +69,7 @@ public class LethalBlowBuff : BuffBase<LethalBlowBuffProfile>, IInteractiveObjec
             CallDestroy();
         }
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 9);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.LethalBlowActivation);
     }
 
     protected override void OnDestroy()
@@ -129,7 +129,7 @@ public class LethalBlowBuff : BuffBase<LethalBlowBuffProfile>, IInteractiveObjec
                 }
 
                 _hitCount--;
-                SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 24);
+                SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.LethalBlowHit);
 
                 // Checks for exactly zero, so Execute's own check covers a starting count of zero
                 // or less.

@@ -350,10 +350,10 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             // the smaller horizontal distance wins.
             var projectileFly = iobj is Projectile;
             var projectileNear = nearObject is Projectile;
-            var ranged = nearObject == null || (Mathf.Abs(Pos.x - iobj.Pos.x) < Mathf.Abs(Pos.x - nearObject.Pos.x));
+            var isCloser = nearObject == null || (Mathf.Abs(Pos.x - iobj.Pos.x) < Mathf.Abs(Pos.x - nearObject.Pos.x));
             var same = projectileFly == projectileNear;
             var projectileBecomesNear = projectileFly && !projectileNear;
-            if ((nearObject == null) || projectileBecomesNear || (same && ranged))
+            if ((nearObject == null) || projectileBecomesNear || (same && isCloser))
             {
                 nearObject = iobj;
             }
@@ -509,7 +509,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             LockAnimationChange = true;
             MissEvent();
             AchievementController.Instance.OnCharacterMissed();
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 7);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.Miss);
         }
         else
         {
@@ -1222,10 +1222,10 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
 
     public void TryStartEnemyDeathTimewarp(ISceneObject ignoredObject)
     {
-        var timeFactor = GetTimeToAtack(ignoredObject);
+        var timeToAttack = GetTimeToAtack(ignoredObject);
         // The death slow motion plays only when the next attack is within the warped prediction
         // time for 3.
-        if (timeFactor >= 0 && timeFactor <= TimeWarpContoller.Instance.GetWarpedPredictTime(3))
+        if (timeToAttack >= 0 && timeToAttack <= TimeWarpContoller.Instance.GetWarpedPredictTime(3))
         {
             TimeWarpContoller.Instance.StartTimeWarp(TimeWarp.WarpType.EnemyDeath);
         }
@@ -1236,10 +1236,10 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         // The projectile is thrown before the slide check so it leaves even when the base hit
         // event is skipped.
         ThrowProjectile(false);
-        var isSilde = AbstractBuff.AllBuffs.Exists(b => b is CriticalDeathBuff);
+        var isCriticalDeathActive = AbstractBuff.AllBuffs.Exists(b => b is CriticalDeathBuff);
         // While an attack slide is still moving faster than 0.01, the base hit event is deferred
         // unless a CriticalDeathBuff is active.
-        if (!isSilde)
+        if (!isCriticalDeathActive)
         {
             var absHitSlideVelocity = Mathf.Abs(AttackSlideVelocity.x);
             if (absHitSlideVelocity > 0.01f)
@@ -1411,12 +1411,12 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
                         !x.IsInCharactersChain);
         foreach (var enemy in enemies)
         {
-            var timeToFlip = enemy.NormalTimeToAttack;
-            if (timeToFlip > timeSum)
+            var timeToAttack = enemy.NormalTimeToAttack;
+            if (timeToAttack > timeSum)
                 continue;
             AddObjectToChain(enemy);
-            timeSum -= timeToFlip;
-            TimeWarpContoller.Instance.WastedTime -= timeToFlip;
+            timeSum -= timeToAttack;
+            TimeWarpContoller.Instance.WastedTime -= timeToAttack;
         }
     }
 

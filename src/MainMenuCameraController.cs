@@ -192,7 +192,7 @@ public class MainMenuCameraController : MonoBehaviour
         transform.position = MathUtil.WithY(transform.position, _posY);
 
         RaycastHit hitInfo;
-        var hit = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(0.5f, 0.5f)), out hitInfo, 1000.0f, 1 << 14);
+        var hit = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(0.5f, 0.5f)), out hitInfo, 1000.0f, Map.PlaneLayerMask);
 
         var pos = transform.position;
         pos.y = _posY;
@@ -297,8 +297,8 @@ public class MainMenuCameraController : MonoBehaviour
     private float GetScreenWidth()
     {
         RaycastHit leftInfo, rightInfo;
-        var left = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(0.0f, 0.5f)), out leftInfo, 10000.0f, 1 << 14);
-        var right = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(1.0f, 0.5f)), out rightInfo, 10000.0f, 1 << 14);
+        var left = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(0.0f, 0.5f)), out leftInfo, 10000.0f, Map.PlaneLayerMask);
+        var right = Physics.Raycast(GetComponent<Camera>().ViewportPointToRay(new Vector3(1.0f, 0.5f)), out rightInfo, 10000.0f, Map.PlaneLayerMask);
 
         if (!left || !right)
         {

@@ -180,8 +180,8 @@ public class Projectile : WeaponBase<ProjectileProfile>
         else
         {
             // Mirrors the model by flipping X scale instead of rotating; Left keeps a positive X.
-            var rotation = new Vector3(side == UnitBase.Side.Left ? 1 : -1, 1f, 1f);
-            transform.localScale = rotation;
+            var scale = new Vector3(side == UnitBase.Side.Left ? 1 : -1, 1f, 1f);
+            transform.localScale = scale;
         }
 
         Global.Instance.AllInteractiveObjects.Add(this);
@@ -664,7 +664,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
         if (enemy != null)
         {
             SoundController.Instance.PlaySound(
-                SoundControllerProfile.SoundType.Damage, enemy.IsSubboss ? 2 : 0);
+                SoundControllerProfile.SoundType.Damage, enemy.IsSubboss ? (int)SoundControllerProfile.DamageSounds.DeathSubboss : (int)SoundControllerProfile.DamageSounds.Death);
         }
 
         bool doDestroy = true;

@@ -62,7 +62,7 @@ public class SettingsController : MonoBehaviour
 	    {
 		    // Plays a sample after switching, so it is heard only when effects were just turned
 		    // on.
-		    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 2);
+		    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.Punch);
 	    }
     }
 

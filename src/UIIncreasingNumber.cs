@@ -136,7 +136,7 @@ public class UIIncreasingNumber : MonoBehaviour
 			if ((this._oldStarFloat <= 0.8f && this.CurrentStarFloat > 0.8f) || (this._oldStarFloat <= 1.8f && this.CurrentStarFloat > 1.8f) || (this._oldStarFloat <= 2.8f && this.CurrentStarFloat > 2.8f))
 			{
 				this._soundsPlayed++;
-				SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, 6, new SoundControllerProfile.SoundParam[0]);
+				SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.WinStarAppear, new SoundControllerProfile.SoundParam[0]);
 			}
 		}
 		// The null check is cleared when a spawned effect is destroyed, but the started flag in
@@ -147,7 +147,7 @@ public class UIIncreasingNumber : MonoBehaviour
 		}
 		if (this._sound == null)
 		{
-			this._sound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, 5, new SoundControllerProfile.SoundParam[0]);
+			this._sound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.WinScoreCounter, new SoundControllerProfile.SoundParam[0]);
 		}
 		this._label.text = a.ToString();
 		// Reaching the full score stops the counting sound and tells the end dialog the score is

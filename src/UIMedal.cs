@@ -118,20 +118,20 @@ public class UIMedal : MonoBehaviour
 		}
 		// 4 or infinite lives picks the seal break prefab, any other count the part removal
 		// prefab.
-		GameObject gameObject = (count != 4 && !LiveController.Instance.HasInfinityLives) ? this.PartRemoveEffectPrefab : this.SealBreakEffectPrefab;
-		if (gameObject == null)
+		GameObject effectPrefab = (count != 4 && !LiveController.Instance.HasInfinityLives) ? this.PartRemoveEffectPrefab : this.SealBreakEffectPrefab;
+		if (effectPrefab == null)
 		{
 			return;
 		}
 		if (LiveController.Instance.HasInfinityLives)
 		{
-			SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, 10, new SoundControllerProfile.SoundParam[0]);
+			SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.GoldAmuletBreak, new SoundControllerProfile.SoundParam[0]);
 		}
-		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject, base.transform.position, base.transform.rotation);
-		gameObject2.transform.parent = base.transform;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.layer = LayerMask.NameToLayer("NGUI");
-		foreach (Renderer renderer in gameObject2.GetComponentsInChildren<Renderer>(true))
+		GameObject effect = UnityEngine.Object.Instantiate<GameObject>(effectPrefab, base.transform.position, base.transform.rotation);
+		effect.transform.parent = base.transform;
+		effect.transform.localScale = Vector3.one;
+		effect.layer = LayerMask.NameToLayer("NGUI");
+		foreach (Renderer renderer in effect.GetComponentsInChildren<Renderer>(true))
 		{
 			// High render queue so the particle effect draws above NGUI widgets.
 			renderer.material.renderQueue = 4000;
@@ -315,7 +315,7 @@ public class UIMedal : MonoBehaviour
 			}
 			if (Mathf.Approximately(this._animator.speed, 1f))
 			{
-				SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, 7, new SoundControllerProfile.SoundParam[0]);
+				SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int)SoundControllerProfile.GuiSounds.MedalDecrease, new SoundControllerProfile.SoundParam[0]);
 			}
 			switch (count)
 			{

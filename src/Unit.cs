@@ -918,38 +918,38 @@ public abstract class Unit : UnitBase, ISceneObject
                     if ((enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing)
                         && (mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.MeleePiercing))
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 0);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.BladeToBlade);
                         blockSoundPlayed = true;
                     }
                     else if (
                         ((enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing) && mainCharacterWeaponType == Weapon.WeaponType.MeleeBlunt)
                         || ((mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.MeleePiercing) && enemyWeaponType == Weapon.WeaponType.MeleeBlunt))
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 1);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.BladeToShaft);
                         blockSoundPlayed = true;
                     }
                     else if (enemyWeaponType == Weapon.WeaponType.Unarmed && mainCharacterWeaponType == Weapon.WeaponType.Unarmed)
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 2);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.HandToHand);
                         blockSoundPlayed = true;
                     }
                     else if (enemyWeaponType == Weapon.WeaponType.MeleeBlunt && mainCharacterWeaponType == Weapon.WeaponType.MeleeBlunt)
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 3);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.ShaftToShaft);
                         blockSoundPlayed = true;
                     }
                     else if (
                         (enemyWeaponType == Weapon.WeaponType.Unarmed && (mainCharacterWeaponType == Weapon.WeaponType.MeleeCutting || mainCharacterWeaponType == Weapon.WeaponType.MeleePiercing))
                         || (mainCharacterWeaponType == Weapon.WeaponType.Unarmed && (enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing)))
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 5);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.HandToBlade);
                         blockSoundPlayed = true;
                     }
                     else if (
                         (enemyWeaponType == Weapon.WeaponType.Unarmed && mainCharacterWeaponType == Weapon.WeaponType.MeleeBlunt)
                         || (mainCharacterWeaponType == Weapon.WeaponType.Unarmed && enemyWeaponType == Weapon.WeaponType.MeleeBlunt))
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 6);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)SoundControllerProfile.BlockSounds.HandToShaft);
                         blockSoundPlayed = true;
                     }
                 }
@@ -958,21 +958,21 @@ public abstract class Unit : UnitBase, ISceneObject
                 {
                     if (CurrentWeapon == null)
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 2);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.Punch);
                     }
                     else if (CurrentWeapon.CurrentType == Weapon.WeaponType.MeleeBlunt)
                     {
-                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 5);
+                        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.Tetsubo);
                     }
                     else if (CurrentWeapon.CurrentType == Weapon.WeaponType.MeleeCutting || CurrentWeapon.CurrentType == Weapon.WeaponType.MeleePiercing)
                     {
                         if (_isLastHitPiercing)
                         {
-                            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 4);
+                            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.Stab);
                         }
                         else
                         {
-                            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 3);
+                            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.Slash);
                         }
                     }
                 }
@@ -987,15 +987,15 @@ public abstract class Unit : UnitBase, ISceneObject
                 SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, (int)opponenrProjectile.Profile.BeatSoundEvent);
                 if (enemyWeaponType == Weapon.WeaponType.Unarmed)
                 {
-                    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 12);
+                    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.PunchProjectile);
                 }
                 else if (enemyWeaponType == Weapon.WeaponType.MeleeBlunt)
                 {
-                    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 15);
+                    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, (int)SoundControllerProfile.AtackSounds.TetsuboProjectile);
                 }
                 else if (enemyWeaponType == Weapon.WeaponType.MeleeCutting || enemyWeaponType == Weapon.WeaponType.MeleePiercing)
                 {
-                    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, _isLastHitPiercing ? 14 : 13);
+                    SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, _isLastHitPiercing ? (int)SoundControllerProfile.AtackSounds.StabProjectile : (int)SoundControllerProfile.AtackSounds.SlashProjectile);
                 }
             }
         }
@@ -1329,7 +1329,7 @@ public abstract class Unit : UnitBase, ISceneObject
         }
         if (CriticalDeathController.Instance.AllowSound(this))
         {
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, IsSubboss || GameModeController.Instance.CurrentGameMode is BossMode ? 2 : 0);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, IsSubboss || GameModeController.Instance.CurrentGameMode is BossMode ? (int)SoundControllerProfile.DamageSounds.DeathSubboss : (int)SoundControllerProfile.DamageSounds.Death);
         }
         LastHurtedProjectile = projectile;
         CurrentState = UnitState.Death;
@@ -1484,7 +1484,7 @@ public abstract class Unit : UnitBase, ISceneObject
         {
             case FlipState.Top:
                 // Values 5 and 6 are flip_jump_01 and flip_jump_02, picked with equal odds.
-                var flipType = (UnityEngine.Random.Range(0, 1000) % 2) == 0 ? 5 : 6; 
+                var flipType = (UnityEngine.Random.Range(0, 1000) % 2) == 0 ? (int)FlipType.flip_jump_01 : (int)FlipType.flip_jump_02; 
                 SetAnimation(MainAnimationState.Flip, flipType, true);
                 break;
             case FlipState.Bottom:
@@ -1591,14 +1591,14 @@ public abstract class Unit : UnitBase, ISceneObject
 
         if (mainState == MainAnimationState.Death && type == (int)DeathType.death_top_roll && CriticalDeathController.Instance.AllowSound(this))
         {
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, 1);
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, (int)SoundControllerProfile.DamageSounds.DeathBodyFallHeavy);
         }
 
         if (CurrentWeapon != null)
         {
             // The weapon is hidden during Flip and Hurt and shown for every other state.
-            var isWarming = mainState == MainAnimationState.Flip || mainState == MainAnimationState.Hurt;
-            CurrentWeapon.SetVisible(!isWarming);
+            var hideWeapon = mainState == MainAnimationState.Flip || mainState == MainAnimationState.Hurt;
+            CurrentWeapon.SetVisible(!hideWeapon);
         }
 
         if (startTimer)
@@ -1770,9 +1770,9 @@ public abstract class Unit : UnitBase, ISceneObject
         
         // True for trails with no ParticleSystem; only those get the reset rotation, the
         // "Dynamics" layer and a 3 s timer.
-        var isPfx = _trail.Effect.GetComponentInChildren<ParticleSystem>() == null;
+        var isMeshTrail = _trail.Effect.GetComponentInChildren<ParticleSystem>() == null;
 
-        if (isPfx)
+        if (isMeshTrail)
         {
             _trail.Effect.transform.localRotation = Quaternion.identity;
             _trail.Effect.SetRendererLayerRecursive(LayerMask.NameToLayer("Dynamics"));
@@ -2449,8 +2449,8 @@ public abstract class Unit : UnitBase, ISceneObject
 
         if (isHitReactionMapEmpty)
         {
-            var hurtTypesCount = Enum.GetValues(typeof(BlockType)).Length;
-            blockType = (BlockType)(r % hurtTypesCount);
+            var blockTypesCount = Enum.GetValues(typeof(BlockType)).Length;
+            blockType = (BlockType)(r % blockTypesCount);
             return false;
         }
 

@@ -93,7 +93,7 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
         });
 
 
-        _activationSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 26);
+        _activationSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.WingsOfThePhoenixActivation);
 
         _characterFlame = Character.OnFxEvent(FxEventMapProfile.FxEvent.WingsOfThePhoenixCharacterFlame);
 
@@ -128,7 +128,7 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
         _oldOrientation = Character.Orientation;
         Character.IsWeaponHidden = true;
         Character.CurrentState = Unit.UnitState.Buff;
-        Character.SetAnimation(Unit.MainAnimationState.Buff, 1, false);
+        Character.SetAnimation(Unit.MainAnimationState.Buff, (int)Unit.BuffState.WingsOfThePhoenix, false);
         Character.RotateToSide(UnitBase.Side.Right);
 
         // ToList copies the shooters first, since Kill below can remove a shooter from
@@ -155,7 +155,7 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
             _activationSound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         }
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 15);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.WingsOfThePhoenix);
 
         TryHideWeapon();
 

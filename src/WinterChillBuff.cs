@@ -68,14 +68,14 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
 
         Character.IsWeaponHidden = true;
         Character.CurrentState = Unit.UnitState.Buff;
-        Character.SetAnimation(Unit.MainAnimationState.Buff, 2, true);
+        Character.SetAnimation(Unit.MainAnimationState.Buff, (int)Unit.BuffState.WinterChill, true);
         Character.LockAnimationChange = true;
 
         InteractiveObjectListener.AddInteractiveObjectListener(this);
 
         TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOn);
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 16);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.WinterChill);
     }
 
     /// <summary>

@@ -69,10 +69,10 @@ public class ZombieBuff : BuffBase<ZombieProfile>
         _oldOrientation = Character.Orientation;
         Character.IsWeaponHidden = true;
         Character.CurrentState = Unit.UnitState.Buff;
-        Character.SetAnimation(Unit.MainAnimationState.Buff, 9, false);
+        Character.SetAnimation(Unit.MainAnimationState.Buff, (int)Unit.BuffState.Zombie, false);
         Character.RotateToSide(UnitBase.Side.Right);
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 28);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int)SoundControllerProfile.BuffSounds.Zombie);
 
         TryHideWeapon();
     }

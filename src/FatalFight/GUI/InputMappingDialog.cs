@@ -19,8 +19,13 @@ namespace FatalFight.GUI
         /// Rewired action ids, one label per id in this order; the keyboard shows only the first
         /// two.
         /// </summary>
-        private static readonly int[] _gamepadActionIds = { 0, 1, 2, 12, 8, 7, 10, 9, 11 };
-        private static readonly int[] _keyboardActionIds = { 0, 1 };
+        private static readonly int[] _gamepadActionIds =
+        {
+            RewiredActions.LeftHit, RewiredActions.RightHit, RewiredActions.Mouse0, RewiredActions.Back,
+            RewiredActions.GamepadScrollHorizontal, RewiredActions.GamepadScrollVertical,
+            RewiredActions.MoveHorizontal, RewiredActions.MoveVertical, RewiredActions.Pause
+        };
+        private static readonly int[] _keyboardActionIds = { RewiredActions.LeftHit, RewiredActions.RightHit };
 
         public void Init(bool useKeyboard)
         {

@@ -314,8 +314,8 @@ namespace FatalFight.Shop
 			effect.transform.localRotation = Quaternion.identity;
 			// MainState 18 with StateType 1 triggers the dressing animation. The effect object is
 			// removed after 0.5 seconds.
-			CharacterAnimator.SetInteger("MainState", 18);
-			CharacterAnimator.SetInteger("StateType", 1);
+			CharacterAnimator.SetInteger("MainState", (int)Unit.MainAnimationState.Other);
+			CharacterAnimator.SetInteger("StateType", (int)Unit.OtherAnimationsType.dressed);
 			CharacterAnimator.SetTrigger("Trigger");
 
 			yield return new WaitForSeconds(0.5f);
