@@ -279,7 +279,7 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
         }));
     }
 
-    public void BuildBackground(LevelBackgroundProfile layer, GameObject rootGameObject, bool instant, Action<bool> callback = null)
+    public void BuildBackground(LevelBackgroundProfile backgroundProfile, GameObject rootGameObject, bool instant, Action<bool> callback = null)
     {
         // An instant switch runs the burn with zero duration; the original duration is passed
         // along and restored when the switch ends.
@@ -292,30 +292,30 @@ public class BackgroundSwitcher : MonoBehaviour, IBackground, IBurnBackground
         ClearFreeBillboards();
 
         // Each background is a further LevelBackground component on this same GameObject.
-        var nextBackgroundGo = gameObject.AddComponent<LevelBackground>();
-        nextBackgroundGo.BgAssetName = layer.name;
-        nextBackgroundGo.SetCameraBackgroundColor(layer.BackgroundColor);
+        var nextBackground = gameObject.AddComponent<LevelBackground>();
+        nextBackground.BgAssetName = backgroundProfile.name;
+        nextBackground.SetCameraBackgroundColor(backgroundProfile.BackgroundColor);
         // The last argument tells layer creation whether another background is already visible.
-        nextBackgroundGo.CreateLayers(layer.Layers, rootGameObject, CurrentBackground != null);
-        nextBackgroundGo.CreateCustomBacgrounds(layer.CustomBackgrounds, rootGameObject);
+        nextBackground.CreateLayers(backgroundProfile.Layers, rootGameObject, CurrentBackground != null);
+        nextBackground.CreateCustomBacgrounds(backgroundProfile.CustomBackgrounds, rootGameObject);
         // The new background starts with the current burn state so it matches the other before the
         // switch drives it.
-        nextBackgroundGo.BurnCannels = BurnCannels;
-        nextBackgroundGo.BurnMode = BurnMode;
-        nextBackgroundGo.BurnValue = BurnValue;
-        nextBackgroundGo.BurnTexture = BurnTexture;
-        nextBackgroundGo.DefaultEventType = layer.DefaultBackType;
-        nextBackgroundGo.CreateBackgroundFx(layer.StartFxEvent);
+        nextBackground.BurnCannels = BurnCannels;
+        nextBackground.BurnMode = BurnMode;
+        nextBackground.BurnValue = BurnValue;
+        nextBackground.BurnTexture = BurnTexture;
+        nextBackground.DefaultEventType = backgroundProfile.DefaultBackType;
+        nextBackground.CreateBackgroundFx(backgroundProfile.StartFxEvent);
 
         if (CurrentBackground == null)
         {
-            CurrentBackground = nextBackgroundGo;
+            CurrentBackground = nextBackground;
         }
         else
         {
             if (NextBackground != null)
                 NextBackground.CallDestroy();
-            NextBackground = nextBackgroundGo;
+            NextBackground = nextBackground;
         }
 
         StartCoroutine(SwitchBackgroundCoroutine(normalSwitchTime, callback));

@@ -127,8 +127,8 @@ public class CriticalDeathController : MonoBehaviour
         var isKillingAction = _enemy.CurrentActionIdx == _enemy.Actions.Count - 1;
         // Any running buff that cannot run in parallel blocks a finishing animation, since two
         // could not play at once.
-        var areBuffsParallel = AbstractBuff.AllBuffs.Exists(b => !b.CanBeParallellyExecuted);
-        if (!isKillingAction || areBuffsParallel)
+        var hasNonParallelBuff = AbstractBuff.AllBuffs.Exists(b => !b.CanBeParallellyExecuted);
+        if (!isKillingAction || hasNonParallelBuff)
         {
             _isLastDeathCritical = false;
             return;
@@ -177,9 +177,9 @@ public class CriticalDeathController : MonoBehaviour
     private bool IsCriticalDeath()
     {
         // True when exactly one on-screen enemy is still alive, which is the one being killed.
-        var killEnemyExceptBoss = Global.Instance.AllInteractiveObjects.OfType<Enemy>().Count(e => e.IsOnScreen && !e.IsDead) == 1;
-        var lastEnemyCrit = killEnemyExceptBoss && Random.value < Profile.LastEnemyCritChance;
-        var lastSpawned = EnemySpawner.Instance.IsAllEnemiesSpawned && killEnemyExceptBoss;
+        var isLastOnScreenEnemy = Global.Instance.AllInteractiveObjects.OfType<Enemy>().Count(e => e.IsOnScreen && !e.IsDead) == 1;
+        var lastEnemyCrit = isLastOnScreenEnemy && Random.value < Profile.LastEnemyCritChance;
+        var lastSpawned = EnemySpawner.Instance.IsAllEnemiesSpawned && isLastOnScreenEnemy;
         var randomCrit = Random.value < Profile.RandomCritChance;
         var subbossCrit = _enemy.Type == Unit.UnitType.SubBoss && Random.value < Profile.SubbossCritChance;
         var bossCrit = _enemy.Type == Unit.UnitType.Boss && Random.value < Profile.BossCritChance;

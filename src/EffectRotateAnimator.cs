@@ -18,9 +18,9 @@ public class EffectRotateAnimator : MonoBehaviour
     float _startTime;
     float _time;
 
-    float rangeX;
-    float rangeY;
-    float rangeZ;
+    float _phaseX;
+    float _phaseY;
+    float _phaseZ;
 
     /// <summary>
     /// The integer overload gives whole-number phase offsets from 0 to 9, so the axes swing out of
@@ -28,9 +28,9 @@ public class EffectRotateAnimator : MonoBehaviour
     /// </summary>
     void Start ()
     {
-        rangeX = Random.Range(0, 10);
-        rangeY = Random.Range(0, 10);
-        rangeZ = Random.Range(0, 10);
+        _phaseX = Random.Range(0, 10);
+        _phaseY = Random.Range(0, 10);
+        _phaseZ = Random.Range(0, 10);
     }
 
     void Update ()
@@ -49,32 +49,32 @@ public class EffectRotateAnimator : MonoBehaviour
 
         if (animatePosition)
         {
-            var percent = _time - _startTime;
+            var elapsed = _time - _startTime;
             // Scales evenly on all three axes from the curve, sampled at elapsed particle time.
-            transform.localScale = new Vector3(positionByCenter.Evaluate(percent), positionByCenter.Evaluate(percent), positionByCenter.Evaluate(percent));
+            transform.localScale = new Vector3(positionByCenter.Evaluate(elapsed), positionByCenter.Evaluate(elapsed), positionByCenter.Evaluate(elapsed));
         }
     }
 
     void UpdateRandomRotation()
     {
-        var rotateCache = TimeWarpContoller.Instance.ParticleDeltaTime;
+        var deltaTime = TimeWarpContoller.Instance.ParticleDeltaTime;
 
         // Each axis speed swings between plus and minus its base value along a sine curve.
         transform.Rotate(
-            rotateCache * Mathf.Sin(_time + rangeX) * x,
-            rotateCache * Mathf.Sin(_time + rangeY) * y,
-            rotateCache * Mathf.Sin(_time + rangeZ) * z
+            deltaTime * Mathf.Sin(_time + _phaseX) * x,
+            deltaTime * Mathf.Sin(_time + _phaseY) * y,
+            deltaTime * Mathf.Sin(_time + _phaseZ) * z
         );
     }
 
     void UpdateRotation()
     {
-        var rotateCache = TimeWarpContoller.Instance.ParticleDeltaTime;
+        var deltaTime = TimeWarpContoller.Instance.ParticleDeltaTime;
 
         transform.Rotate(
-            rotateCache * x,
-            rotateCache * y,
-            rotateCache * z
+            deltaTime * x,
+            deltaTime * y,
+            deltaTime * z
         );
     }
 }

@@ -295,9 +295,9 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
     {
         // The pool is keyed by the prefab's string form, so left and right strikes come from
         // separate pools. FreeHintInstant tells them apart by "Left" in the object name.
-        var backupGo = (side == UnitBase.Side.Left ? LeftHitHintPrefab : RightHitHintPrefab);
-        var prefabName = backupGo.ToString();
-        var go = ObjectPool.GetObject(prefabName, _hintGrid.transform, backupGo, null);
+        var prefab = (side == UnitBase.Side.Left ? LeftHitHintPrefab : RightHitHintPrefab);
+        var prefabName = prefab.ToString();
+        var go = ObjectPool.GetObject(prefabName, _hintGrid.transform, prefab, null);
         // A pooled object may keep the scale and position from its previous use.
         go.transform.localScale = Vector3.one;
         go.transform.localPosition = Vector3.zero;
@@ -370,8 +370,8 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 		var character = Global.Instance.Character;
 		// This is the distance to the enemy's near edge: hero at 0, enemy at 5 and radius 1 give
 		// 4.
-		var width = Mathf.Abs(character.Pos.x - Parent.Pos.x) - Parent.ColliderRadius;
-        bool isInHitRange = width <= character.GetFullHitRange(character.Orientation);
+		var distanceToEdge = Mathf.Abs(character.Pos.x - Parent.Pos.x) - Parent.ColliderRadius;
+        bool isInHitRange = distanceToEdge <= character.GetFullHitRange(character.Orientation);
 		bool isInFlawlessZone = character.IsObjectInFlawlessZone(Parent);
 
 		bool isInChainingZone = false;
@@ -384,7 +384,7 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 			
 			IInteractiveObject chainingUnit = null;
 			float currentX = 10000f;
-			float currentMinWidth = float.MaxValue;
+			float minDistance = float.MaxValue;
 
 			float heroX = character.transform.position.x;
 
@@ -397,7 +397,7 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 
 				if (chainingUnit != null)
 				{
-					if (Mathf.Abs(heroX - obj.Pos.x) >= currentMinWidth)
+					if (Mathf.Abs(heroX - obj.Pos.x) >= minDistance)
 					{
 						continue;
 					}
@@ -405,7 +405,7 @@ public class EnemyHitHint : MonoBehaviour, IInteractiveObjectListener, IObjectPo
 
 				chainingUnit = obj;
 				currentX = obj.Pos.x;
-				currentMinWidth = Mathf.Abs(heroX - currentX);
+				minDistance = Mathf.Abs(heroX - currentX);
 			}
 
 			// The cast to object makes this a reference comparison with the parent.

@@ -203,7 +203,7 @@ public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener
             if (EnemiesOnTheScene == 0 && _shooterQueue.Count == 0 &&
                 (gameMode == null || gameMode.IsLevelObjectivesComplete))
             {
-                bool anyMovingProjectile = false;
+                bool anyLiveFoe = false;
 
                 foreach (IInteractiveObject interactiveObject in Global.Instance.AllInteractiveObjects)
                 {
@@ -211,14 +211,13 @@ public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener
                         continue;
                     if (interactiveObject is Enemy || interactiveObject is Projectile || interactiveObject is Shooter)
                     {
-                        // Any live Enemy or Shooter also blocks the switch here, not only
-                        // projectiles.
-                        anyMovingProjectile = true;
+                        // Any live Enemy, Projectile or Shooter blocks the switch.
+                        anyLiveFoe = true;
                         break;
                     }
                 }
 
-                if (!anyMovingProjectile)
+                if (!anyLiveFoe)
                 {
                     _awaitingNextGameMode = false;
                     GameModeController.Instance.SetGameMode(_nextGameMode, false);
@@ -553,11 +552,11 @@ public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener
         IEnumerable<Enemy> enemies = global.AllInteractiveObjects.OfType<Enemy>();
 
         bool anyMovingEnemy = enemies.Any(x => !x.IsDead && x.CurrentState != Unit.UnitState.Disappear);
-        // True when every thrower has thrown and no shooter is waiting, despite the name.
-        bool anyNotThrownProjectileShooter = global.ProjectileThrowers.All(x => x.IsProjectileThrown) && _shooterQueue.Count == 0;
+        // True when every thrower has thrown and no shooter is waiting.
+        bool allProjectilesThrown = global.ProjectileThrowers.All(x => x.IsProjectileThrown) && _shooterQueue.Count == 0;
         bool anyMovingProjectile = global.AllInteractiveObjects.OfType<Projectile>().Any(x => x.Team == Unit.Team.Enemy);
 
-        if (!(anyMovingEnemy || !anyNotThrownProjectileShooter || anyMovingProjectile))
+        if (!(anyMovingEnemy || !allProjectilesThrown || anyMovingProjectile))
         {
             if (global.Character.IsDead || !global.IsLevelObjectivesComplete)
                 return;

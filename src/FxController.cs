@@ -135,8 +135,8 @@ public class FxController : MonoBehaviour
             }
 
             var g = Global.Instance;
-            var a = g.GamePause ? 0f : TimeWarpContoller.Instance.ParticleTimeWarpFactor;
-            InheritionTimer -= Time.deltaTime * a;
+            var warpFactor = g.GamePause ? 0f : TimeWarpContoller.Instance.ParticleTimeWarpFactor;
+            InheritionTimer -= Time.deltaTime * warpFactor;
 
             if (CustomInheritAction != null)
             {
@@ -291,8 +291,8 @@ public class FxController : MonoBehaviour
                 // Non-unlimited effects lose lifetime at the delta time of their warp target, so
                 // in slow motion they live longer in real time. A Character or None target falls
                 // through to the character delta.
-                var warpFactorInteresting = psc.WarpTarget == TimeWarp.WarpTarget.Effects ? TimeWarpContoller.Instance.ParticleDeltaTime : psc.WarpTarget == TimeWarp.WarpTarget.Enemy ? TimeWarpContoller.Instance.EnemyDeltaTime : TimeWarpContoller.Instance.CharacterDeltaTime;
-                psc.Timer -= warpFactorInteresting;
+                var deltaTime = psc.WarpTarget == TimeWarp.WarpTarget.Effects ? TimeWarpContoller.Instance.ParticleDeltaTime : psc.WarpTarget == TimeWarp.WarpTarget.Enemy ? TimeWarpContoller.Instance.EnemyDeltaTime : TimeWarpContoller.Instance.CharacterDeltaTime;
+                psc.Timer -= deltaTime;
 
                 if (psc.Timer < 0)
                 {

@@ -1056,7 +1056,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 			Character.CurrentScoring.OnLevelFlawlessComplete(scenario);
 		}
 
-		var progress = InGameData.Instance;
+		var inGameData = InGameData.Instance;
 		CurrentScore = (int)Character.CurrentScoring.Score;
 		CurrentStarsCount = scenario.GetStarsCount(CurrentScore);
 		
@@ -1067,27 +1067,27 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 			scenario.CompleteLevelSkills.Where(s => !openedSkills.Contains(s.name))
 		);
 
-		var prevScore = progress.GetCurrentLevelScore();
+		var prevScore = inGameData.GetCurrentLevelScore();
 
 		foreach (var skill in scenario.CompleteLevelSkills) {
-			progress.UnlockSkill(skill.name);
+			inGameData.UnlockSkill(skill.name);
 		}
 
 
 		// Progress is saved when the score beats the stored one. A score of 0 is also saved, so
 		// the level still counts as cleared.
 		if (prevScore < CurrentScore || CurrentScore == 0) {
-			progress.SetCurrentLevelProgress(CurrentScore);
+			inGameData.SetCurrentLevelProgress(CurrentScore);
 			
 			if (scenario.LevelIndex > 0) {
 				var internalPlayerProfile = SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer as InternalPlayerProfile;
-				var playerProgress = progress.Progress.PlayerProgress;
+				var playerProgress = inGameData.Progress.PlayerProgress;
 
 				if (internalPlayerProfile != null) {
 					internalPlayerProfile.SaveData();
 
 					SocialNetworkManager.Instance.PublishGlobalScore(playerProgress.Score,
-						progress.Progress.LastLevelId,
+						inGameData.Progress.LastLevelId,
 						playerProgress.LivesCount);
 				}
 			}
@@ -1116,12 +1116,12 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 		}
 
 		DropController.Instance.OnProgressSaving();
-		progress.SaveProgress();
+		inGameData.SaveProgress();
 		TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.Hud);
 		CombatSceneGuiMap.Instance.ShowLevelCompeteDialog();
 
 		IsLevelComplete = true;
-		progress.IsLastLevelHasBeenComplete = true;
+		inGameData.IsLastLevelHasBeenComplete = true;
 
 		AchievementController.Instance.OnLevelComplete();
 

@@ -1104,15 +1104,15 @@ public class MainMenuController : MonoBehaviour
 
         if (dialog != null)
         {
-            var removedDialogs = Dialogs.Where(d => d != dialog).ToArray();
+            var remainingDialogs = Dialogs.Where(d => d != dialog).ToArray();
             Dialogs = new Stack<DialogData>();
-            // Stack enumeration runs top to bottom, so removedDialogs[0] is the old top; pushing
+            // Stack enumeration runs top to bottom, so remainingDialogs[0] is the old top; pushing
             // from the end back to the start rebuilds the stack in its old order without the
             // removed entry. For example, a stack of A, B, C with C on top, hiding B, gives [C, A]
             // and pushes A then C.
-            for (var i = removedDialogs.Length - 1; i >= 0; i--)
+            for (var i = remainingDialogs.Length - 1; i >= 0; i--)
             {
-                Dialogs.Push(removedDialogs[i]);
+                Dialogs.Push(remainingDialogs[i]);
             }
         }
         

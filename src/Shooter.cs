@@ -242,11 +242,11 @@ public class Shooter: UnitBase, IInteractiveObject, ISceneObject
         // exactly the hero's x faces Left.
         Orientation = Mathf.Sign(Pos.x - characterPositionX) > 0f ? UnitBase.Side.Left : UnitBase.Side.Right;
 
-        var cameraWidthFactor = (CombatCamera.Instance.GetScreenWidth(Pos.z) / 2f);
+        var halfScreenWidth = (CombatCamera.Instance.GetScreenWidth(Pos.z) / 2f);
         // The flight starts at the screen edge on the enemy's side of the hero. With the hero at x
         // 0, the enemy at 5 and a screen 20 wide, the start is 10. A stop distance of 3 then gives
         // a target of 3.
-        _startPos = Mathf.Sign(Pos.x - characterPositionX) * cameraWidthFactor + characterPositionX;
+        _startPos = Mathf.Sign(Pos.x - characterPositionX) * halfScreenWidth + characterPositionX;
         _characterStopDistance =
             UnityEngine.Random.Range(_enemyProfile.CommonProfile.MinThrowProjectileDistance, _enemyProfile.CommonProfile.MaxThrowProjectileDistance);
         _targetPos = Mathf.Sign(Pos.x - characterPositionX) * _characterStopDistance + characterPositionX;
@@ -293,14 +293,14 @@ public class Shooter: UnitBase, IInteractiveObject, ISceneObject
     private void UpdatePosition()
     {
         var characterPos = Global.Instance.Character.Pos;
-        var namePosX = Pos.x;
+        var posX = Pos.x;
         // If the hero comes closer than the stop distance, start and target are recomputed around
         // the hero's new x. Elapsed time is not reset, so once the flight has finished the enemy
         // jumps straight to the new target.
-        if (Mathf.Abs(characterPos.x - namePosX) < _characterStopDistance)
+        if (Mathf.Abs(characterPos.x - posX) < _characterStopDistance)
         {
-            var cameraWidthFactor = (CombatCamera.Instance.GetScreenWidth(Pos.z) / 2f);
-            _startPos = Mathf.Sign(Pos.x - characterPos.x) * cameraWidthFactor + characterPos.x;
+            var halfScreenWidth = (CombatCamera.Instance.GetScreenWidth(Pos.z) / 2f);
+            _startPos = Mathf.Sign(Pos.x - characterPos.x) * halfScreenWidth + characterPos.x;
             _targetPos = Mathf.Sign(Pos.x - characterPos.x) * _characterStopDistance + characterPos.x;
         }
 

@@ -73,9 +73,9 @@ public class Skill : IBuffStarter
             // The counter restarts at activation, so kills made during the buff count toward the
             // next charge.
             KillCount = 0;
-            var global = Global.Instance.Character;
-            global.AddReadyBuff(SkillProfile.Buff, this);
-            global.CurrentScoring.OnSkillCompete(SkillProfile);
+            var character = Global.Instance.Character;
+            character.AddReadyBuff(SkillProfile.Buff, this);
+            character.CurrentScoring.OnSkillCompete(SkillProfile);
         }
     }
 

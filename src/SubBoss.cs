@@ -77,10 +77,10 @@ public class SubBoss : MonoBehaviour
             _delayTimer -= TimeWarpContoller.Instance.EnemyDeltaTime;
         }
 
-        var lastActionTime = Mathf.Max(_actionTimers.Min(), 0f);
+        var earliestActionTime = Mathf.Max(_actionTimers.Min(), 0f);
         // This jumps forward so the earliest timer lands at QuantumPullCapacity +
         // ActionTimeQuantum/2, skipping idle time before the first hint.
-        var timeToClick = lastActionTime - Profile.QuantumPullCapacity - Profile.ActionTimeQuantum / 2f;
+        var timeToClick = earliestActionTime - Profile.QuantumPullCapacity - Profile.ActionTimeQuantum / 2f;
         if (timeToClick > 0 && timeToClick > deltaTime)
         {
             deltaTime = timeToClick;

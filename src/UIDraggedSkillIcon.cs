@@ -255,10 +255,10 @@ public class UIDraggedSkillIcon : MonoBehaviour
                     s => s.IsOpened && s.GetComponentInChildren<UIDraggedSkillIcon>() == null);
             // True when the icon sits neither in its home cell nor in the table, that is, in a
             // slot.
-            bool isChar = transform.parent != _startParent && transform.parent != SkillsTableTransform;
+            bool isInSlot = transform.parent != _startParent && transform.parent != SkillsTableTransform;
             if (IsDragDropEnabled)
             {
-                if (isChar)
+                if (isInSlot)
                 {
                     transform.parent = SkillsTableTransform;
                     DragEnd(true);
@@ -281,7 +281,7 @@ public class UIDraggedSkillIcon : MonoBehaviour
             }
 
             // The popup appears only when equipping from home with no opened empty slot.
-            if (skillSlot == null && IsDragDropEnabled && !isChar)
+            if (skillSlot == null && IsDragDropEnabled && !isInSlot)
             {
                 ZentaRia.Utility.DialogUtility.ShowPopup("no_free_slots");
             }

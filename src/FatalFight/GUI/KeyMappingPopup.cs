@@ -35,8 +35,8 @@ namespace FatalFight.GUI {
             if (!key.success) {
                 key = PollMouseForAssigment();
             }
-            var js = PollJoystickForAssigment();
-            var inputInfo = _useKeyboard ? key : js;
+            var joystickInput = PollJoystickForAssigment();
+            var inputInfo = _useKeyboard ? key : joystickInput;
 
             ActionElementMap newElement = null;
             // Escape ends the popup in either mode. It unbinds the slot instead of assigning a new
@@ -49,17 +49,17 @@ namespace FatalFight.GUI {
                     if (_elementMap == null) {
                         _elementMap = _controllerMap.ElementMapsWithAction(_actionId).First();
                     }
-                    var aa = new ElementAssignment(_useKeyboard ? ControllerType.Keyboard : ControllerType.Joystick,
+                    var assignment = new ElementAssignment(_useKeyboard ? ControllerType.Keyboard : ControllerType.Joystick,
                         inputInfo.elementType, inputInfo.elementIdentifierId, _elementMap.axisRange, inputInfo.keyboardKey,
                             0, _actionId, inputInfo.axisPole, false);
                     // Map ids from before the change; the new element is the one whose id is
                     // absent from this snapshot.
                     var prevElements = _controllerMap.ElementMapsWithAction(_actionId).ToList();
                     if (firstTime) {
-                        _controllerMap.CreateElementMap(aa);
+                        _controllerMap.CreateElementMap(assignment);
                     } else {
-                        aa.elementMapId = _elementMap.id;
-                        _controllerMap.ReplaceElementMap(aa);
+                        assignment.elementMapId = _elementMap.id;
+                        _controllerMap.ReplaceElementMap(assignment);
                     }
                     newElement = _controllerMap.ElementMapsWithAction(_actionId).First(ne => !prevElements.Exists(pe => pe.id == ne.id));
                 } else {

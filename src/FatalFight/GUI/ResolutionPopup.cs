@@ -12,12 +12,12 @@ namespace FatalFight.GUI
 		{
 			// In the editor, lists 0 to 24 made-up sizes of i*200 x i*100, e.g. i = 3 gives 600 x
 			// 300.
-			var resolutionStr = Application.isEditor
+			var resolutions = Application.isEditor
 				? Enumerable.Range(0, UnityEngine.Random.Range(0, 25)).Select(i => new Resolution {width = i*200, height = i*100, refreshRate = 60})
 				: Screen.resolutions;
 
 			_popup.ElementStrings =
-				resolutionStr
+				resolutions
 				.Select(r => r.width + " x " + r.height)
 				.ToList();
 

@@ -120,8 +120,8 @@ namespace FatalFight.GUI
 				{
 					GameObject go = NGUITools.AddChild(this._grid.gameObject, this._elementPrefab);
 					this._elements.Add(go);
-					PopupListElement flag = go.GetComponent<PopupListElement>();
-					flag.Text = str;
+					PopupListElement element = go.GetComponent<PopupListElement>();
+					element.Text = str;
 				}
 
 				this._elementPrefab.SetActive(false);
@@ -154,12 +154,12 @@ namespace FatalFight.GUI
 		public void ElementClick()
 		{
 			// Only works when called from an element's button, through UIButton.current.
-			PopupListElement flag = UIButton.current.GetComponent<PopupListElement>();
-			this.CurrentValue = flag.Text;
+			PopupListElement element = UIButton.current.GetComponent<PopupListElement>();
+			this.CurrentValue = element.Text;
 			this.Visible = false;
 			if(this.OnElementSelected != null)
 			{
-				this.OnElementSelected(flag.Text);
+				this.OnElementSelected(element.Text);
 			}
 		}
 		#endregion
