@@ -522,9 +522,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 		// When another boss is already in an event on the same side, a different distance is used
 		// so the two do not overlap. The first boss always uses the first distance.
 		var hasSameSideWave = _bosses.Exists(b => b.IsInEvent && Global.Instance.Character.GetOrientationTo(b.Boss) == side);
-		var waveFallDist = (!hasSameSideWave || bossData == _bosses[0]) ? Profile.WaveFallDistance1 : Profile.WaveFallDistance2;
-
-		return waveFallDist;
+		return (!hasSameSideWave || bossData == _bosses[0]) ? Profile.WaveFallDistance1 : Profile.WaveFallDistance2;
 	}
 
 	private Action StartWarpSpeedChange(BossData bossData, WaveData waveData)

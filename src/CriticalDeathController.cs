@@ -197,8 +197,7 @@ public class CriticalDeathController : MonoBehaviour
     /// </summary>
     private bool IsIntermediateAnimation()
     {
-        var isIntermediateAnimation = Random.value < Profile.RandomIntermediateAnimChance;
-        return isIntermediateAnimation;
+        return Random.value < Profile.RandomIntermediateAnimChance;
     }
 
     /// <summary>

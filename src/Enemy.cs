@@ -795,9 +795,7 @@ public class Enemy : Unit, IInteractiveObject
 
         // Armed enemies deal 2 damage and unarmed ones deal 1.
         var damage = CurrentWeapon == null ? 1 : 2;
-        var hurted = Character.Hurt(this, damage, CurrentWeapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon);
-
-        return hurted;
+        return Character.Hurt(this, damage, CurrentWeapon == null ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon);
     }
 
     public override void RemoveHealth(int damage)
@@ -902,8 +900,7 @@ public class Enemy : Unit, IInteractiveObject
     {
         if (Actions == null || Actions.Count == 0) return true;
 
-        var isInteracted = IterateAction(character);
-        return isInteracted;
+        return IterateAction(character);
     }
 
     /// <summary>

@@ -376,8 +376,7 @@ public class FxController : MonoBehaviour
 
     public ParticleSystemContainer StartEffect(GameObject prefab, ISceneObject parentObject = null, bool important = false)
     {
-        var psc = StartEffect(prefab, parentObject, null, null, important);
-        return psc;
+        return StartEffect(prefab, parentObject, null, null, important);
     }
 
     public ParticleSystemContainer StartEffect(GameObject prefab, ISceneObject parentObject, Vector3? position, Quaternion? rotation, bool important = false)

@@ -277,13 +277,11 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 	}
 
 	private void InitInputControllers() {
-		var touchController = gameObject.AddComponent<TouchController>();
-		_inputControllers.Add(touchController);
+		_inputControllers.Add(gameObject.AddComponent<TouchController>());
 		_inputControllers.Add(gameObject.AddComponent<KeyboardController>());
 
 		if (BuildSettings.AppVersionProfile.Profile.ServerType != ServerController.ServerType.Production) {
-			var autoController = gameObject.AddComponent<AutoController>();
-			_inputControllers.Add(autoController);
+			_inputControllers.Add(gameObject.AddComponent<AutoController>());
 		}
 	}
 

@@ -98,8 +98,7 @@ public class LeaveDialogController : MonoBehaviour
 
         if (LiveCounter != null && LiveController.Instance != null)
         {
-            var liveString = string.Format("{0}/{1}", LiveController.Instance.Lives, LiveController.Instance.MaxLivesCount);
-            LiveCounter.text = liveString;
+            LiveCounter.text = string.Format("{0}/{1}", LiveController.Instance.Lives, LiveController.Instance.MaxLivesCount);
         }
 
         YesButton.GetComponent<ButtonAnalytics>().DialogName = AnalyticsDialogName;

@@ -118,8 +118,7 @@ public class LevelInfoController : MonoBehaviour
             int seconds = (int) timedModeProfile.TimeLimit;
             int minutes = seconds / 60;
             int sec = seconds % 60;
-            string time = string.Format("{0:D1}:{1:D1}", minutes, sec);
-            timeLabel.text = time;
+            timeLabel.text = string.Format("{0:D1}:{1:D1}", minutes, sec);
          }
       }
 

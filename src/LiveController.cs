@@ -348,8 +348,7 @@ public class LiveController : MonoBehaviour
             return;
         }
         PlayerPrefs.SetInt("OnCombatStarted", 1);
-        string timeString = TimeUtility.UtcNow.ToString();
-        PlayerPrefs.SetString("CombatStartTime", timeString);
+        PlayerPrefs.SetString("CombatStartTime", TimeUtility.UtcNow.ToString());
         PlayerPrefs.Save();
     }
 

@@ -586,8 +586,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         var dx = x.Pos.x - Pos.x;
         // Objects exactly at the character's x (dx == 0) count as near on both sides.
         var behind = side == Side.Left ? dx <= 0f : dx >= 0f;
-        var nearInSide = behind && IsInFullHitRange(x);
-        return nearInSide;
+        return behind && IsInFullHitRange(x);
     }
 
     public bool IsInFullHitRange(IInteractiveObject x)
@@ -601,8 +600,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         // full range 2 and radius 0.5 accept a center up to 2.5 away.
         var fullHitRange = GetFullHitRange(orientation) + x.ColliderRadius;
         var dx = Mathf.Abs(x.Pos.x - Pos.x);
-        var inHitRange = dx <= fullHitRange;
-        return inHitRange;
+        return dx <= fullHitRange;
     }
 
     public bool IsInHitRangeWithoutChainingAndThrowing(IInteractiveObject x)
@@ -615,8 +613,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         if (CurrentWeapon != null && !CurrentWeapon.IsShotsProjectiles)
             hitRange += WeaponHitRange;
         var dx = Mathf.Abs(x.Pos.x - Pos.x);
-        var inHitRange = dx <= hitRange;
-        return inHitRange;
+        return dx <= hitRange;
     }
 
     public bool IsInHitRange(IInteractiveObject x, float hitRange)
@@ -626,8 +623,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
             return false;
         }
         var dx = Mathf.Abs(x.Pos.x - Pos.x);
-        var inHitRange = dx <= hitRange;
-        return inHitRange;
+        return dx <= hitRange;
     }
 
     public float GetFullHitRange(Side side)
@@ -640,8 +636,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         base.Update();
         if (Global.Instance.GamePause)
             return;
-        var deltaTime = DeltaTime;
-        _internalTimer += deltaTime;
+        _internalTimer += DeltaTime;
         UpdateState();
         ApplyState();
         UpdateFlawlessTime();
@@ -924,8 +919,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
     {
         if (sceneObject == null)
             return false;
-        var retValue = CurrentScoring.IsObjectInFlawlessZone(sceneObject);
-        return retValue;
+        return CurrentScoring.IsObjectInFlawlessZone(sceneObject);
     }
 
     /// <summary>
@@ -1034,8 +1028,7 @@ public class MainCharacter : Unit, IInteractiveObjectListener, IInputListener
         {
             CheckForLongAttack(opponent);
         }
-        var isSlide = base.SlideAndAttack(opponent, doSlide, customSlideDistance);
-        return isSlide;
+        return base.SlideAndAttack(opponent, doSlide, customSlideDistance);
     }
 
     private void CheckForLongAttack(ISceneObject opponent)

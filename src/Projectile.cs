@@ -269,8 +269,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
                 if (targets.Count != 0 && !isMiss && !isMaxBlowCount)
                 {
                     // Picks the valid target closest to the character along x.
-                    var target = targets.MinBy(obj => Mathf.Abs(obj.Pos.x - Global.Instance.Character.Pos.x));
-                    _bouncingTarget = target;
+                    _bouncingTarget = targets.MinBy(obj => Mathf.Abs(obj.Pos.x - Global.Instance.Character.Pos.x));
                 }
                 else
                 {
@@ -784,9 +783,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
 
         // Gap between the swept span and the other collider; zero or below means they overlap.
         // Span 2 to 4 with other at 5.5 and radius 1 gives 1.5 - 1 - 1 = -0.5, a hit.
-        float distance = Mathf.Abs(center - sceneObject.Pos.x) - halfSize - sceneObject.ColliderRadius;
-
-        return distance;
+        return Mathf.Abs(center - sceneObject.Pos.x) - halfSize - sceneObject.ColliderRadius;
     }
 
     protected override void Start()
@@ -804,9 +801,8 @@ public class Projectile : WeaponBase<ProjectileProfile>
     public override float RecalcTimeToAttack()
     {
         float distanceToCharacter = Mathf.Abs(Global.Instance.Character.DistanceBetweenColliders(this));
-        float timeToAttack = Mathf.Abs(distanceToCharacter /
-                                       Velocity.x);
-        return timeToAttack;
+        return Mathf.Abs(distanceToCharacter /
+                         Velocity.x);
     }
 
     public void CallDestroy()

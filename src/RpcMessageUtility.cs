@@ -18,9 +18,7 @@ internal static class RpcMessageUtility
         {
             byte[] compData = AesEncryptor.DecryptBytesCS(encData, "");
             byte[] jsonStr = UniversalLib.Utils.DecompressGzip(compData);
-            var rpc = Serializer.DeserializeBytes<RpcMessage>(jsonStr);
-
-            return rpc;
+            return Serializer.DeserializeBytes<RpcMessage>(jsonStr);
         }
         catch (CryptographicException ce)
         {
@@ -34,9 +32,7 @@ internal static class RpcMessageUtility
     {
         byte[] raw = Serializer.SerializeToBytes(message);
         byte[] msEncoded = UniversalLib.Utils.CompressGzip(raw);
-        byte[] encMs= AesEncryptor.EncryptBytesCS(msEncoded, "ENCRYPTION_KEY_PLACEHOLDER");
-
-        return encMs;
+        return AesEncryptor.EncryptBytesCS(msEncoded, "ENCRYPTION_KEY_PLACEHOLDER");
     }
 
     private static void LogError(string error)

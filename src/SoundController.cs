@@ -267,9 +267,7 @@ public class SoundController : MonoBehaviour
                 return null;
             }
 
-            var gbAudio = PlaySound(asset);
-
-            return gbAudio;
+            return PlaySound(asset);
         }
         catch (Exception e)
         {
@@ -355,8 +353,7 @@ public class SoundController : MonoBehaviour
     {
         try
         {
-            var result = RuntimeManager.CreateInstance(path);
-            return result;
+            return RuntimeManager.CreateInstance(path);
         }
         catch (SystemNotInitializedException e)
         {
@@ -380,8 +377,7 @@ public class SoundController : MonoBehaviour
         try
         {
 			
-            var result = RuntimeManager.CreateInstance(asset.path);
-            return result;
+            return RuntimeManager.CreateInstance(asset.path);
         }
         catch (SystemNotInitializedException e)
         {

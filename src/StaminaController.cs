@@ -59,9 +59,7 @@ public class StaminaController : MonoBehaviour
 
             // Max stamina is the number of boss-level entries in progress, skipping null entries.
             // With no bosses beaten, the daily refill gives 0.
-            var totalBossLevels = progress.Values.Count(lpd => lpd != null && lpd.IsBossLevel);
-
-            return totalBossLevels;
+            return progress.Values.Count(lpd => lpd != null && lpd.IsBossLevel);
         }
     }
 

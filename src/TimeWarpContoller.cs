@@ -198,9 +198,7 @@ public class TimeWarpContoller : MonoBehaviour
             return null;
         }
 
-        TimeWarp warp = StartTimeWarp(warpProfile, replaceExisting, workOnBossFight: workOnBossFight);
-
-        return warp;
+        return StartTimeWarp(warpProfile, replaceExisting, workOnBossFight: workOnBossFight);
     }
 
     public void Reset(bool resetCurrentTime)
@@ -224,8 +222,7 @@ public class TimeWarpContoller : MonoBehaviour
     public float GetWarpedPredictTime(int idx)
     {
         // A predict time of 0.4 with WarpFactor 1.5 gives 0.6.
-        float time = PredictTime[idx] * WarpFactor;
-        return time;
+        return PredictTime[idx] * WarpFactor;
     }
 
     public void OnTouch()

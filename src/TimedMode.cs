@@ -47,9 +47,7 @@ public class TimedMode : GameModeBase<TimedModeProfile>
         get
         {
             // In a started mode, the level also waits for every enemy to spawn.
-            bool result = (!IsStartGameMode || EnemySpawner.Instance.IsAllEnemiesSpawned) && base.IsLevelObjectivesComplete;
-
-            return result;
+            return (!IsStartGameMode || EnemySpawner.Instance.IsAllEnemiesSpawned) && base.IsLevelObjectivesComplete;
         }
     }
 

@@ -265,10 +265,9 @@ public class TweenerStateManager : MonoBehaviour
         }
 
         // Entries for destroyed tweeners compare equal to null in Unity and are filtered out here.
-        var filteredTweeners = from tw in _tweenerCache
-                                where tw != null
-                                select tw;
-        return filteredTweeners;
+        return from tw in _tweenerCache
+               where tw != null
+               select tw;
     }
 
     public void OnRestartLevel()

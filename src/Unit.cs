@@ -1161,9 +1161,7 @@ public abstract class Unit : UnitBase, ISceneObject
                 SetAnimation(MainAnimationState.ThrowHeavyProjectile, 0);
             }
         }
-        var projectile = CurrentWeapon.ThrowProjectile(startHit);
-
-        return projectile;
+        return CurrentWeapon.ThrowProjectile(startHit);
     }
 
     public virtual bool OnHitEvent()
@@ -1657,9 +1655,7 @@ public abstract class Unit : UnitBase, ISceneObject
         var trailsCount = trailInfo.Trails.Count;
         // Picks a uniform random trail from the list.
         var randomTrailIndex = UnityEngine.Random.Range(0, 100 * trailsCount) % trailsCount;
-        var hitTrail = trailInfo.Trails[randomTrailIndex];
-
-        return hitTrail;
+        return trailInfo.Trails[randomTrailIndex];
     }
 
     /// <summary>
@@ -1972,8 +1968,7 @@ public abstract class Unit : UnitBase, ISceneObject
         {
             return;
         }
-        var deltaTime = DeltaTime;
-        HurtSlideTimer -= deltaTime;
+        HurtSlideTimer -= DeltaTime;
     }
 
     /// <summary>
@@ -2413,8 +2408,7 @@ public abstract class Unit : UnitBase, ISceneObject
             }
         }
 
-        var fxList = FxEventMap.OnEvent(fxEvent);
-        return fxList;
+        return FxEventMap.OnEvent(fxEvent);
     }
 
     /// <summary>
@@ -2430,15 +2424,12 @@ public abstract class Unit : UnitBase, ISceneObject
         if (isHitReactionMapEmpty)
         {
             var hurtTypesCount = Enum.GetValues(typeof(HurtType)).Length;
-            HurtType hurtTypeDef = (HurtType)(r % hurtTypesCount);
-            return hurtTypeDef;
+            return (HurtType)(r % hurtTypesCount);
         }
 
         var hitReactions = HitReactionMap.ReactionMap[hitType];
         var hitReaction = hitReactions[UnityEngine.Random.Range(0, hitReactions.Count)];
-        var hurtType = hitReaction.Hurts[r % hitReaction.Hurts.Count];
-
-        return hurtType;
+        return hitReaction.Hurts[r % hitReaction.Hurts.Count];
     }
 
     protected bool GetBlockType(HitType hitType, out BlockType blockType)

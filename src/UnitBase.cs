@@ -17,8 +17,7 @@ public abstract class UnitBase : MonoBehaviour, IObjectPoolElement
 
     public Side GetOrientationTo([NotNull] ISceneObject target)
     {
-        Side side = target.Pos.x - Pos.x >= 0 ? Side.Right : Side.Left;
-        return side;
+        return target.Pos.x - Pos.x >= 0 ? Side.Right : Side.Left;
     }
 
     public abstract bool IsDead { get; }

@@ -108,8 +108,7 @@ public class WarmingController : MonoBehaviour
         var animationElem = Profile.DurationMap[Random.Range(0, 1000) % Profile.DurationMap.Count];
         _animationTimer = _animationLength = animationElem.Duration;
 
-        var type = animationElem.WarmingType;
-        StartCoroutine(StartWarmingAnimation(type, character));
+        StartCoroutine(StartWarmingAnimation(animationElem.WarmingType, character));
 
         _hitRangeTimer = Profile.IncreaseHitRangeDuration;
 

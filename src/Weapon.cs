@@ -370,19 +370,16 @@ public class Weapon : WeaponBase<WeaponProfile>
         UseTimer = false;
         InfinityHits = false;
         Team = Unit.Team.Enemy;
-        var res = owner.AggregateWeapon(this);
-        return res;
+        return owner.AggregateWeapon(this);
     }
     public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Vector3 startPos)
     {
-        var res = SpawnWeapon(weaponProfile, null, startPos, Quaternion.identity, false);
-        return res;
+        return SpawnWeapon(weaponProfile, null, startPos, Quaternion.identity, false);
     }
 
     public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Unit owner, bool putInHand = true)
     {
-        var res = SpawnWeapon(weaponProfile, owner, owner.transform.position, Quaternion.identity, putInHand);
-        return res;
+        return SpawnWeapon(weaponProfile, owner, owner.transform.position, Quaternion.identity, putInHand);
     }
 
     [CanBeNull]
@@ -423,8 +420,7 @@ public class Weapon : WeaponBase<WeaponProfile>
 
         var startPos = startTransform == null ? default(Vector3) : startTransform.position;
         var startRotation = startTransform == null ? Quaternion.identity : startTransform.rotation;
-        var go = SpawnWeapon(weaponProfile, owner, startPos, startRotation, putInHands);
-        return go;
+        return SpawnWeapon(weaponProfile, owner, startPos, startRotation, putInHands);
     }
     
     public static Weapon SpawnWeapon([NotNull]WeaponProfile weaponProfile, [NotNull] Shooter owner)
@@ -478,8 +474,7 @@ public class Weapon : WeaponBase<WeaponProfile>
             startPos.y = bow.ArrowY;
         }
 
-        var projectile = Projectile.SpawnAndThrowProjectile(proj, Owner as Unit, startPos, this, Profile);
-        return projectile;
+        return Projectile.SpawnAndThrowProjectile(proj, Owner as Unit, startPos, this, Profile);
     }
     
     public void Drop()
@@ -573,16 +568,14 @@ public class Weapon : WeaponBase<WeaponProfile>
             {
                 CharacterExchangeMap.Add(animationExchanger, new WeaponAnimationExchanger(animationExchanger));
             }
-            var exchanger2 = CharacterExchangeMap[animationExchanger];
-            return exchanger2;
+            return CharacterExchangeMap[animationExchanger];
         }
 
         if (!AnimationExchangeMap.ContainsKey(Profile.AnimationExchanger))
         {
             AnimationExchangeMap.Add(Profile.AnimationExchanger, new WeaponAnimationExchanger(Profile.AnimationExchanger));
         }
-        var exchanger = AnimationExchangeMap[Profile.AnimationExchanger];
-        return exchanger;
+        return AnimationExchangeMap[Profile.AnimationExchanger];
     }
 
     public bool GetAnimationExchange(ref int mainState, ref int subState)
@@ -591,8 +584,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         {
             return false;
         }
-        var res = Exchanger.GetAnimationExchange(ref mainState, ref subState);
-        return res;
+        return Exchanger.GetAnimationExchange(ref mainState, ref subState);
     }
     
     public void UpdateUsingTime()

@@ -81,8 +81,7 @@ public class WeaponAnimationExchanger
             var idle = new WeaponAnimationExchangeProfile.SpecialIdle { Type = Unit.IdleType.idle, Event = FxEventMapProfile.FxEvent.None };
             return idle;
         }
-        var res = Profile.SpecialIdles[UnityEngine.Random.Range(0, Profile.SpecialIdles.Count)];
-        return res;
+        return Profile.SpecialIdles[UnityEngine.Random.Range(0, Profile.SpecialIdles.Count)];
     }
 
     /// <summary>

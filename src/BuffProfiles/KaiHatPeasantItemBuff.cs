@@ -48,11 +48,10 @@ namespace BuffProfiles
 		{
 			// Multiplies when the kill quota is met or the character is still alive, so a dead
 			// character only gets the bonus with enough kills.
-			var result = totalCurrency.Type == Profile.EndCurrencyMultiplier.Type
+			return totalCurrency.Type == Profile.EndCurrencyMultiplier.Type
 				&& (_killCount >= Profile.MinKillsToMultiplyCurrency || Global.Instance.Character.Health != 0)
 				? totalCurrency.Value * Profile.EndCurrencyMultiplier.Value
 				: totalCurrency.Value;
-			return result;
 		}
 	}
 }

@@ -29,28 +29,24 @@ namespace FatalFight
             // hack hack hack this should go in later versions
             text = text.Replace("FatalFightUniversalLib", "UniversalLib");
             
-            T value = JsonConvert.DeserializeObject<T>(text, _settings);
-            return value;
+            return JsonConvert.DeserializeObject<T>(text, _settings);
         }
 
         public string SerializeText<T>(T obj)
         {
-            string text = JsonConvert.SerializeObject(obj, Formatting.Indented, _settings);
-            return text;
+            return JsonConvert.SerializeObject(obj, Formatting.Indented, _settings);
         }
 
         public T DeserializeBytes<T>(byte[] data)
         {
             string stringData = Encoding.Unicode.GetString(data, 0, data.Length);
-            T value = DeserializeText<T>(stringData);
-            return value;
+            return DeserializeText<T>(stringData);
         }
 
         public byte[] SerializeToBytes<T>(T obj)
         {
             string text = JsonConvert.SerializeObject(obj, Formatting.None, _settings);
-            byte[] bytes = Encoding.Unicode.GetBytes(text);
-            return bytes;
+            return Encoding.Unicode.GetBytes(text);
         }
 
         private static void JsonErrorHandler(object sender, ErrorEventArgs errorEventArgs)

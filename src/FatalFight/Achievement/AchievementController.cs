@@ -429,8 +429,7 @@ namespace FatalFight.Achievement
                     doc.Save(writer);
                 }
 
-                var taggedTextDocument = textDocument.ToString();
-                SaveDataFile(taggedTextDocument, result);
+                SaveDataFile(textDocument.ToString(), result);
             }
             catch (Exception exception)
             {
