@@ -185,10 +185,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
         InitTimers();
 
         // The effects of an earlier reset are freed before new ones are taken from the pool.
-        foreach (var rainEffect in _rainEffects)
-            FxController.Instance.RemoveFx(rainEffect, true);
-        foreach (var lightingEffectsContainer in _lightingEffectsContainers)
-            FxController.Instance.RemoveFx(lightingEffectsContainer, true);
+        RemoveEffects();
 
         // The lists are filled asynchronously by callback; until then EmitThunder finds no
         // particles.
@@ -274,6 +271,13 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
 
         MaterialController.Instance.CurrentSceneMode = CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.Basic;
 
+        RemoveEffects();
+
+        base.Erase();
+    }
+
+    private void RemoveEffects()
+    {
         foreach (var rainEffect in _rainEffects)
         {
             FxController.Instance.RemoveFx(rainEffect, true);
@@ -283,8 +287,6 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
         {
             FxController.Instance.RemoveFx(lightingEffectsContainer, true);
         }
-
-        base.Erase();
     }
 
     private void StopSound()
