@@ -82,10 +82,6 @@ namespace ZentaRia.Utility
             error = true;
             System.Action yesButtonCallback= () => error = false;
             _errorPopup = ShowPopup(textKey, yesButtonCallback, null, PopupController.PopupType.Error, false);
-            if (_errorPopup == null)
-            {
-                error = false;
-            }
             return _errorPopup;
         }
 
