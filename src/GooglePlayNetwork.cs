@@ -385,27 +385,9 @@ public class GooglePlayNetwork : ISocialNetwork
             InvokeCallback(callback);
             return;
         }
-        // Login already runs FillPlayerData and FillFriends, so the chain below fills them again.
-        // The repeat fill rebuilds the profile and reports it to the server a second time.
-        Login((SocilaNetworkCallbackParams cb1) =>
-        {
-            if (cb1 != null)
-            {
-                InvokeCallback(callback, cb1);
-                return;
-            }
-            FillPlayerData((SocilaNetworkCallbackParams cb2) =>
-            {
-                if (cb2 != null)
-                {
-                    InvokeCallback(callback, cb2);
-                    return;
-                }
-                // The final callback gets the friend load result, which is null even when that
-                // load fails.
-                FillFriends((SocilaNetworkCallbackParams cb3) => { InvokeCallback(callback, cb3); });
-            });
-        });
+        // Login already runs FillPlayerData and FillFriends, so the callback gets the friend load
+        // result, which is null even when that load fails.
+        Login((SocilaNetworkCallbackParams cb1) => { InvokeCallback(callback, cb1); });
     }
 
     /// <summary>
