@@ -289,8 +289,8 @@ public class GooglePlayNetwork : ISocialNetwork
             GameObjectUtility.SafeInvoke(callback, _cbParams);
             return;
         }
-        // Uses the literal "YOUR_LEADERBOARD_ID", the same id that ShowLeaderBoardUI opens.
-        Social.ReportScore(score, "YOUR_LEADERBOARD_ID", success =>
+        // The same leaderboard that ShowLeaderBoardUI opens.
+        Social.ReportScore(score, GPGIds.leaderboard_main_leaderboard, success =>
         {
             var _cbParams = success
                 ? null
@@ -358,7 +358,7 @@ public class GooglePlayNetwork : ISocialNetwork
         {
             return;
         }
-        PlayGamesPlatform.Instance.ShowLeaderboardUI("YOUR_LEADERBOARD_ID");
+        PlayGamesPlatform.Instance.ShowLeaderboardUI(GPGIds.leaderboard_main_leaderboard);
     }
 
     /// <summary>

@@ -256,10 +256,10 @@ namespace Game.Tests
 			Assert.NotNull(_server.GetProgress(Social.localUser.id));
 
 			Run("click HighScoresButton", "click AchievementsButton");
-			Assert.Equal(new[] { "YOUR_LEADERBOARD_ID", "achievements" }, Social.ShownScreens);
+			Assert.Equal(new[] { GPGIds.leaderboard_main_leaderboard, "achievements" }, Social.ShownScreens);
 
 			WinLevel("ep1_level_1");
-			Assert.Equal(InGameData.Instance.Progress.PlayerProgress.Score, Social.ReportedScores["YOUR_LEADERBOARD_ID"]);
+			Assert.Equal(InGameData.Instance.Progress.PlayerProgress.Score, Social.ReportedScores[GPGIds.leaderboard_main_leaderboard]);
 		}
 
 		[Fact]
