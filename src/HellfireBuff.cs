@@ -82,11 +82,11 @@ public class HellfireBuff : BuffBase<HellfireBuffProfile>, IInputListener
             foreach (IInteractiveObject interactiveObject in Global.Instance.AllInteractiveObjects.ToList())
             {
                 float distance = Mathf.Abs(interactiveObject.Pos.x - Character.Pos.x);
-                // Per-frame kill chance grows with the object's horizontal velocity over the width
-                // of the probabilistic band, for example velocity 5, band 2 and delta 0.02 give
+                // Per-frame kill chance grows with the object's horizontal speed over the width
+                // of the probabilistic band, for example speed 5, band 2 and delta 0.02 give
                 // 0.05.
                 float chance = TimeWarpContoller.Instance.EnemyDeltaTime
-                    * (interactiveObject.Velocity.x / (Profile.MaxKillRange - Profile.MinKillRange));
+                    * (Mathf.Abs(interactiveObject.Velocity.x) / (Profile.MaxKillRange - Profile.MinKillRange));
 
                 bool projectileIsEnemyWeapon = interactiveObject is Enemy
                     || interactiveObject is Projectile && ((Projectile) interactiveObject).Team == Unit.Team.Enemy;

@@ -242,6 +242,15 @@ namespace Game.Tests
 			Assert.True(burning.All(e => e.IsDead));
 			FramesUntil(() => Gone(hellfire), 300);
 
+			// Beyond its sure range foes walking in from the touched side burn on a roll as they near.
+			float sureRange = ((HellfireBuffProfile)Skill("hellfire").Buff).MinKillRange;
+			var walking = new[] { 2.95f, 3.3f, 3.65f, 4f }.Select(d => Spawn(UnitBase.Side.Right, d)).ToArray();
+			hellfire = (HellfireBuff)Cast("hellfire");
+			Run("tap right");
+			FramesUntil(() => walking.All(e => e.IsDead), 300);
+			Assert.Contains(walking, e => Mathf.Abs(e.Pos.x - Hero.Pos.x) > sureRange + 0.01f);
+			FramesUntil(() => Gone(hellfire), 300);
+
 			// The phoenix: the booster revives the hero, who rises and burns all in view.
 			var foes = new[] { Spawn(UnitBase.Side.Left, 1f), Spawn(UnitBase.Side.Right, 1f) };
 			Hero.Hurt(foes[0], Hero.Health, Scoring.HitType.Unarmed);
