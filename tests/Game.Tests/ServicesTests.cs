@@ -36,6 +36,9 @@ namespace Game.Tests
 			Assert.Contains("screen: Quit level dialog", Hits);
 			Assert.Contains("event: GUI interaction/Button click/Leave level -> NoButton/0", Hits);
 
+			int errors = EngineLoop.ErrorCount;
+			Debug.Log("The hero stands");
+			Assert.Equal(errors, EngineLoop.ErrorCount);
 			Debug.LogError("Lost the hero");
 			Assert.StartsWith("exception: ### first exception ### Lost the hero", Hits.Last());
 			Assert.StartsWith("screen: Exception: [ buffs:", Hits[Hits.Count - 2]);

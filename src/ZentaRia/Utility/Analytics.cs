@@ -68,7 +68,6 @@ namespace ZentaRia.Utility
 
         private void HandleLog(string logString, string stackTrace, LogType type)
         {
-            UnityEngine.Debug.LogError(logString + " \n" + stackTrace);
             if (_googleAnalytics == null || type != LogType.Exception && type != LogType.Error)
             {
                 return;
