@@ -110,8 +110,8 @@ public class Weapon : WeaponBase<WeaponProfile>
     {
         get
         {
-            // Built lazily because Profile may not be set yet when this is first read. Start also
-            // rebuilds it.
+            // Built lazily because Profile may not be set yet when this is first read. Start and
+            // each new owner's team also rebuild it.
             return _exchanger ?? (_exchanger = GetExchanger());
         }
     }
@@ -307,6 +307,7 @@ public class Weapon : WeaponBase<WeaponProfile>
     public bool AggregateTo(Unit unit, bool putInHands = false, bool updateTimer = true)
     {
         Team = unit == Global.Instance.Character ? Unit.Team.Character : Unit.Team.Enemy;
+        _exchanger = null;
         Owner = unit;
 		HitCount = StartHitCount = Mathf.RoundToInt((float)Profile.HitCount);
         if (updateTimer)
@@ -370,6 +371,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         UseTimer = false;
         InfinityHits = false;
         Team = Unit.Team.Enemy;
+        _exchanger = null;
         return owner.AggregateWeapon(this);
     }
     public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Vector3 startPos)
