@@ -123,8 +123,8 @@ public class CustomProfiler : MonoBehaviour
             .OrderByDescending((s) => { return s.Ticks; })
             .Select((s) => { return string.Format("{0}: {1} ms, {2} ms/call, {3} calls",
                 s.Key.PadRight(50),
-                (s.TotalTime / 1000f).ToString("0.####").PadRight(14),
-                (s.CallTime / 1000f).ToString("0.####").PadRight(14),
+                (s.TotalTime * 1000f).ToString("0.####").PadRight(14),
+                (s.CallTime * 1000f).ToString("0.####").PadRight(14),
                 s.Calls); });
 
         foreach (string r in framesSortedByMsec)
@@ -145,8 +145,8 @@ public class CustomProfiler : MonoBehaviour
             .OrderByDescending((s) => s.Ticks)
             .Select((s) => string.Format("{0}\t{1}\t{2}\t{3}",
                 s.Key,
-                (s.TotalTime / 1000f).ToString("0.####").Replace('.', ','),
-                (s.CallTime / 1000f).ToString("0.####").Replace('.', ','),
+                (s.TotalTime * 1000f).ToString("0.####").Replace('.', ','),
+                (s.CallTime * 1000f).ToString("0.####").Replace('.', ','),
                 s.Calls));
 
         foreach (string r in framesSortedByMsec)
