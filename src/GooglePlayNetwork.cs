@@ -387,7 +387,7 @@ public class GooglePlayNetwork : ISocialNetwork
         }
         // Login already runs FillPlayerData and FillFriends, so the callback gets the friend load
         // result, which is null even when that load fails.
-        Login((SocilaNetworkCallbackParams cb1) => { InvokeCallback(callback, cb1); });
+        Login(callback);
     }
 
     /// <summary>
